@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Resources;
-using ZZCommon;
 using ZZData;
 
 namespace ZZApplicationSpecific

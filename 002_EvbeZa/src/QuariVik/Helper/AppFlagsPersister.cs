@@ -48,8 +48,8 @@ namespace QuariVik.Helper
 		/// </summary>
 		public static string GetFilePathForApp(string appname)
 		{
-			// The application folder is not created here; File.Create in SetFlagInternal fails if
-			// it does not already exist.
+			// The application folder is not created here; SetFlagInternal creates it on the first
+			// save.
 			return Path.Combine(
 				Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
 				appname, "flags.xml"
@@ -127,6 +127,7 @@ namespace QuariVik.Helper
 			{
 				// File.Create truncates the file first, so a failure while serializing can leave
 				// it empty or partial; the next set then starts over.
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
 				using (var stream = System.IO.File.Create(file))
 				{
 					xml.Serialize(stream, data);

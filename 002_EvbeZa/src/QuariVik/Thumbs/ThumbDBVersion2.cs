@@ -503,12 +503,14 @@ namespace QuariVik.Thumbs
             {
                 return ERemoveResult.Failed_IndexOutOfRange;
             }
-            // RemoveAt shifts later entries down, so indexes kept in the change sets above this
-            // point now refer to different images.
-            _infos.RemoveAt(index);
+            // The slot is unset in place, so the other indexes and file offsets stay valid; the
+            // next write stores the unset record and ShrinkDatabase drops the slot.
+            var info = _infos[index];
+            info.Unset();
+            _infos[index] = info;
             if(index < _data.Count)
             {
-                _data.RemoveAt(index);
+                _data[index] = new byte[] { };
             }
             if (!removedIndexes.Contains(index))
             {
@@ -529,11 +531,11 @@ namespace QuariVik.Thumbs
         public int RemoveAllExcept(IEnumerable<string> unhashedIDs)
         {
             int removed = 0;
-            // Despite the name, every ID in the list that is found gets removed.
-            foreach(var id in unhashedIDs)
+            var keptHashes = unhashedIDs.Select(id => ComputeHash(id)).ToList();
+            for (int index = 0; index < _infos.Count; index++)
             {
-                var index = GetIndexFromID(id, out byte[] hash);
-                if (index != -1)
+                var info = _infos[index];
+                if (!info.IsUnset() && !keptHashes.Any(hash => info.CompareHash(hash) == 0))
                 {
                     Remove_Image(index);
                     removed++;
@@ -865,7 +867,7 @@ namespace QuariVik.Thumbs
                 {
                     info = new ImageInfo_T();
                 }
-                if (writeAll || changedIndexes.Contains(i) || addedIndexes.Contains(i)) //Infos have no size change
+                if (writeAll || changedIndexes.Contains(i) || addedIndexes.Contains(i) || removedIndexes.Contains(i)) //Infos have no size change
                 {
                     long? offset = GetByteOffsetForImageIndex(i, EOFFSET_T.INFO);
                     // Seeking is skipped when the stream already sits at the target, so

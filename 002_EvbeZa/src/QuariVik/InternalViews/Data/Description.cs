@@ -94,7 +94,7 @@ namespace QuariVik.InternalViews.Data
             // The first English text wins; other languages are never used as a fallback here.
             foreach (Text x in this.Texts)
             {
-                if (x.Language == LanguageType.English)
+                if (x.Language == LanguageType.ENGLISH)
                 {
                     // Texts of 100 characters or more are cut to their first 100 and get "..."
                     // appended, so the result is at most 103 characters. A null PlainText throws

@@ -3,6 +3,30 @@ using System;
 namespace QuariVik.InternalViews.Data
 {
     /// <summary>
+    /// Modifier keys held with a shortcut
+    /// </summary>
+    public enum ModifierType
+    {
+        NONE,
+        CTRL,
+        ALT,
+        SHIFT,
+        CTRLALT,
+        CTRLSHIFT,
+        ALTSHIFT,
+        CTRLALTSHIFT
+    }
+
+    /// <summary>
+    /// Whether the shortcut is pressed once or held
+    /// </summary>
+    public enum ShortCutType
+    {
+        PRESS,
+        HOLD
+    }
+
+    /// <summary>
     /// Element for input sequence
     /// </summary>
     public class InputSequence

@@ -1,6 +1,14 @@
 namespace QuariVik.InternalViews.Data
 {
     /// <summary>
+    /// Language of a text
+    /// </summary>
+    public enum LanguageType
+    {
+        ENGLISH
+    }
+
+    /// <summary>
     /// Element for a single text
     /// </summary>
     public class Text

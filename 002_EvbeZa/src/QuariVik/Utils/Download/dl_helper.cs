@@ -265,18 +265,15 @@ namespace QuariVik.Utils.Download
 					// A failed start is reported like a finished download, and with
 					// AutoProcessQueue the next queued item starts from within this call.
 					onDownloadEnded(ae.Message, false, true);
-					Current = null;
 				}
 				catch (WebException we)
 				{
 					bool continueQueue = true;
 					onDownloadEnded(we.Message, false, continueQueue);
-					Current = null;
 				}
 				catch (Exception e)
 				{
 					onDownloadEnded(e.Message, false, true);
-					Current = null;
 				}
 			}
 		}
