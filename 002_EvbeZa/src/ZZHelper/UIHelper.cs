@@ -207,7 +207,7 @@ namespace ZZHelper
         /// <typeparam name="T">Type of the Children to Find</typeparam>
         /// <param name="parent">The parent object.</param>
         /// <returns>An IList containing the Children of type T if found, otherwise an empty list.</returns>
-        public static List<T> GetLogicalChildrenOfType<T>(object parent)
+        public static List<T> GetLogicalChildrenOfType<T>(this object parent)
         {
             // The result includes parent itself when it is a T, because GetLogicalChildren adds it
             // first.
@@ -245,7 +245,7 @@ namespace ZZHelper
         /// <typeparam name="T">Type of children to find</typeparam>
         /// <param name="parent">The parent object.</param>
         /// <returns>An IList containing the Children if found, otherwise an empty list.</returns>
-        public static IEnumerable<T> FindVisualChildrenOfType<T>(DependencyObject parent) where T : DependencyObject
+        public static IEnumerable<T> FindVisualChildrenOfType<T>(this DependencyObject parent) where T : DependencyObject
         {
             // Lazy iterator: nothing is walked until enumeration, and a tree changed during
             // enumeration can give mixed results. parent itself is yielded first when it is a T.
