@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Media;
-using ZZApplicationSpecific.ApplicationMethods;
+using static ZZApplicationSpecific.ApplicationMethods;
 
 
 namespace EvbeZa

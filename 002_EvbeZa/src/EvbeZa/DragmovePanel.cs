@@ -20,20 +20,15 @@ namespace EvbeZa
 		private Win32Point _startPoint;
 
 		/// <summary>
-		/// Drag threshold in screen pixels; the panel reads MinMouseMovement_X and
-		/// MinMouseMovement_Y and never reads this constant.
+		/// Drag threshold in screen pixels; MinMouseMovement_X and MinMouseMovement_Y start at it.
 		/// </summary>
 		private const int MIN_MOUSE_MOVEMENT_FOR_DRAG_START = 5;
 
 		// property value indicating when a drag operation should effectively take part
 		[DefaultValue(5)]
-		public double MinMouseMovement_X { get; set; }
-		/// <summary>
-		/// DefaultValue only informs designers and serializers; these auto-properties start at 0,
-		/// so the first pixel of movement starts a drag unless they are set.
-		/// </summary>
+		public double MinMouseMovement_X { get; set; } = MIN_MOUSE_MOVEMENT_FOR_DRAG_START;
 		[DefaultValue(5)]
-		public double MinMouseMovement_Y { get; set; }
+		public double MinMouseMovement_Y { get; set; } = MIN_MOUSE_MOVEMENT_FOR_DRAG_START;
 
 		private Win32Point _currMousePos;
 

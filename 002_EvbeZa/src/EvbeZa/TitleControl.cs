@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ZZApplicationSpecific;
 using EvbeZa;
-using MethodsProvider = ZZApplicationSpecific.ApplicationMethods.MethodsProvider;
+using static ZZApplicationSpecific.ApplicationMethods;
 
 namespace EvbeZa
 {

@@ -601,9 +601,7 @@ namespace ZZHelper
                         {
                             if (!position.HasFlag(WindowAlignment.Bottom))
                             {
-                                // Uses _height rather than _height_buffer, so when _height is NaN
-                                // the top becomes NaN and SetToWindow leaves Top untouched.
-                                top += dock_bounds.Top - _offset.Bottom - _height;
+                                top += dock_bounds.Top - _offset.Bottom - _height_buffer;
                             }
                         }
                         else
@@ -1458,7 +1456,7 @@ namespace ZZHelper
             {
                 owner.StateChanged -= DockedOwner_StateChanged;
                 owner.IsVisibleChanged -= DockedOwner_IsVisibleChanged;
-                owner.Closing -= DockedOwner_Closed;
+                owner.Closed -= DockedOwner_Closed;
             }
         }
         /// <summary>
@@ -1578,7 +1576,7 @@ namespace ZZHelper
                 window.Closing -= FloatingWindow_Closing;
                 window.SizeChanged -= FloatingWindow_SizeChanged;
             }
-            if (owner != null && DockedWindows.Count > 0)
+            if (owner != null && !LeftTop_Windows.Concat(RightBottom_Windows).Any(x => x.Window != window))
             {
                 owner.SizeChanged -= FloatingOwner_SizeChanged;
                 owner.IsVisibleChanged -= FloatingOwner_IsVisibleChanged;

@@ -29,12 +29,12 @@ namespace EvbeZa.MessageBox
         }
 
         /// <summary>
-        /// The args are ignored, so every call returns a fresh default instance with zero buttons
-        /// per row and no close button.
+        /// Every call returns a fresh default instance with zero buttons per row and no close
+        /// button, carrying args as the subtitle arguments.
         /// </summary>
         public static Settings CreateDefaultSettings(params string[] args) 
         {
-            return DefaultSettings;
+            return new Settings(0, false, ZZMessageBoxOptions.VerticallyCentered, args);
            
         }
         public static Settings DefaultSettings

@@ -994,9 +994,7 @@ namespace EvbeZa.MessageBox
                     MaxHeight = 300,
                 };
 
-                // The subtitle is formatted only when ValuesSubTitle is non-empty, but the
-                // arguments come from settings.SubtitleArgs.
-                if(ValuesSubTitle != null && ValuesSubTitle.Count > 0)
+                if(settings.SubtitleArgs != null && settings.SubtitleArgs.Length > 0)
                 {
                     subTitleTB.Text = string.Format(subTitleTB.Text, settings.SubtitleArgs);
                 }
@@ -1048,6 +1046,7 @@ namespace EvbeZa.MessageBox
                 Grid.SetColumnSpan(MessageBoxButtonsGrid, 2);
             }
 
+            CloseButton = null;
             if (ShowCloseButton)
             {
                 {

@@ -7,7 +7,7 @@ using System.Timers;
 
 using EvbeZa.MessageBox;
 
-using ZZApplicationSpecific.ApplicationMethods;
+using static ZZApplicationSpecific.ApplicationMethods;
 
 namespace EvbeZa.Old
 {
