@@ -61,9 +61,14 @@ namespace EvbeZa
             DefaultStyleKeyProperty.OverrideMetadata(typeof(ZZWindow), new FrameworkPropertyMetadata(typeof(ZZWindow)));
         }
 
+        /// <summary>
+        /// Borderless and transparent-capable, so a transparent Background, Opacity and
+        /// WindowTransparency show what lies below; not resizable until IsResizable is set.
+        /// </summary>
         public ZZWindow()
         {
             WindowStyle = WindowStyle.None;
+            AllowsTransparency = true;
             ResizeMode = ResizeMode.NoResize;
         }
 
@@ -142,7 +147,8 @@ namespace EvbeZa
         }
 
         /// <summary>
-        /// Switches ResizeMode between CanResize and NoResize.
+        /// Switches ResizeMode between CanResizeWithGrip (the template's resize grip; a transparent
+        /// window has no resize border) and NoResize.
         /// </summary>
         public bool IsResizable
         {
@@ -170,7 +176,7 @@ namespace EvbeZa
 
         /// <summary>
         /// Transparency from 0 (opaque) to 1 (invisible), applied as Opacity = 1 - value; null
-        /// leaves the window opaque. Needs AllowsTransparency.
+        /// leaves the window opaque.
         /// </summary>
         public double? WindowTransparency
         {
@@ -187,7 +193,7 @@ namespace EvbeZa
 
         private static void OnIsResizableChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((ZZWindow)d).ResizeMode = (bool)e.NewValue ? ResizeMode.CanResize : ResizeMode.NoResize;
+            ((ZZWindow)d).ResizeMode = (bool)e.NewValue ? ResizeMode.CanResizeWithGrip : ResizeMode.NoResize;
         }
 
         private static void OnKeywordTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
