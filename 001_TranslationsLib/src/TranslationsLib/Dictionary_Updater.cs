@@ -31,15 +31,13 @@ namespace TranslationsLib
                 ApplicationData.addLanguagePath(file_path);
             }
 
-            // Only keys already present in Translate are updated; new ones are not added.
+            // Each file replaced the table, so the keys of every namespace of the language are
+            // written into it, with their corrections.
             foreach (var st_dic in arc[CurrentLanguage])
             {
                 foreach (var trans in st_dic.Value.dic)
                 {
-                    if (ApplicationMethods.Translate.ContainsKey(trans.Key))
-                    {
-                        ApplicationMethods.Translate[trans.Key] = trans.Value;
-                    }
+                    ApplicationMethods.Translate[trans.Key] = trans.Value;
                 }
             }
         }
@@ -307,13 +305,14 @@ namespace TranslationsLib
 
             Dictionary<string, TranslationContainer> dicVal;
 
-            TranslationContainer translationContainer;
-
-            // The inner lookup uses the language name as the namespace key, so only a namespace
-            // file named after the fallback language is searched.
-            if (arc.TryGetValue(FallBackLanguage, out dicVal) && dicVal.TryGetValue(FallBackLanguage, out translationContainer))
+            // Every namespace of the fallback language is searched; the first that holds the key
+            // wins.
+            if (arc.TryGetValue(FallBackLanguage, out dicVal))
             {
-                translationContainer.dic.TryGetValue(key, out result);
+                foreach (var translationContainer in dicVal.Values)
+                {
+                    if (translationContainer.dic.TryGetValue(key, out result)) { break; }
+                }
             }
 
             if (string.IsNullOrEmpty(result)) { return false; }

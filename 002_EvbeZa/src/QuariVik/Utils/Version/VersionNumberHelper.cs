@@ -132,10 +132,12 @@ namespace QuariVik.Utils.Version
 
 			if (isBeta)
 			{
-				// Strips the 'b', then trailing zeros, then trailing dots. For example, "1.3.4b"
-				// gives "1.3.4_beta" and "1.0.0b" gives "1.0_beta". A non-beta string is returned
-				// unchanged.
-				displayVersion_str = version_str.Remove(version_str.Length - 1).TrimEnd((Char)'0').TrimEnd((char)'.') + "_beta";
+				// Strips the 'b', then a last component that is zero. For example, "1.3.4b" gives
+				// "1.3.4_beta", "1.2.10b" gives "1.2.10_beta" and "1.0.0b" gives "1.0_beta". A
+				// non-beta string is returned unchanged.
+				var withoutBeta = version_str.Remove(version_str.Length - 1);
+				var lastDotPos = withoutBeta.LastIndexOf((Char)'.');
+				displayVersion_str = (withoutBeta.Substring(lastDotPos + 1).TrimStart((Char)'0').Length == 0 ? withoutBeta.Remove(lastDotPos) : withoutBeta) + "_beta";
 			}
 			else
 			{
