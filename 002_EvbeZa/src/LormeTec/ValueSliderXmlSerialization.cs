@@ -232,7 +232,7 @@ namespace LormeTec
                 return;
 
             if (!getSliderValues().ContainsKey(id))
-                getSliderValues().Add(id, new ValueCollection());
+                getSliderValues().Add(id, new ValueCollection { Key = id });
 
             getSliderValues()[id].AddValue(value, max_valuecount);
 
