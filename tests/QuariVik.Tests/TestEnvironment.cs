@@ -3,25 +3,32 @@ using System.IO;
 
 namespace QuariVik.Tests
 {
-    /// <summary>
-    /// Points the application data folder at a temporary folder for the whole test run. Statics such as
-    /// QuariVik.Config read the folder once per process, so every test touches <see cref="AppData"/> before it
-    /// uses the library; Mono takes the folder from XDG_CONFIG_HOME (or HOME/.config).
-    /// </summary>
-    public static class TestEnvironment
-    {
-        /// <summary>
-        /// the temporary folder that Environment.SpecialFolder.ApplicationData now gives
-        /// </summary>
-        public static readonly string AppData;
+	/// <summary>
+	/// Points the user's application-data folders (HOME and the XDG folders that Mono maps
+	/// ApplicationData and LocalApplicationData to) at one temporary folder, before any library
+	/// static reads them. Every test that writes through the library touches AppData first.
+	/// </summary>
+	public static class TestEnvironment
+	{
+		public static string AppData { get; }
 
-        static TestEnvironment()
-        {
-            AppData = Path.Combine(Path.GetTempPath(), "QuariVik.Tests." + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(AppData);
-            Environment.SetEnvironmentVariable("HOME", AppData);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
-            AppDomain.CurrentDomain.DomainUnload += (s, e) => Directory.Delete(AppData, true);
-        }
-    }
+		static TestEnvironment()
+		{
+			AppData = Path.Combine(Path.GetTempPath(), "QuariVik.Tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(AppData);
+			Environment.SetEnvironmentVariable("HOME", AppData);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(AppData, "config"));
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(AppData, "data"));
+		}
+
+		/// <summary>
+		/// A new empty folder below AppData.
+		/// </summary>
+		public static string NewFolder()
+		{
+			string dir = Path.Combine(AppData, Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+	}
 }

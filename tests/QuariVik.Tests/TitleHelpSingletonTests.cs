@@ -25,7 +25,8 @@ namespace QuariVik.Tests
             var singleton = TitleHelpSingleton.GetInstance();
             singleton.SetTitleHelp(help);
             singleton.saveData();
-            Assert.True(File.Exists(Path.Combine(appData, "QuariVik_DATA", "TitleHelp", "A1B2.xml")));
+            Assert.StartsWith(appData, Config.CommonAPI_AppDataDir);
+            Assert.True(File.Exists(Path.Combine(Config.CommonAPI_AppDataDir, "TitleHelp", "A1B2.xml")));
 
             singleton.loadData("other");
             Assert.Equal("other", singleton.GetTitleHelp().Key);
