@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Media;
-using ZZApplicationSpecific.ApplicationMethods;
+using static ZZApplicationSpecific.ApplicationMethods;
 
 
 namespace EvbeZa
@@ -187,9 +187,8 @@ namespace EvbeZa
 		{
 			base.OnApplyTemplate();
 
-			// FindName matches names exactly, so this finds a part named "PART_BUTTON" and not one
-			// declared as "PART_Button"; without a match, ButtonClick is never raised.
-			ButtonBase tButton = Template.FindName("PART_BUTTON", this) as ButtonBase;
+			// Without a part named "PART_Button", ButtonClick is never raised.
+			ButtonBase tButton = Template.FindName("PART_Button", this) as ButtonBase;
 			if(tButton != null)
 			{
 				_TButton = tButton;

@@ -329,11 +329,11 @@ namespace EvbeZa{
 		}
 
 		/// <summary>
-		/// Closing is cancelled while a context is attached and PreventClosing is not set; with no
+		/// Closing is cancelled while a context is attached and PreventClosing is set; with no
 		/// context the window closes.
 		/// </summary>
 		private void Wnd_Closing(object sender,System.ComponentModel.CancelEventArgs e){
-			e.Cancel=Context!=null&&!(Context.GetDisplayOptions().HasFlag(BackgroundProgressContext.EDisplayOptions.PreventClosing));
+			e.Cancel=Context!=null&&(Context.GetDisplayOptions().HasFlag(BackgroundProgressContext.EDisplayOptions.PreventClosing));
 		}
 
 		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;

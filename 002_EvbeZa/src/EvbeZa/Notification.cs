@@ -28,8 +28,7 @@ namespace EvbeZa{
 				var btn=ButtonContext.CreateApplyButtonNoText(()=>Dismiss());
 				this.Buttons=new[]{btn};
 			}
-			// Iterates the buttons argument, not this.Buttons.
-			foreach(var b in buttons){
+			foreach(var b in this.Buttons){
 				b.Owner=this;
 			}
 		}

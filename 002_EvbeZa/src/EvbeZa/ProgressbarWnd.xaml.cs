@@ -105,7 +105,7 @@ namespace EvbeZa
 
         private void btClose_Click(object sender, RoutedEventArgs e)
         {
-            if(ZZMessageBox.Show(_abortTitle,_abortSubTitle,true, ZZMessageBoxButton.OKCancel).GetSimpleResult()== ZZMessageBoxSimpleResult.OK)
+            if(ZZMessageBox.Show(_abortTitle,_abortSubTitle,true, ZZMessageBoxButton.OKCancel).GetSimpleResult()== SimpleResult.OK)
             {
                 _progresscontent.Abort();
 

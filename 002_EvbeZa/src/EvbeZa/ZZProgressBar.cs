@@ -156,10 +156,10 @@ namespace EvbeZa
 
         private void setProgress()
         {
-            // Example: Minimum 0, Maximum 200 and Value 50 give 50 / 200 * 100 = 25. A zero range
-            // with Value 0 gives NaN, which is shown as "0 %".
+            // Example: Minimum 0, Maximum 200 and Value 50 give (50 - 0) / 200 * 100 = 25. A zero range
+            // with Value at Minimum gives NaN, which is shown as "0 %".
             double xDivisor = this.Maximum - this.Minimum;
-            double percentage = this.Value / xDivisor;
+            double percentage = (this.Value - this.Minimum) / xDivisor;
             this.Progress = percentage * 100;
         }
 
@@ -167,5 +167,15 @@ namespace EvbeZa
         {
             base.OnApplyTemplate();
         }
+    }
+
+    /// <summary>
+    /// Height and text size of a ZZProgressBar, as its theme style distinguishes them.
+    /// </summary>
+    public enum ProgressBarSize
+    {
+        Default,
+        Small,
+        Large
     }
 }

@@ -98,7 +98,7 @@ namespace EvbeZa.Advanced
             // The window is created without Configure. Configure must be called before
             // ShowAndGetAction so that FilePath and FileName are set.
             FileAlreadyExistsActionWnd wnd = new FileAlreadyExistsActionWnd();
-            WindowHelper.ConfigureAsDockedWindow(wnd, owner, owner, new Thickness(0), (WindowAlignment.Left | WindowAlignment.Top));
+            WindowHelper.ConfigureAsDockedWindow(wnd, owner, owner, new Thickness(0), (WindowAlignment.Left | WindowAlignment.Top), 0, 0);
             return wnd;
         }
 
@@ -111,7 +111,7 @@ namespace EvbeZa.Advanced
         public static EFileAlreadyExistsAction Show(out bool rememberAction, out string filenameToUse, Window owner, string path, string fname, string initialTextBoxValue = null)
         {
             FileAlreadyExistsActionWnd wnd = new FileAlreadyExistsActionWnd(path, fname, initialTextBoxValue);
-            WindowHelper.ConfigureAsDockedWindow(wnd, owner, owner, new Thickness(0), (WindowAlignment.Left | WindowAlignment.Top));
+            WindowHelper.ConfigureAsDockedWindow(wnd, owner, owner, new Thickness(0), (WindowAlignment.Left | WindowAlignment.Top), 0, 0);
             wnd.ShowDialog();
             rememberAction = wnd.RememberSelection;
             filenameToUse = wnd.FileNameToUse;
@@ -288,5 +288,15 @@ namespace EvbeZa.Advanced
 
         #endregion Private helpers
 
+    }
+
+    /// <summary>
+    /// De keuze in het venster; Skip is de standaard als het venster zonder keuze sluit
+    /// </summary>
+    public enum EFileAlreadyExistsAction
+    {
+        Skip,
+        Override,
+        NewName,
     }
 }
