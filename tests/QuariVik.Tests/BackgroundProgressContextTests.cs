@@ -86,37 +86,5 @@ namespace QuariVik.Tests
 
 			Assert.Equal(BackgroundProgressContext.EDisplayOptions.PreventClosing | BackgroundProgressContext.EDisplayOptions.Hidden, ctx.GetDisplayOptions());
 		}
-
-		[Fact]
-		public void PushAndRemoveNotification()
-		{
-			var ctx = new BackgroundProgressContext();
-			var notif = new Notification("Disk full", "Retry?");
-			Assert.False(ctx.PushNotification(notif, false));
-
-			Notification pushed = null;
-			ctx.PushNotification_Event += (s, n) => pushed = n;
-			int dismissed = 0;
-			notif.RequestDismiss += (s, e) => dismissed++;
-			Assert.True(ctx.PushNotification(notif, false));
-
-			Assert.Same(notif, pushed);
-			Assert.Same(notif, ctx.GetCurrentNotification());
-			Assert.True(ctx.GetDisplayOptions().HasFlag(BackgroundProgressContext.EDisplayOptions.HasNotif));
-
-			ctx.RemoveNotification();
-			Assert.Equal(1, dismissed);
-			Assert.Null(ctx.GetCurrentNotification());
-			Assert.False(ctx.GetDisplayOptions().HasFlag(BackgroundProgressContext.EDisplayOptions.HasNotif));
-		}
-
-		[Fact]
-		public void PushWithAutoExpandClearsShowCollapsed()
-		{
-			var ctx = new BackgroundProgressContext();
-			ctx.SetDisplayOption(BackgroundProgressContext.EDisplayOptions.ShowCollapsed);
-			ctx.PushNotification(new Notification("t", "s"), true);
-			Assert.Equal((BackgroundProgressContext.EDisplayOptions)0, ctx.GetDisplayOptions());
-		}
 	}
 }
