@@ -2,10 +2,30 @@ using System.Windows;
 using System.Windows.Controls;
 using ZZApplicationSpecific;
 using EvbeZa;
-using MethodsProvider = ZZApplicationSpecific.ApplicationMethods.MethodsProvider;
+using static ZZApplicationSpecific.ApplicationMethods;
 
 namespace EvbeZa
 {
+    /// <summary>
+    /// Kind of header a TitleControl draws; see TitleControl.HeaderTypeProperty.
+    /// </summary>
+    public enum HeaderTypes
+    {
+        WindowHeader,
+        MainHeader,
+        LowerHeader
+    }
+
+    /// <summary>
+    /// View state offered by the view-state button of a TitleControl; None hides the button.
+    /// </summary>
+    public enum EViewState
+    {
+        None,
+        Small,
+        Big
+    }
+
     /// <summary>
     /// Titelzeilenklasse für Fenster und Unterpunkte der Menüs
     /// </summary>

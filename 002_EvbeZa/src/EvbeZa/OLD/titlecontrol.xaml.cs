@@ -211,12 +211,8 @@ namespace EvbeZa.Old
             SubscribeTranslationChangedNotifier();
             RefreshTranslations(null);
         }
-        public TitleControl(string text, HeaderTypes type)
+        public TitleControl(string text, HeaderTypes type) : this(10)
         {
-            InitializeComponent();
-            // Builds a separate, discarded control. This instance gets no Loaded/Unloaded
-            // handlers, so it is never registered for translation changes.
-            new TitleControl(10);
             HeaderType = type;
 
 

@@ -53,7 +53,7 @@ namespace QuariVik.InternalViews
 
         private void Title_CloseClick(object sender, RoutedEventArgs e)
         {
-            ZZMessageBox messageBox = ZZMessageBox.Show("Closing", "Do you really want to Close this Window",ZZMessageBoxOptions.VerticallyCentered,true, ZZMessageBoxButton.YesNo);
+            ZZMessageBoxResult messageBox = ZZMessageBox.Show("Closing", "Do you really want to Close this Window",ZZMessageBoxOptions.VerticallyCentered,true, ZZMessageBoxButton.YesNo);
 
             if (messageBox.GetSimpleResult() == SimpleResult.Yes)
             {
@@ -172,7 +172,7 @@ namespace QuariVik.InternalViews
 
         private void AddEdit_Cancel_Click(object sender, RoutedEventArgs e)
         {
-            ZZMessageBox messageBox = ZZMessageBox.Show("Closing", "Do you want to return to the former screen? All input data here will be lost", ZZMessageBoxOptions.VerticallyCentered, true, ZZMessageBoxButton.YesNo);
+            ZZMessageBoxResult messageBox = ZZMessageBox.Show("Closing", "Do you want to return to the former screen? All input data here will be lost", ZZMessageBoxOptions.VerticallyCentered, true, ZZMessageBoxButton.YesNo);
 
             if (messageBox.GetSimpleResult() == SimpleResult.Yes)
             {

@@ -1,0 +1,14 @@
+// STAND-IN for the Windows API Code Pack dialogs (not served by any registry here): only what
+// QuariVik calls. See README.md, "Stand-ins".
+namespace Microsoft.WindowsAPICodePack.Dialogs
+{
+    /// <summary>
+    /// How CommonOpenFileDialog.ShowDialog ended: Ok when the user confirmed a choice.
+    /// </summary>
+    public enum CommonFileDialogResult
+    {
+        None = 0,
+        Ok = 1,
+        Cancel = 2
+    }
+}
