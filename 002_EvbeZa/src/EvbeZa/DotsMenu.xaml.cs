@@ -180,5 +180,13 @@ namespace EvbeZa
                 menuButton.IsChecked = false;
             }
         }
+
+        /// <summary>
+        /// Choosing a menu item closes the menu.
+        /// </summary>
+        private void menu_ItemClick(object sender, RoutedEventArgs e)
+        {
+            menuButton.IsChecked = false;
+        }
     }
 }
