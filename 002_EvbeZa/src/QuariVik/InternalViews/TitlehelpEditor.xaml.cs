@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -16,7 +17,7 @@ namespace QuariVik.InternalViews
     /// Interaction logic for TitlehelpEditor.xaml
     /// </summary>
 
-    public partial class TitlehelpEditor : UserControl
+    public partial class TitlehelpEditor : UserControl, INotifyPropertyChanged
     {
         private InputSequence inputHandler;
 
@@ -33,14 +34,21 @@ namespace QuariVik.InternalViews
             set
             {
                 TitleHelpSingleton.GetInstance().SetTitleHelp(value);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TitleHelp)));
             }
         }
+
+        /// <summary>
+        /// Raised for TitleHelp when another TitleHelp is set or loaded, so the bindings follow it.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
 
         private bool mainVisibile = true;
 
         public void LoadData(string key)
         {
             TitleHelpSingleton.GetInstance().loadData(key);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TitleHelp)));
         }
 
         public TitlehelpEditor()
@@ -153,7 +161,7 @@ namespace QuariVik.InternalViews
                 scShortCutText.Text = sc.InputSequence.ToString();
                 inputHandler = sc.InputSequence;
                 scHold.IsChecked = sc.InputSequence.Type == ShortCutType.HOLD ? true : false;
-                scDescription.Text = sc.Description.ToString();
+                scDescription.Text = sc.Description.Texts.FirstOrDefault(t => t.Language == LanguageType.ENGLISH)?.PlainText ?? "";
                 scGif.Text = sc.GifURL;
             }
             else
