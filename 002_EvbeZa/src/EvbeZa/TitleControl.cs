@@ -370,13 +370,13 @@ namespace EvbeZa
         }
 
         /// <summary>
-        /// Every KeywordTitle change translates the keyword and pushes the result into Title. Title
-        /// then goes through coercion, e.g. for a WindowHeader.
+        /// Every KeywordTitle change pushes the translated keyword into Title, or the keyword itself
+        /// while keywords are shown. Title then goes through coercion, e.g. for a WindowHeader.
         /// </summary>
         private static void OnKeywordTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TitleControl title = d as TitleControl;
-            string translation = MethodsProvider.TranslateText(e.NewValue as string);
+            string translation = QuariVik.ApplicationSpecific.EditModeSupport.TranslateInfoProvider.ShowKeyword ? e.NewValue as string : MethodsProvider.TranslateText(e.NewValue as string);
             title.Title = translation;
         }
 
