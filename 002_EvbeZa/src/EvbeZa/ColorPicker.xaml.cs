@@ -31,7 +31,7 @@ namespace EvbeZa
             createColor(179, 119, 71),
             createColor(198, 153, 117),
             createColor(217, 187, 163),
-            createColor(217, 187, 163),
+            createColor(236, 221, 209),
             createColor(23, 160, 36),
             createColor(69, 179, 80),
             createColor(116, 198, 124),
@@ -440,13 +440,13 @@ namespace EvbeZa
             if (this.SelectableColors == null)
                 return;
 
-            // With shades, there is one column per base colour and SubColorCount rows. Without
+            // With shades, there is one column per base colour and SubColorCount + 1 rows. Without
             // shades, Columns decides, and rows are rounded up: 10 colours in 4 columns give
             // (10+3)/4 = 3 rows. A column count of 0 becomes 1.
             var ColumnCount = this.SubColorCount <= 0 ? this.Columns : this.Colors.Count;  // x
             if (ColumnCount == 0) ColumnCount = 1;
 
-            var RowCount = (this.SubColorCount <= 0 ? (this.SelectableColors.Count + ColumnCount - 1) / ColumnCount : this.SubColorCount);  // y
+            var RowCount = (this.SubColorCount <= 0 ? (this.SelectableColors.Count + ColumnCount - 1) / ColumnCount : this.SubColorCount + 1);  // y
 
 
             for (int x = 0; x < ColumnCount; x++)

@@ -99,6 +99,13 @@ namespace EvbeZa
         #endregion dependency properties
 
         public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// The template with PART_DisplayText comes from the theme style keyed on MaskedTextBox.
+        /// </summary>
+        static MaskedTextBox()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(MaskedTextBox), new FrameworkPropertyMetadata(typeof(MaskedTextBox)));
+        }
         public MaskedTextBox()
         {
             // The TextBox's own glyphs are made transparent; visible text comes from the coloured
@@ -627,9 +634,10 @@ namespace EvbeZa
             }
             IsFilledCompletly = isFilledCompletly;
             string msg = "";
-            // ShowError is false when no ErrorFunction is set; the message is then the empty
-            // string.
-            ShowError = ErrorFunction != null && ErrorFunction(this, out msg);
+            // Without an ErrorFunction a date box checks with _fallbackErrorFunc; other boxes then
+            // show no error and the message is the empty string.
+            MyFunc<string> errorFunction = ErrorFunction ?? (IsDateBox ? _fallbackErrorFunc : (MyFunc<string>)null);
+            ShowError = errorFunction != null && errorFunction(this, out msg);
 
             ErrorMessage = msg;
         }

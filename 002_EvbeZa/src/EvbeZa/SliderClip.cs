@@ -53,6 +53,15 @@ namespace EvbeZa
 
         private void Children_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Removed sliders no longer follow the others. Once the template is applied, the
+            // panel is refilled with the sliders now held.
+            if (e.OldItems != null)
+            {
+                foreach (ValueSlider valueSlider in e.OldItems)
+                    valueSlider.ValueChangedN -= AllChanged;
+            }
+            if (_part_stackPanel_Content != null)
+                refreshTemplate();
         }
 
         #region 컨트롤러 속성들
@@ -240,9 +249,8 @@ namespace EvbeZa
                 _part_stackPanel_Content.SizeChanged -= StackPanelSize_Changed;
                 _part_stackPanel_Content.SizeChanged += StackPanelSize_Changed;
 
-                // Only sliders present when the template is applied are placed in the panel.
-                // Changes to Children after that are not reflected, because the CollectionChanged
-                // handler is empty.
+                // The panel is refilled from Children, when the template is applied and whenever
+                // Children changes.
                 _part_stackPanel_Content.Children.Clear();
 
                 foreach (ValueSlider valueSlider in Children)
@@ -255,8 +263,7 @@ namespace EvbeZa
 
             if (_part_wholeGrid != null)
             {
-                // This handler is added without removing it first, so it is attached once for
-                // every template application that finds the same grid.
+                _part_wholeGrid.MouseLeave -= AllMouseLeave;
                 _part_wholeGrid.MouseLeave += AllMouseLeave;
             }
 

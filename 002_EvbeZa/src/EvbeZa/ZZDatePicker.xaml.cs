@@ -141,9 +141,10 @@ namespace EvbeZa
         }
         private void setWatermarks()
         {
-            WatermarkService.DisplayWatermark(Year_TextBox, null);
-            WatermarkService.DisplayWatermark(Month_TextBox, null);
-            WatermarkService.DisplayWatermark(Day_TextBox, null);
+            // Empty boxes show what belongs in them, except in a read-only picker.
+            WatermarkService.DisplayWatermark(Year_TextBox, IsReadOnly ? null : "YYYY");
+            WatermarkService.DisplayWatermark(Month_TextBox, IsReadOnly ? null : "MM");
+            WatermarkService.DisplayWatermark(Day_TextBox, IsReadOnly ? null : "DD");
         }
         #endregion
 
@@ -218,7 +219,14 @@ namespace EvbeZa
         private static object OnCoerceDateProperty(DependencyObject d, object baseValue)
         {
             ZZDatePicker instance = (ZZDatePicker)d;
+            DateTime? date = (DateTime?)baseValue;
 
+            // A date outside DateRangeStart..DateRangeEnd is not taken: Date stays null, as for a
+            // typed date that does not parse.
+            if (date != null && ((instance.DateRangeStart != null && date < instance.DateRangeStart) || (instance.DateRangeEnd != null && date > instance.DateRangeEnd)))
+            {
+                return null;
+            }
             return baseValue;
         }
 
@@ -734,6 +742,17 @@ namespace EvbeZa
             }
         }
 
+
+        /// <summary>
+        /// EmptyTextBoxes and IsReadOnly re-render the picker; the separators are drawn by their
+        /// own areas, so these are re-rendered with it.
+        /// </summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            base.OnRender(drawingContext);
+            renderArea0.InvalidateVisual();
+            renderArea1.InvalidateVisual();
+        }
 
         protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
         {

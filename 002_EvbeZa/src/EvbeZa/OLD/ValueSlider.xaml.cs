@@ -7,9 +7,9 @@ using System.Timers;
 
 using EvbeZa.MessageBox;
 
-using ZZApplicationSpecific.ApplicationMethods;
+using static ZZApplicationSpecific.ApplicationMethods;
 
-namespace EvbeZa.Old
+namespace EvbeZa
 {
 	/// <summary>
 	/// Interaction logic for ValueSlider.xaml
@@ -144,7 +144,7 @@ public bool AutoCompleteContextIsMaterialDependent
 		
 		// Using a DependencyProperty as the backing store for AutoCompleteContextIsMaterialDependentProperty.
 		// This enables animation, styling, binding, etc...
-public static readonly DependencyProperty AutoCompleteContextIsMaterialDependentProperty = DependencyProperty.Register("AutoCompleteContextIsMaterialDependent", typeof(bool), typeof(ValueSlider), new PropertyMetadata(null));
+public static readonly DependencyProperty AutoCompleteContextIsMaterialDependentProperty = DependencyProperty.Register("AutoCompleteContextIsMaterialDependent", typeof(bool), typeof(ValueSlider), new PropertyMetadata(false));
 
 		
 public string AutoCompleteContext
@@ -154,7 +154,7 @@ public string AutoCompleteContext
 			}
 		// Using a DependencyProperty as the backing store for AutoCompleteContext.
 		// This enables animation, styling, binding, etc...
-public static readonly DependencyProperty AutoCompleteContextProperty = DependencyProperty.Register("AutoCompleteContextlDependent", typeof(string), typeof(ValueSlider), new PropertyMetadata(null));
+public static readonly DependencyProperty AutoCompleteContextProperty = DependencyProperty.Register("AutoCompleteContext", typeof(string), typeof(ValueSlider), new PropertyMetadata(null));
 		
 		public bool AllowMouseWheelWithoutFocus
 			{
@@ -225,7 +225,7 @@ public double MinSlider
 		// Using a DependencyProperty as the backing store for MinSliderProperty.
 		// This enables animation, styling, binding, etc...
 public static readonly DependencyProperty MinSliderProperty =
-			DependencyProperty.Register("MinSlider", typeof(double), typeof(ValueSlider), new PropertyMetadata(null));
+			DependencyProperty.Register("MinSlider", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 
 		
 public double MaxSlider
@@ -242,7 +242,7 @@ public double MaxSlider
 		// Using a DependencyProperty as the backing store for MaxSliderProperty.
 		// This enables animation, styling, binding, etc...
 public static readonly DependencyProperty MaxSliderProperty =
-			DependencyProperty.Register("MaxSlider", typeof(double), typeof(ValueSlider), new PropertyMetadata(null));
+			DependencyProperty.Register("MaxSlider", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 
 		public double[] Range
 			{
@@ -298,7 +298,7 @@ public double SliderWidth
 		// Using a DependencyProperty as the backing store for SliderWidthProperty.
 		// This enables animation, styling, binding, etc...
 public static readonly DependencyProperty SliderWidthProperty =
-			DependencyProperty.Register("SliderWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(null));
+			DependencyProperty.Register("SliderWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 		
 		// Interval ms for changing value
 		public int ValueChangedTimerInterval
@@ -417,7 +417,7 @@ internal static void ShowSliderOnlyPropertyChanged(DependencyObject sender, Depe
 /// </summary>
 public bool? IsChecked
 			{
- get { return (bool )this.GetValue(IsCheckedProperty); }
+ get { return (bool? )this.GetValue(IsCheckedProperty); }
 				set
 					{
 					base.SetValue(IsCheckedProperty, value);
@@ -427,7 +427,7 @@ public bool? IsChecked
 			}
 		// Using a DependencyProperty as the backing store for IsCheckedProperty.
 		// This enables animation, styling, binding, etc...
-public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool), typeof(ValueSlider), new PropertyMetadata(null));
+public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ValueSlider), new PropertyMetadata(null));
 
 		
 		/// <summary>
@@ -536,7 +536,7 @@ public double UnitMinWidth
 		
 		// Using a DependencyProperty as the backing store for UnitMinWidth.  This enables animation, styling, binding, etc...
 public static readonly DependencyProperty UnitMinWidthProperty =
-			DependencyProperty.Register("UnitMinWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(null));
+			DependencyProperty.Register("UnitMinWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 
 public string DockPanelSpinBoxMargin
 			{
@@ -556,7 +556,7 @@ public double DescriptionMinWidth
 		
 		// Using a DependencyProperty as the backing store for DescriptionMinWidth.  This enables animation, styling, binding, etc...
 public static readonly DependencyProperty DescriptionMinWidthProperty =
-			DependencyProperty.Register("DescriptionMinWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(null));
+			DependencyProperty.Register("DescriptionMinWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 		
 		
 public double SliderMinWidth
@@ -567,7 +567,7 @@ public double SliderMinWidth
 		
 		// Using a DependencyProperty as the backing store for SliderMinWidth.  This enables animation, styling, binding, etc...
 public static readonly DependencyProperty SliderMinWidthProperty =
-			DependencyProperty.Register("SliderMinWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(null));
+			DependencyProperty.Register("SliderMinWidth", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 			
 		
 public string DescriptionMargin
@@ -643,7 +643,7 @@ public bool TextBoxVisible
 		
 		// Using a DependencyProperty as the backing store for TextBoxVisibleProperty.
 		// This enables animation, styling, binding, etc...
-public static readonly DependencyProperty TextBoxVisibleProperty =DependencyProperty.Register("TextBoxVisibleChange", typeof(bool), typeof(ValueSlider), new PropertyMetadata(true));
+public static readonly DependencyProperty TextBoxVisibleProperty =DependencyProperty.Register("TextBoxVisible", typeof(bool), typeof(ValueSlider), new PropertyMetadata(true));
 		
 		public bool DisplayPercentage
 			{
@@ -654,7 +654,7 @@ public static readonly DependencyProperty TextBoxVisibleProperty =DependencyProp
 			}
 		
 		// Using a DependencyProperty as the backing store for DisplayPercentage.  This enables animation, styling, binding, etc...
-public static readonly DependencyProperty DisplayPercentageProperty =DependencyProperty.Register("DisplayPercentage", typeof(bool), typeof(ValueSlider), new PropertyMetadata(null));
+public static readonly DependencyProperty DisplayPercentageProperty =DependencyProperty.Register("DisplayPercentage", typeof(bool), typeof(ValueSlider), new PropertyMetadata(false));
 
 		public void SetValue(double? v, bool HideLimitWarnings)
 			{
@@ -696,7 +696,7 @@ public double? Value
 			}
 		// Using a DependencyProperty as the backing store for ValueProperty.
 		// This enables animation, styling, binding, etc...
-public static readonly DependencyProperty ValueProperty =DependencyProperty.Register("Value", typeof(double), typeof(ValueSlider), null);
+public static readonly DependencyProperty ValueProperty =DependencyProperty.Register("Value", typeof(double), typeof(ValueSlider), new PropertyMetadata(ValueChangedN_RaiseEvent));
 		
 		
 
@@ -812,6 +812,61 @@ public static readonly RoutedEvent ValueChangedEventRE =
 			{add { AddHandler(ValueChangedEventRE, value); } remove { RemoveHandler(ValueChangedEventRE, value); }}
 
 		
+		// ValueChangedN is raised for every change of Value, from the user, from code or from a
+		// binding, before the value is clamped; SliderClip listens to it to keep its sliders together.
+public static readonly RoutedEvent ValueChangedNEvent =
+				EventManager.RegisterRoutedEvent("ValueChangedN", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Nullable<double>>), typeof(ValueSlider));
+		public event RoutedPropertyChangedEventHandler<double?> ValueChangedN
+			{add { AddHandler(ValueChangedNEvent, value); } remove { RemoveHandler(ValueChangedNEvent, value); }}
+
+		private static void ValueChangedN_RaiseEvent(DependencyObject d, DependencyPropertyChangedEventArgs e)
+			{
+			ValueSlider o = (ValueSlider)d;
+			o.RaiseEvent(new RoutedPropertyChangedEventArgs<double?>((double?)e.OldValue, (double?)e.NewValue, ValueChangedNEvent));
+			}
+
+		// The value text is drawn with ValueColor, so ValueBrush is the same property under the
+		// name SliderClip uses.
+public static readonly DependencyProperty ValueBrushProperty = ValueColorProperty;
+
+		/// <summary>
+		/// Brush of the slider's thumb. While it is set it wins over the slider's own colours;
+		/// cleared, the slider gets back the colour of its state.
+		/// </summary>
+public Brush ThumbBrush
+			{
+				get { return (Brush)this.GetValue(ThumbBrushProperty); }
+				set { this.SetValue(ThumbBrushProperty, value); }
+			}
+public static readonly DependencyProperty ThumbBrushProperty =
+			DependencyProperty.Register("ThumbBrush", typeof(Brush), typeof(ValueSlider), new PropertyMetadata(null, ThumbBrushPropertyChanged));
+
+		private static void ThumbBrushPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+			{
+			ValueSlider o = (ValueSlider)d;
+			if(e.NewValue != null) o.Slider.Foreground = (Brush)e.NewValue;
+			else o.IsEnabled_SetColor();
+			}
+
+		/// <summary>
+		/// Keeps the slider track shown while the control is inactive, even when ShowInactivePos is
+		/// false.
+		/// </summary>
+public bool IsTrackAlwaysVisible
+			{
+				get { return (bool)this.GetValue(IsTrackAlwaysVisibleProperty); }
+				set { this.SetValue(IsTrackAlwaysVisibleProperty, value); }
+			}
+public static readonly DependencyProperty IsTrackAlwaysVisibleProperty =
+			DependencyProperty.Register("IsTrackAlwaysVisible", typeof(bool), typeof(ValueSlider), new PropertyMetadata(false, IsTrackAlwaysVisiblePropertyChanged));
+
+		private static void IsTrackAlwaysVisiblePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+			{
+			ValueSlider o = (ValueSlider)d;
+			if((bool)e.NewValue || o.ValueSliderIsActive || o.ShowInactivePos) o.Slider.Visibility = Visibility.Visible;
+			else o.Slider.Visibility = Visibility.Hidden;
+			}
+
 		private void ValueChanged_RaiseEventRE()
 		{
 			RoutedEventArgs newEventArgs = new RoutedEventArgs(ValueChangedEventRE);
@@ -1191,7 +1246,7 @@ public static readonly RoutedEvent UncheckedEvent =
 				ValueSlider_SliderSetPos(false);
 				}
 			
-			if(ShowInactivePos == false)
+			if(ShowInactivePos == false && !IsTrackAlwaysVisible)
 				Slider.Visibility = Visibility.Hidden;
 			else
 				Slider.Visibility = Visibility.Visible;
@@ -1491,7 +1546,7 @@ public static readonly RoutedEvent UncheckedEvent =
 				}
 			else
 				{
-				if(ShowInactivePos == false) Slider.Visibility = Visibility.Hidden;
+				if(ShowInactivePos == false && !IsTrackAlwaysVisible) Slider.Visibility = Visibility.Hidden;
 				else Slider.Visibility = Visibility.Visible;
 				
 				if(IsEnabledSlider)
@@ -1987,7 +2042,7 @@ public void IsDefaultValueChange_ValueColor()
 				if((ValueEdit_Start == false) && (Mouse.LeftButton != MouseButtonState.Pressed))
 					{
 					ValueSlider_Active(false);
-					if(ShowInactivePos == false) Slider.Visibility = Visibility.Hidden;
+					if(ShowInactivePos == false && !IsTrackAlwaysVisible) Slider.Visibility = Visibility.Hidden;
 					else Slider.Visibility = Visibility.Visible;
 					if(SliderAbsoluteColor == null)
 						{

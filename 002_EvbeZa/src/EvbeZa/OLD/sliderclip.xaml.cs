@@ -73,8 +73,8 @@ namespace EvbeZa.OLD {
             // Must come after InitializeComponent, because SetVisibleClip reaches the ClipOpen and
             // ClipClosed canvases.
             ClipSetState(clipOpen);
-            // The brushes are looked up in this control's own Resources by key. A missing key
-            // gives null, which the cast lets through, and ClipColor becomes null.
+            // The brushes are looked up by key up the tree and in the application's resources,
+            // which merge the library's MainResources.
             ClipActivate(false);
             
         }
@@ -149,11 +149,11 @@ namespace EvbeZa.OLD {
         {
             if (active)
             {
-                ClipColor = (SolidColorBrush)this.Resources["ValueSliderForegroundActive"];
+                ClipColor = (SolidColorBrush)this.TryFindResource("ValueSliderForegroundActive");
             }
             else
             {
-                ClipColor = (SolidColorBrush)this.Resources["ValueSliderForeground"];
+                ClipColor = (SolidColorBrush)this.TryFindResource("ValueSliderForeground");
             }
         }
 
