@@ -186,7 +186,7 @@ namespace EvbeZa
         private void DragMoveItemsControl_MouseLeave(object sender, MouseEventArgs e)
         {
             var mousePos = GetCursorPosition();
-            var rel = this.TranslatePoint(mousePos, null);
+            var rel = this.PointFromScreen(mousePos);
 
             if (rel.X < 0 || rel.Y < 0)
             {
@@ -442,7 +442,7 @@ namespace EvbeZa
                         var selargs = new ItemSelectionArgs()
                         {
                             MouseArgs = e,
-                            Item = itemClicked,
+                            Item = container,
                             Action = ItemSelectionArgs.EAction.ShiftModifier | ItemSelectionArgs.EAction.Select
                         };
                         InvokeItemRequestsSelection(selargs);
@@ -481,7 +481,7 @@ namespace EvbeZa
                         {
                             MouseArgs = e,
                             Item = itemClicked,
-                            Action = ItemSelectionArgs.EAction.ShiftModifier | ItemSelectionArgs.EAction.Select
+                            Action = ItemSelectionArgs.EAction.NoModifier | ItemSelectionArgs.EAction.Select
                         };
                         InvokeItemRequestsSelection(selargs);
                         if (selargs.Cancel == true)

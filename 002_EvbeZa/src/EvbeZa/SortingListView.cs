@@ -60,11 +60,13 @@ namespace EvbeZa
             if (PageControl != null)
             {
                 // Any upward wheel turn pages back and every other turn, including a zero delta,
-                // pages forward; this runs in the preview phase, before the list scrolls.
+                // pages forward; this runs in the preview phase, and handling it keeps the list's
+                // ScrollViewer from turning the panel's page a second time.
                 if (e.Delta > 0.5)
                     PageControl.Navigate(PageChanges.Previous);
                 else
                     PageControl.Navigate(PageChanges.Next);
+                e.Handled = true;
             }
         }
         private void SortingListView_Loaded(object sender, RoutedEventArgs e)
@@ -117,7 +119,7 @@ namespace EvbeZa
                 // arrow.
                 if (found) break;   // already found, no need to continue looping
 
-                Binding bd = (col as ItemPresenters.ResponsiveGridViewColumn)?.SortBinding as Binding ??
+                Binding bd = (col as SortingGridViewColumn)?.SortBinding as Binding ??
                              col.DisplayMemberBinding as Binding;
                 if (bd != null)
                 {

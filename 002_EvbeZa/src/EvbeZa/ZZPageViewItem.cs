@@ -134,7 +134,7 @@ namespace EvbeZa
 
         public int AlternationIndex
         {
-            get { return (int)GetValue(AlternationIndexProperty); }
+            get { return (int?)GetValue(AlternationIndexProperty) ?? 0; }
             set { SetValue(AlternationIndexProperty, value); }
         }
 

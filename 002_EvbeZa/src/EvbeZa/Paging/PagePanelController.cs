@@ -463,4 +463,15 @@ namespace EvbeZa.Paging
             }
         }
     }
+
+    /// <summary>
+    /// What the page buttons of a PagePanelController show.
+    /// </summary>
+    public enum EJumpPageButtonDisplayMode
+    {
+        /// <summary>Each button shows its one-based page number.</summary>
+        ShowPageNumber,
+        /// <summary>The buttons show no text, only their current or other look.</summary>
+        HideContent
+    }
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -14,7 +16,7 @@ namespace EvbeZa.Paging
     /// in addition to standard support for logical scrolling, 
     /// also provide support for paging.
     /// </summary>
-    public class VirtualizingPagePanelBase : VirtualizingPanel, IScrollInfo, INotifyPropertyChanged
+    public class VirtualizingPagePanelBase : VirtualizingPanel, IScrollInfo, INotifyPropertyChanged, PaggingControl
     {
         #region Properties
 
@@ -560,6 +562,31 @@ namespace EvbeZa.Paging
 
             }
             if (newPage != -1) CurrentPage = newPage;
+        }
+
+        /// <summary>
+        /// Turns the page as the keys and the wheel do, for a <see cref="PaggingControl"/> user.
+        /// </summary>
+        public void Navigate(PageChanges change)
+        {
+            changePage(change);
+        }
+
+        private IComparer mSortComparer;
+        /// <summary>
+        /// Sorts the owning ItemsControl's collection view, so the pages are cut from the sorted
+        /// order of all items.
+        /// </summary>
+        public IComparer SortComparer
+        {
+            get { return mSortComparer; }
+            set
+            {
+                mSortComparer = value;
+                var view = CollectionViewSource.GetDefaultView(ItemsControl?.ItemsSource) as ListCollectionView;
+                if (view != null)
+                    view.CustomSort = value;
+            }
         }
 
         /// <summary>
