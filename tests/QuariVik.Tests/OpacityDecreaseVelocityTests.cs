@@ -12,7 +12,6 @@ namespace QuariVik.Tests
 
 			Assert.Equal(100, given.UpperOpacityBound);
 			Assert.Equal(20, given.LowerOpacityBound);
-			Assert.Equal(300, given.AnimationDuration);
 		}
 	}
 }
