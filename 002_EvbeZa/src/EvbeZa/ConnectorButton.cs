@@ -205,7 +205,13 @@ namespace EvbeZa
         /// <summary>
         /// Message of current error message.
         /// </summary>
-        public string errorMessage { get; internal set; }
+        public string errorMessage
+        {
+            get { return _errorMessage; }
+            // Raised so that the lock's message shown by the style follows each new lock.
+            internal set { _errorMessage = value; RaisePropertyChanged(); }
+        }
+        private string _errorMessage;
 
         /// <summary>
         /// Sets mesial toothid by the distal id.
@@ -355,16 +361,14 @@ namespace EvbeZa
         /// </summary>
         public void defaultState()
         {
-            // The colour table supplies the brushes. Each one still null afterwards gets a fixed
-            // fallback below; "#00000000" is fully transparent.
-            UncheckedBackgroundBrush = ZZToothSelectionColorProvider.
-                ToothSelectionColors["ConnectorBackgroundUnchecked"].Brush;
-            CheckedBackgroundBrush = ZZToothSelectionColorProvider.
-                ToothSelectionColors["ConnectorBackgroundChecked"].Brush;
-            BorderColorBrush = ZZToothSelectionColorProvider.
-                ToothSelectionColors["ConnectorBorder"].Brush;
-            ConnectorLockedBrush = ZZToothSelectionColorProvider.
-                ToothSelectionColors["ConnectorLockedColor"].Brush;
+            // The colour table supplies the brushes. Each one still null afterwards, its key missing
+            // from the table, gets a fixed fallback below; "#00000000" is fully transparent.
+            Brush colorOf(string key) => ZZToothSelectionColorProvider.
+                ToothSelectionColors.TryGetValue(key, out ColorKeyObject o) ? o.Brush : null;
+            UncheckedBackgroundBrush = colorOf("ConnectorBackgroundUnchecked");
+            CheckedBackgroundBrush = colorOf("ConnectorBackgroundChecked");
+            BorderColorBrush = colorOf("ConnectorBorder");
+            ConnectorLockedBrush = colorOf("ConnectorLockedColor");
 
             if (UncheckedBackgroundBrush == null)
                 UncheckedBackgroundBrush = (Brush)new BrushConverter().ConvertFromString("#00000000");

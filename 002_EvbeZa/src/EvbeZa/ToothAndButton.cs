@@ -272,11 +272,10 @@ namespace EvbeZa
                 // The local field is stored before the partner is updated, so the nested call sees
                 // this tooth already in its new state.
                 _connectorSelected = value;
-				if (tscontrol != null)
+				if (ToothNumber % 10 == 1 && tscontrol != null)
 				{
-					// Every tooth, not only those ending in 1, mirrors its selected connector onto
-					// the tooth ten away. The indexer must contain that number, or the lookup
-					// fails.
+					// As in ConnectorEnabled, only the teeth ending in 1 share their connector (the
+					// midline one) with the tooth ten away, so its state is mirrored there.
 					int matchTN = ToothNumber / 10 % 2 == 0 ? ToothNumber - 10 : ToothNumber + 10;
 					ToothAndButton m = tscontrol.AllToothButtons[matchTN];
 					if (!SpecialCaseOperation)
