@@ -99,6 +99,8 @@ namespace EvbeZa
 				if (i > 0)
 				{
 					int distal = i < teeth.Length / 2 ? teeth[i - 1] : teeth[i];
+					// at the midline the tooth of quadrant 1 or 3, whose mesial neighbour ConnectorButton
+					// takes to be 21 or 41
 					if (i == teeth.Length / 2)
 						distal = teeth[i - 1] / 10 % 2 == 1 ? teeth[i - 1] : teeth[i];
 					elements.Add(CreateConnector(distal));
