@@ -213,8 +213,8 @@ namespace EvbeZa
         {
             base.OnItemsSourceChanged(oldValue, newValue);
             // Each new source is sorted with the sorter's current state, so a sort survives
-            // swapping ItemsSource.
-            if (newValue != null)
+            // swapping ItemsSource; with no sort chosen the source keeps its own order.
+            if (newValue != null && _customSorter.SortPropertyName != null)
                 Sort();
         }
         private void refreshSortInfo(string propnm)
