@@ -219,14 +219,7 @@ namespace EvbeZa
         private static object OnCoerceDateProperty(DependencyObject d, object baseValue)
         {
             ZZDatePicker instance = (ZZDatePicker)d;
-            DateTime? date = (DateTime?)baseValue;
 
-            // A date outside DateRangeStart..DateRangeEnd is not taken: Date stays null, as for a
-            // typed date that does not parse.
-            if (date != null && ((instance.DateRangeStart != null && date < instance.DateRangeStart) || (instance.DateRangeEnd != null && date > instance.DateRangeEnd)))
-            {
-                return null;
-            }
             return baseValue;
         }
 

@@ -643,7 +643,8 @@ public bool TextBoxVisible
 		
 		// Using a DependencyProperty as the backing store for TextBoxVisibleProperty.
 		// This enables animation, styling, binding, etc...
-public static readonly DependencyProperty TextBoxVisibleProperty =DependencyProperty.Register("TextBoxVisible", typeof(bool), typeof(ValueSlider), new PropertyMetadata(true));
+		// XAML, styles and bindings set the property without the wrapper, so the box follows it here.
+public static readonly DependencyProperty TextBoxVisibleProperty =DependencyProperty.Register("TextBoxVisible", typeof(bool), typeof(ValueSlider), new PropertyMetadata(true, (d, e) => ((ValueSlider)d).ValueTxtEdit.Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Hidden));
 		
 		public bool DisplayPercentage
 			{
@@ -830,8 +831,8 @@ public static readonly RoutedEvent ValueChangedNEvent =
 public static readonly DependencyProperty ValueBrushProperty = ValueColorProperty;
 
 		/// <summary>
-		/// Brush of the slider's thumb. While it is set it wins over the slider's own colours;
-		/// cleared, the slider gets back the colour of its state.
+		/// Brush of the slider's thumb, given to the inner slider as its Foreground like the colours
+		/// of its states; cleared, the slider gets back the colour of its state.
 		/// </summary>
 public Brush ThumbBrush
 			{
