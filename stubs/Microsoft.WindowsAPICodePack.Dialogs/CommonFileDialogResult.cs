@@ -7,7 +7,6 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     /// </summary>
     public enum CommonFileDialogResult
     {
-        None = 0,
         Ok = 1,
         Cancel = 2
     }
