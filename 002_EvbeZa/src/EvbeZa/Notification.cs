@@ -160,7 +160,8 @@ namespace EvbeZa{
 			var btn=new ImageButton{
 				KeywordIcon=this.KeywordIcon,
 				KeywordText=this.KeywordText,
-				KeywordDescription=this.KeywordDescription
+				KeywordDescription=this.KeywordDescription,
+				IsEnabled=this.IsEnabled
 			};
 			btn.Click+=Btn_Click;
 			// A button with only an icon gets the no-text style from resources; FindResource

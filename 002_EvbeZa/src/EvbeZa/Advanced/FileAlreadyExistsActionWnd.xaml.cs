@@ -113,6 +113,7 @@ namespace EvbeZa.Advanced
             FileAlreadyExistsActionWnd wnd = new FileAlreadyExistsActionWnd(path, fname, initialTextBoxValue);
             WindowHelper.ConfigureAsDockedWindow(wnd, owner, owner, new Thickness(0), (WindowAlignment.Left | WindowAlignment.Top), 0, 0);
             wnd.ShowDialog();
+            wnd.Close();
             rememberAction = wnd.RememberSelection;
             filenameToUse = wnd.FileNameToUse;
             return wnd.Action;
@@ -196,7 +197,8 @@ namespace EvbeZa.Advanced
             // NewName is never remembered, because each file needs its own new name.
             RememberSelection = (action != EFileAlreadyExistsAction.NewName) && rememberOption_checkbox.IsChecked == true;
             PreventClosing = false;
-            Close();
+            // Hidden, not closed, so ShowAndGetAction can show this instance again for the next file.
+            Hide();
         }
 
         /// <summary>
