@@ -29,7 +29,7 @@ namespace EvbeZa
     /// <summary>
     /// Titelzeilenklasse für Fenster und Unterpunkte der Menüs
     /// </summary>
-    public class TitleControl : ContentControl
+    public class TitleControl : ContentControl, QuariVik.ITranslatable
     {
         /// <summary>
         /// Dependency Property on which the title is based
@@ -211,6 +211,8 @@ namespace EvbeZa
             // The keyword-state subscription is made on Loaded, so keyword toggles only reach this
             // control once it has been loaded.
             Loaded += TitleControl_Loaded;
+            // Like the old TitleControl, a loaded title follows a change of language.
+            Unloaded += (s, e) => UnsubscribeTranslationChangedNotifier();
             MouseRightButtonUp += TitleControl_MouseRightButtonUp;
         }
 
@@ -222,6 +224,34 @@ namespace EvbeZa
         private void TitleControl_Loaded(object sender, RoutedEventArgs e)
         {
             QuariVik.ApplicationSpecific.EditModeSupport.TranslateInfoProvider.ShowKeywordStateChanged += ShowKeywordStateChanged;
+            SubscribeTranslationChangedNotifier();
+            RefreshTranslations(null);
+        }
+
+        public QuariVik.TranslationInfo[] GetTranslationInfo()
+        {
+            return new[] { new QuariVik.TranslationInfo("Title", "The title of TitleControl", KeywordTitle) };
+        }
+
+        public void SubscribeTranslationChangedNotifier()
+        {
+            QuariVik.TranslationChangedNotifier.SubscribeChangedNotifier(this);
+        }
+
+        public void UnsubscribeTranslationChangedNotifier()
+        {
+            QuariVik.TranslationChangedNotifier.UnsubscribeChangedNotifier(this);
+        }
+
+        /// <summary>
+        /// A null keyword means all texts changed; otherwise only a matching KeywordTitle is translated again.
+        /// </summary>
+        public void RefreshTranslations(string keyword)
+        {
+            if (!string.IsNullOrEmpty(KeywordTitle) && (keyword == null || keyword == KeywordTitle))
+            {
+                ShowKeywordStateChanged(this, QuariVik.ApplicationSpecific.EditModeSupport.TranslateInfoProvider.ShowKeyword);
+            }
         }
 
         /// <summary>
