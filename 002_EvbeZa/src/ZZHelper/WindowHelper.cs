@@ -141,11 +141,13 @@ namespace ZZHelper
                 this.ForceAbsoluteMargins = forceAbsoluteMargins;
                 _w.Closed -= WindowInstance_Closed;
                 _w.Closed += WindowInstance_Closed;
+                _w.SourceInitialized += Window_SourceInitialized;
             }
             internal void RemoveHandlers()
             {
                 Window.Loaded -= Window_Loaded;
                 Window.IsVisibleChanged -= Window_IsVisibleChanged;
+                Window.SourceInitialized -= Window_SourceInitialized;
             }
 
             private void Window_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -176,8 +178,8 @@ namespace ZZHelper
 
             /// <summary>
             /// Setting this applies the change at once: the move-blocking hook is added or removed
-            /// on the window's HWND. If the handle does not exist yet, SetWindowNotMoveable waits
-            /// for SourceInitialized.
+            /// on the window's HWND. If the handle does not exist yet, Window_SourceInitialized applies
+            /// it once the handle is made.
             /// </summary>
             public bool IsMoveable
             {
@@ -826,6 +828,7 @@ namespace ZZHelper
                 ProportionToOwnerVertically = _proportionToOwnerVertically;
                 IsMoveable = _moveable;
                 FloatDirection = _floatDirection;
+                _w.SourceInitialized += Window_SourceInitialized;
             }
 
             public bool IsMoveable

@@ -101,6 +101,8 @@ namespace EvbeZa.MessageBox
 
                 MainTitle = mainTitle;
                 SubTitle = subTitle;
+                ExtraContent = null;
+                RequestedOwner = null;
 
                 if (buttons == null || buttons.Length == 0)
                 {
@@ -150,6 +152,8 @@ namespace EvbeZa.MessageBox
             {
                 MainTitle = mainTitle;
                 SubTitle = subTitle;
+                ExtraContent = null;
+                RequestedOwner = null;
                 Position = options;
                 ShowCloseButton = true;
                 //creates MessageBoxGrid and aligns the buttons in it
@@ -162,8 +166,9 @@ namespace EvbeZa.MessageBox
         public static ZZMessageBoxResult Show(string mainTitle, UIElement Content, Window owner, Settings settings, params Object[] buttons)
         {
             // This overload does not marshal to the dispatcher, so it must be called on the UI
-            // thread. The owner parameter is not used. Placement still uses tryToFindOwner.
+            // thread. The overlay covers the owner, or the main window when owner is null.
             Result = new ZZMessageBoxResult(SimpleResult.NONE, null);
+            RequestedOwner = owner;
 
             MainTitle = mainTitle;
             ExtraContent = Content;
@@ -446,6 +451,11 @@ namespace EvbeZa.MessageBox
 
         private static Window tryToFindOwner()
         {
+            if (RequestedOwner != null)
+            {
+                return RequestedOwner;
+            }
+
             if (Application.Current == null)
             {
                 return null;
@@ -1082,6 +1092,8 @@ namespace EvbeZa.MessageBox
         private static List<string> ValuesSubTitle = null;
 
         private static UIElement ExtraContent = null;
+
+        private static Window RequestedOwner = null;
 
         private static List<EvbeZa.ImageButton> DefinedButtons = new List<ImageButton>();
 
