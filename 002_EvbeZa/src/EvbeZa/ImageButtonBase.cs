@@ -159,6 +159,23 @@ namespace ZZBaseControls
         }
 
         /// <summary>
+        /// A button made in code gets its theme style, and so its template, only when it is
+        /// initialized, which happens when it gets a parent. Measured before that (the message box
+        /// measures its buttons to choose the buttons per row), it is initialized here first, so it
+        /// is measured with its template, as it will look.
+        /// </summary>
+        protected override Size MeasureOverride(Size constraint)
+        {
+            if (!IsInitialized)
+            {
+                BeginInit();
+                EndInit();
+                ApplyTemplate();
+            }
+            return base.MeasureOverride(constraint);
+        }
+
+        /// <summary>
         /// Tells whether the main text or the description does not fit into the space its text
         /// block got at the last layout: horizontally (wider than the block) or vertically (higher
         /// than the block). Returns true when either is trimmed.

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using QuariVik.ToothSelection;
-using ZZApplicationSpecific;
-using ZZData;
 
 namespace EvbeZa
 {
@@ -192,38 +190,11 @@ namespace EvbeZa
 		}
 
 		/// <summary>
-		/// The FDI tooth number as shown in the notation of ApplicationMethods.GetDentalNotationForToothSelectionControl.
-		/// A number that is no permanent tooth is shown as it is.
+		/// The tooth number as shown in the FDI notation of ApplicationMethods.GetDentalNotationForToothSelectionControl.
 		/// </summary>
 		public string getToothDisplayStringFromTnumber(int tn)
 		{
-			int quadrant = tn / 10;
-			int tooth = tn % 10;
-			if (quadrant < 1 || quadrant > 4 || tooth < 1 || tooth > 8)
-				return tn.ToString();
-
-			switch (ApplicationMethods.MethodsProvider.GetDentalNotationForToothSelectionControl())
-			{
-				case DentalNotation.Universal:
-					// 18..11 are 1..8, 21..28 are 9..16, 38..31 are 17..24, 41..48 are 25..32
-					switch (quadrant)
-					{
-						case 1: return (9 - tooth).ToString();
-						case 2: return (8 + tooth).ToString();
-						case 3: return (25 - tooth).ToString();
-						default: return (24 + tooth).ToString();
-					}
-				case DentalNotation.Palmer:
-					switch (quadrant)
-					{
-						case 1: return tooth + "┘";
-						case 2: return "└" + tooth;
-						case 3: return "┌" + tooth;
-						default: return tooth + "┐";
-					}
-				default:
-					return tn.ToString();
-			}
+			return tn.ToString();
 		}
 	}
 }

@@ -2284,13 +2284,11 @@ private void ValueSlider_SliderChange()
 		
 		
 		/// <summary>
-		/// Restores oldChangeValue, the value before the last change, on focus loss, and restores
-		/// oldValue when edit mode is active.
+		/// On focus loss, restores oldValue when edit mode is active (an unconfirmed edit),
+		/// and deactivates the slider when the mouse is outside it.
 		/// </summary>
 		private void ValueSlider_LostFocus(object sender, RoutedEventArgs e)
 			{
-			Value = oldChangeValue;
-			
 			if(ValueEdit_Start)
 				{
 				Value = oldValue;
