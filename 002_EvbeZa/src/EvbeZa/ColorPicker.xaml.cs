@@ -430,7 +430,9 @@ namespace EvbeZa
         private void refreshView()
         {
             // The old buttons are removed below, so a reference to one of them must not survive.
-            this._LastCheckedButton = null;
+            // The custom button is not removed and stays.
+            if (this._LastCheckedButton != this._customColorButton)
+                this._LastCheckedButton = null;
             this.ColorButtonsGrid.Children.Clear();
             this.ExtraColorButtonsPanel.Children.Clear();
 
@@ -440,10 +442,11 @@ namespace EvbeZa
             if (this.SelectableColors == null)
                 return;
 
-            // With shades, there is one column per base colour and SubColorCount + 1 rows. Without
-            // shades, Columns decides, and rows are rounded up: 10 colours in 4 columns give
-            // (10+3)/4 = 3 rows. A column count of 0 becomes 1.
-            var ColumnCount = this.SubColorCount <= 0 ? this.Columns : this.Colors.Count;  // x
+            // With shades, there are SubColorCount + 1 rows and the columns the list built last
+            // needs, one per base colour (Colors may be null or empty since, keeping that list).
+            // Without shades, Columns decides, and rows are rounded up: 10 colours in 4 columns
+            // give (10+3)/4 = 3 rows. A column count of 0 becomes 1.
+            var ColumnCount = this.SubColorCount <= 0 ? this.Columns : (this.SelectableColors.Count + this.SubColorCount) / (this.SubColorCount + 1);  // x
             if (ColumnCount == 0) ColumnCount = 1;
 
             var RowCount = (this.SubColorCount <= 0 ? (this.SelectableColors.Count + ColumnCount - 1) / ColumnCount : this.SubColorCount + 1);  // y
@@ -508,8 +511,12 @@ namespace EvbeZa
                 }
             }
 
-            // The selected colour is cleared when it matches neither a palette nor an extra
-            // colour.
+            // A selected custom colour stays selected.
+            if (!colorIsSelected && this.SelectedColor.Value.Equals(this._customColor))
+                this._customColorButton.IsChecked = colorIsSelected = true;
+
+            // The selected colour is cleared when it matches neither a palette, an extra nor the
+            // custom colour.
             if (!colorIsSelected)
             {
                 // 1. Dass eine Farbe überhaupt angezeigt wird.
@@ -587,8 +594,10 @@ namespace EvbeZa
 
         private void onCustomColorChanged()
         {
-            this.CheckSelectedColor();
+            // The button holds the new colour before CheckSelectedColor may check it, so the
+            // selection takes the new colour and not the one replaced.
             this.configureColorButton(this._customColorButton, this._customColor);
+            this.CheckSelectedColor();
 
             // The flag is saved and then restored. Writing the text boxes raises TextChanged, and
             // onCustomColorTextChanged must return early then instead of parsing the fields it is

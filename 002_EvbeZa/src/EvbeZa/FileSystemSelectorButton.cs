@@ -300,8 +300,8 @@ namespace EvbeZa
             using (var dialog = new CommonOpenFileDialog())
             {
                 // Falls back to the root of drive C whenever existence is unknown or false, so the
-                // dialog never starts in a missing folder.
-                var initDir = !this.PathExists.HasValue || !this.PathExists.Value ? "C:\\" : Path;
+                // dialog never starts in a missing folder. A file selector starts in the file's folder.
+                var initDir = !this.PathExists.HasValue || !this.PathExists.Value ? "C:\\" : this.IsFileSelector ? System.IO.Path.GetDirectoryName(Path) : Path;
 
                 dialog.Title = DialogTitle;
                 dialog.IsFolderPicker = !this.IsFileSelector;
