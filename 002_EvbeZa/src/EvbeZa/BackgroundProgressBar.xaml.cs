@@ -259,6 +259,9 @@ namespace EvbeZa{
 		/// </summary>
 		private void PushNotification(Notification notif){
 			if(notif==null) return;
+			if(_Notification!=null){
+				_Notification.RequestDismiss-=Notification_RequestDismiss;
+			}
 			_Notification=notif;
 			_Notification.RequestDismiss+=Notification_RequestDismiss;
 			UpdateNotificationView();

@@ -61,7 +61,7 @@ namespace EvbeZa{
 			foreach(var inl in Subtitle){
 				// A literal backslash followed by n in the text becomes a real line break; the
 				// content is changed in place on each setup.
-				inl.Content=inl.Content.Replace("\\n","\n");
+				inl.Content=inl.Content?.Replace("\\n","\n");
 				tb.Inlines.Add(inl.CreateInline());
 			}
 		}

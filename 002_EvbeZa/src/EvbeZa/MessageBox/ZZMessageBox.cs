@@ -256,7 +256,7 @@ namespace EvbeZa.MessageBox
             return twoButtonsInOneRow ? 1 : 2;
         }
 
-        static SolidColorBrush DefaultForeground = new SolidColorBrush(Color.FromRgb(255, 255, 255));
+        static SolidColorBrush DefaultForeground = Brushes.White;
 
         static ZZWindow progressWindow;
         private static void CreateMessageBoxWindow(bool isProgress = false)
@@ -359,10 +359,14 @@ namespace EvbeZa.MessageBox
             double height = 0;
             double width = 0;
 
-            // The screen of the main window gives the default size. This needs
-            // Application.Current.MainWindow to have a handle.
-            var helper = new WindowInteropHelper(Application.Current.MainWindow);
-            var screen = System.Windows.Forms.Screen.FromHandle(helper.Handle);
+            // The screen of the main window gives the default size; this needs the main window
+            // to have a handle. With no main window the primary screen is used.
+            var screen = System.Windows.Forms.Screen.PrimaryScreen;
+            if (Application.Current.MainWindow != null)
+            {
+                var helper = new WindowInteropHelper(Application.Current.MainWindow);
+                screen = System.Windows.Forms.Screen.FromHandle(helper.Handle);
+            }
             height = screen.Bounds.Size.Height;
             width = screen.Bounds.Size.Width;
 
@@ -512,6 +516,11 @@ namespace EvbeZa.MessageBox
             if (hiddenW != null)
             {
                 hiddenW.Close();
+            }
+
+            if (sender == progressWindow)
+            {
+                progressWindow = null;
             }
         }
 
@@ -1034,6 +1043,13 @@ namespace EvbeZa.MessageBox
 
                 subTitleContentPresenter.Margin = new Thickness(0, marginTitle, 0, -3);
 
+                // Content shown in an earlier box is still held by that box's viewer, which lets
+                // it go first.
+                if (ExtraContent is FrameworkElement shownContent && shownContent.Parent is ScrollViewer oldViewer)
+                {
+                    oldViewer.Content = null;
+                }
+
                 subTitleContentPresenter.Content = ExtraContent;
                 MessageBoxRootGrid.Children.Add(subTitleContentPresenter);
                 Grid.SetColumn(subTitleContentPresenter, 0);
@@ -1101,7 +1117,8 @@ namespace EvbeZa.MessageBox
 
         private static Grid MessageBoxButtonsGrid = null;
         private static Grid MessageBoxRootGrid = null;
-        private static FrameworkElement resourceprovider = new FrameworkElement();
+        // Made on the UI thread whichever thread uses the class first, as every box reads it there.
+        private static FrameworkElement resourceprovider = Application.Current.Dispatcher.Invoke(() => new FrameworkElement());
 
         private static Dictionary<Window, bool> HiddenWindows;
         private static ZZWindow MessageBoxWindow;
