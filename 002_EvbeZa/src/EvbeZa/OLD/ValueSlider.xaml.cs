@@ -1183,10 +1183,13 @@ public static readonly RoutedEvent UncheckedEvent =
 		/// <summary>
 		/// Order matters: the range must be fixed (parsed, swapped if inverted) and the size
 		/// computed before Slider.Value is set, because WPF's Slider coerces the value into its
-		/// Minimum and Maximum.
+		/// Minimum and Maximum. The set-up runs once: a later Loaded (the control shown again, e.g.
+		/// in a tab) returns at once, so the description is not translated and the unit not appended
+		/// again, the height and margin do not grow, and no handler is added twice.
 		/// </summary>
 		private void ValueSlider_Loaded(object sender, RoutedEventArgs e)
             {
+			if(ControlLoaded) return;
 			SetCheckboxColumnWidth();
 			
 			if(CheckBoxToolTip != "") Checkbox.ToolTip = CheckBoxToolTip;
@@ -1517,11 +1520,14 @@ public static readonly RoutedEvent UncheckedEvent =
 			double? CustomStepSize = null
 		)			
 			{		
-			// Value, MinSlider und MaxSlider setzen.
-			Value = currentValue;
-			
+			// The range comes before Value, so Value is limited against the new range. valRange
+			// gets both bounds first, because the inner slider coerces its value as its Minimum
+			// and Maximum change, and that value is limited against valRange.
+			valRange.Min = minValue; valRange.Max = maxValue;
 			MinSlider = minValue;
 			MaxSlider = maxValue;
+			
+			Value = currentValue;
 			}
 		
 		

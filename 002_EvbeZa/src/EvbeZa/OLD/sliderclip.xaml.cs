@@ -22,11 +22,9 @@ namespace EvbeZa.OLD {
         public bool Clip_Open
         {
             get { return (bool)GetValue(Clip_OpenProperty); }
-            // SetVisibleClip runs only when the value goes through this wrapper. Bindings, styles
-            // and direct SetValue calls change the property without updating which canvas is
-            // shown.
+            // The change callback shows the right canvas and updates clipOpen, also when a
+            // binding, a style or SetValue changes the property without this wrapper.
             set {SetValue(Clip_OpenProperty,value);
-            SetVisibleClip();
             }
         }
 
@@ -48,7 +46,14 @@ namespace EvbeZa.OLD {
 
         }
         public static readonly DependencyProperty Clip_OpenProperty =
-       DependencyProperty.Register("Clip_Open", typeof(bool), typeof(SliderClip), new PropertyMetadata(true));
+       DependencyProperty.Register("Clip_Open", typeof(bool), typeof(SliderClip), new PropertyMetadata(true, Clip_OpenChanged));
+
+        private static void Clip_OpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            SliderClip clip = (SliderClip)d;
+            clip.clipOpen = (bool)e.NewValue;
+            clip.SetVisibleClip();
+        }
 
 
         /// <summary>
