@@ -294,6 +294,9 @@ namespace EvbeZa
                 // PointToScreen throws when the host is not connected to a presentation source.
                 // The empty catch then leaves the window where it was.
                 Point p = Host.PointToScreen(new System.Windows.Point(0, 0));
+                // PointToScreen gives device pixels, while Left and Top take device-independent
+                // units, so the point is converted for display scaling.
+                p = PresentationSource.FromVisual(Host).CompositionTarget.TransformFromDevice.Transform(p);
                 Left = p.X;
                 Top = p.Y;
                 var qw = x ?? Host.ActualWidth;

@@ -71,10 +71,11 @@ namespace ZZHelper
                     // source, for example before the window is shown. Any exception falls through
                     // to the estimate from system metrics below.
                     Point offsetTransform = frm.PointToScreen(new Point(0, 0));
+                    // PointToScreen gives device pixels; the bounds are in device-independent
+                    // units like Width and Height and the Left and Top they are used for.
+                    offsetTransform = PresentationSource.FromVisual(frm).CompositionTarget.TransformFromDevice.Transform(offsetTransform);
                     bnds.Top = offsetTransform.Y;
                     bnds.Left = offsetTransform.X;
-                    // Width and height are in device-independent units while the position is in
-                    // screen pixels, so on displays not at 96 DPI the units differ.
                     bnds.Width = frm.ActualWidth;
                     bnds.Height = frm.ActualHeight;
                     return bnds;
@@ -114,9 +115,7 @@ namespace ZZHelper
                 if (w.ResizeMode == ResizeMode.CanResize)
                 {
                     bnds.Top += SystemParameters.ResizeFrameHorizontalBorderHeight;// border height
-                    // The left edge is moved by the fixed-frame width while the width is reduced
-                    // by the resize-frame width.
-                    bnds.Left += SystemParameters.FixedFrameVerticalBorderWidth;//border width
+                    bnds.Left += SystemParameters.ResizeFrameVerticalBorderWidth;//border width
 
                     // reduce window size by the resizing borders
                     adjW += 2 * SystemParameters.ResizeFrameVerticalBorderWidth;

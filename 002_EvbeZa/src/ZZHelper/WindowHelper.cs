@@ -165,14 +165,23 @@ namespace ZZHelper
                 Window.Loaded += Window_Loaded;
                 Window.IsVisibleChanged += Window_IsVisibleChanged;
             }
+            /// <summary>
+            /// A closed window is never redocked, so its settings are not kept in
+            /// SavedDockedWindows, whether Dispose saved them just now or an earlier undock did.
+            /// </summary>
             private void WindowInstance_Closed(object sender, EventArgs e)
             {
                 this.Dispose();
+                WindowHelper.SavedDockedWindows.Remove(this);
             }
             #endregion
             #region Public Properties
             public Window Window { get; private set; }
             public Window DockTo { get; private set; }
+            /// <summary>
+            /// The target that undockWindow clears from DockTo, kept for redockWindow.
+            /// </summary>
+            internal Window UndockedFrom;
             public WindowAlignment WindowPosition;
             private bool _isMoveable;
 
@@ -1217,15 +1226,20 @@ namespace ZZHelper
         }
         /// <summary>
         /// Blocks moving the window by hooking WM_SYSCOMMAND. Removing the hook before adding it
-        /// keeps it from being attached twice. A zero handle means no HWND yet, and the call
-        /// returns without doing anything. An exception defers the work to SourceInitialized.
+        /// keeps it from being attached twice. A zero handle means no HWND yet; then, as after an
+        /// exception, the work is deferred to SourceInitialized.
         /// </summary>
         public static void SetWindowNotMoveable(Window w)
         {
             try
             {
                 var hwnd = new WindowInteropHelper(w).Handle;
-                if (hwnd == IntPtr.Zero) return;
+                if (hwnd == IntPtr.Zero)
+                {
+                    w.SourceInitialized -= W_SourceInitialized;
+                    w.SourceInitialized += W_SourceInitialized;
+                    return;
+                }
 
                 HwndSource hwndSource = HwndSource.FromHwnd(hwnd);
                 hwndSource.RemoveHook(WndProc);
@@ -1242,10 +1256,14 @@ namespace ZZHelper
             SetWindowNotMoveable(sender as Window);
         }
 
+        /// <summary>
+        /// Also drops a deferred SetWindowNotMoveable that waits for the handle.
+        /// </summary>
         public static void SetWindowMoveable(Window w)
         {
             try
             {
+                w.SourceInitialized -= W_SourceInitialized;
                 var hwnd = new WindowInteropHelper(w).Handle;
                 if (hwnd == IntPtr.Zero) return;
 
@@ -1674,7 +1692,7 @@ namespace ZZHelper
             if (dockW != null)
             {
 
-                WindowHelper.ConfigureAsDockedWindow(_toDock, _toDock.Owner, dockW.DockTo, dockW.Offset, dockW.WindowPosition, dockW.PercentWidth, dockW.PercentHeight, false, false, false);
+                WindowHelper.ConfigureAsDockedWindow(_toDock, _toDock.Owner, dockW.UndockedFrom, dockW.Offset, dockW.WindowPosition, dockW.PercentWidth, dockW.PercentHeight, false, false, false);
                 SavedDockedWindows.Remove(dockW);
                 dockW = null;
                 return;
@@ -1717,6 +1735,7 @@ namespace ZZHelper
             if (w == AutoPositionType.Docked || w == AutoPositionType.Both)
             {
                 var _w = FindDockedWindowInList(_toUndock);
+                _w.UndockedFrom = _w.DockTo;
                 _w.DockToWindow(null);
                 SavedDockedWindows.Remove(_w);
                 SavedDockedWindows.Add(_w);
@@ -1988,7 +2007,7 @@ namespace ZZHelper
             for (int i = 0; i < DockedWindows.Count; i++)
             {
                 var dw = DockedWindows[i];
-                if (dw.Window != null && dw.Window.Owner.Equals(sender))
+                if (dw.Window != null && dw.Window.Owner == sender)
                 {
                     WindowHelper.StopDockForWindow(dw);
                     dw.Window.Close();
