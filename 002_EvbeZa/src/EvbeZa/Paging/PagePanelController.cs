@@ -351,6 +351,11 @@ namespace EvbeZa.Paging
             casted.CanMoveBack = casted.CurrentPage > 0;
 
             casted.initPageButtons();
+
+            // The page is clamped to the new count, or released to a page asked for before there
+            // were enough pages; a change runs OnCurrentPageChanged, which refreshes the row and
+            // the flags.
+            casted.CoerceValue(CurrentPageProperty);
         }
 
         /// <summary>
@@ -381,6 +386,12 @@ namespace EvbeZa.Paging
             int middlePosition = this.CurrentPage - (this.JumpPageButtonItems.Count / 2) + (higher ? 1 : -1);
 
             middlePosition = middlePosition < 0 ? 0 : middlePosition;
+            // Keeps the current page in a slot that shows pages: all of them, or all but the last
+            // two while the gap and the final page are shown. Example: 5 buttons, PageCount 20,
+            // moving back to 4 gives a start of 1, which would put page 4 on the gap, so the row
+            // starts at 2 and shows 2, 3, 4, gap, 19.
+            int pageSlots = ShowLastPageButtonAlways && PageCount - middlePosition > this.JumpPageButtonItems.Count ? this.JumpPageButtonItems.Count - 2 : this.JumpPageButtonItems.Count;
+            middlePosition = Math.Max(Math.Min(middlePosition, this.CurrentPage), this.CurrentPage - pageSlots + 1);
             // Keeps the row inside the page range. Example: PageCount 8, 5 buttons and a start of
             // 6 becomes 8 - 5 = 3, so the row shows pages 3 to 7. initPageButtons never creates
             // more buttons than pages, so the start cannot go below zero here.

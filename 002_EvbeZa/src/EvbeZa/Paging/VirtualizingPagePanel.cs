@@ -47,7 +47,7 @@ namespace EvbeZa.Paging
         /// <value>The <c>DependencyProperty</c> identifier for the <see cref="Rows"/> property.</value>
         public static readonly DependencyProperty RowsProperty = DependencyProperty.Register("Rows", typeof(Int32),
             typeof(VirtualizingPagePanel),
-            new FrameworkPropertyMetadata(0x00,
+            new FrameworkPropertyMetadata(0x01,
             FrameworkPropertyMetadataOptions.AffectsMeasure |
                 FrameworkPropertyMetadataOptions.AffectsArrange,
             OnLayoutChanged, CoerceRowsProperty
@@ -148,18 +148,16 @@ namespace EvbeZa.Paging
         /// </returns>
         protected override Size MeasureOverride(Size availableSize)
         {
-            // An infinite height cannot be split into rows, so measuring is skipped and no
-            // children are realized; note that the width test checks negative infinity, not
-            // positive.
+            // An infinite height cannot be split into rows, nor an infinite width into columns,
+            // so measuring is skipped and no children are realized.
             if (availableSize.Height == double.PositiveInfinity ||
-                availableSize.Width == double.NegativeInfinity)
+                availableSize.Width == double.PositiveInfinity)
                 return Size.Empty;
 
-            // Runs before GetChildSize, so the extent is computed from the cell size left over
-            // from the previous measure pass.
-            UpdateScrollInfo(availableSize);
-
             _ChildSize = GetChildSize(availableSize);
+
+            // Runs after GetChildSize, so the extent is computed from this pass's cell size.
+            UpdateScrollInfo(availableSize);
 
             int firstVisibleItemIndex, lastVisibleItemIndex;
             GetVisibleRange(out firstVisibleItemIndex, out lastVisibleItemIndex);
@@ -210,8 +208,8 @@ namespace EvbeZa.Paging
             // outside the new index range, are removed and the panel only holds the visible page.
             CleanUpItems(firstVisibleItemIndex, lastVisibleItemIndex);
 
-            // At this point only an infinite width can remain, because an infinite height returned
-            // earlier; an infinite width is reported as 0 so layout gets a finite size.
+            // An infinite size returned earlier, so these only guard the size reported to layout,
+            // which must be finite.
             if (availableSize.Height == double.PositiveInfinity)
                 availableSize.Height = 0;
 
@@ -284,9 +282,9 @@ namespace EvbeZa.Paging
                 case NotifyCollectionChangedAction.Remove:
                 case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Move:
-                    // For these actions the affected containers are dropped at the given position
-                    // before the page count is recomputed.
-                    RemoveInternalChildRange(args.Position.Index, args.ItemUICount);
+                    // For these actions the affected containers are dropped at their old position
+                    // (for a move, where the item was) before the page count is recomputed.
+                    RemoveInternalChildRange(args.Action == NotifyCollectionChangedAction.Move ? args.OldPosition.Index : args.Position.Index, args.ItemUICount);
                     refreshPages();
                     break;
                 case NotifyCollectionChangedAction.Add:

@@ -646,9 +646,10 @@ namespace EvbeZa.Paging
                 case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Move:
                     // Containers of removed, replaced or moved items are dropped at their
-                    // generator position so InternalChildren stays in step with the generator.
-                    // ItemUICount is 0 when the item had no realized container.
-                    RemoveInternalChildRange(args.Position.Index, args.ItemUICount);
+                    // generator position (for a move, the old one) so InternalChildren stays in
+                    // step with the generator. ItemUICount is 0 when the item had no realized
+                    // container.
+                    RemoveInternalChildRange(args.Action == NotifyCollectionChangedAction.Move ? args.OldPosition.Index : args.Position.Index, args.ItemUICount);
                     PageCount = CalcPageCount();
                     break;
                 case NotifyCollectionChangedAction.Add:

@@ -14,11 +14,13 @@ namespace EvbeZa.Paging
     {
         #region ItemsPerPage
         /// <summary>
-        /// Rows and Columns are validated to be at least 1, so this is never below 1.
+        /// The first row of a page starts at FirstColumn, so it holds that many cells fewer. Rows
+        /// and Columns are validated to be at least 1, and FirstColumn counts only below Columns
+        /// (as in updateComputedValues), so this is never below 1.
         /// </summary>
         public override int ItemsPerPage
         {
-            get { return Rows * Columns; }
+            get { return Rows * Columns - (FirstColumn < Columns ? FirstColumn : 0); }
         }
         #endregion // ItemsPerPage
 
@@ -62,7 +64,8 @@ namespace EvbeZa.Paging
             DependencyProperty.Register(
                 "FirstColumn", typeof(int), typeof(VirtualizingUniformPageGrid),
                 new FrameworkPropertyMetadata((int)0,
-                    FrameworkPropertyMetadataOptions.AffectsMeasure),
+                    FrameworkPropertyMetadataOptions.AffectsMeasure,
+                    new PropertyChangedCallback(OnLayoutChanged)),
                 o => ValidateFirstColumn(o));
 
         /// <summary>
@@ -154,8 +157,8 @@ namespace EvbeZa.Paging
         private static void OnLayoutChanged(DependencyObject d,
             DependencyPropertyChangedEventArgs e)
         {
-            // Rows or Columns change the page size, so the page count is redone. Its change
-            // callback then re-coerces CurrentPage.
+            // Rows, Columns or FirstColumn change the page size, so the page count is redone. Its
+            // change callback then re-coerces CurrentPage.
             var instance = (VirtualizingUniformPageGrid)d;
             instance.PageCount = instance.CalcPageCount();
         }
@@ -170,9 +173,11 @@ namespace EvbeZa.Paging
 
             UIElementCollection children = InternalChildren;
 
+            // An empty panel takes the space offered, but an unbounded side is reported as 0,
+            // since layout rejects an infinite desired size.
             if (ItemsControl == null || ItemsControl.Items.Count == 0 || ItemContainerGenerator == null)
             {
-                return (constraint);
+                return new Size(isPositiveInfinityOrNaN(constraint.Width) ? 0 : constraint.Width, isPositiveInfinityOrNaN(constraint.Height) ? 0 : constraint.Height);
             }
 
             // Each cell gets an equal share of the space. An infinite constraint stays infinite
@@ -186,7 +191,7 @@ namespace EvbeZa.Paging
             // last column.
             updateComputedValues();
 
-            int visibleItemsPerPage = (Rows * Columns);
+            int visibleItemsPerPage = ItemsPerPage;
 
             // Figure out the VisibleIndexRange of the current page.
             int firstVisibleItemIndex, lastVisibleItemIndex;
