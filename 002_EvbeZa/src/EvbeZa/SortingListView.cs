@@ -249,7 +249,15 @@ namespace EvbeZa
             else if (view != null)
                 view.CustomSort = _customSorter;
 
-            refreshSortInfo(_CurrColumn?.Header?.ToString());
+            // The column that sorts by this property takes the arrow and names the sort; with no
+            // such column the old column loses its arrow and the property names the sort.
+            if (!SyncSortWithView())
+            {
+                if (_CurrColumn != null)
+                    _CurrColumn.HeaderTemplate = null;
+                _CurrColumn = null;
+                refreshSortInfo(property);
+            }
         }
     }
 }
