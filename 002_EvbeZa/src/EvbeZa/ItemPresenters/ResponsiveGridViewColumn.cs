@@ -125,9 +125,11 @@ namespace EvbeZa.ItemPresenters
             if (instance.ProportionalWidth == null)
                 instance.UsesMinWidthInsteadOfProportional = false;
             // Widths are shared across the whole row, so a weight change makes the header row
-            // presenter recompute every column. When no presenter is found, nothing is recomputed
-            // until its next load or size change.
-            var parent = UIHelper.FindVisualParent<ResponsiveGridViewHeaderRowPresenter>(instance.Header as DependencyObject);
+            // presenter recompute every column. A header that is plain text, such as a translated
+            // keyword, is no element to search up from, so the presenter that loaded the column is
+            // taken. When no presenter is found, nothing is recomputed until its next load or size
+            // change.
+            var parent = UIHelper.FindVisualParent<ResponsiveGridViewHeaderRowPresenter>(instance.Header as DependencyObject) ?? instance._headerRowPresenter;
             if (parent != null)
                 parent.responsiveUpdate();
         }
@@ -135,6 +137,8 @@ namespace EvbeZa.ItemPresenters
         public bool UsesMinWidthInsteadOfProportional { get; protected set; }
 
         private double _calculatedWidth;
+
+        internal ResponsiveGridViewHeaderRowPresenter _headerRowPresenter;
 
         /// <summary>
         /// Only decides whether the share falls below MinWidth. Space 600, total weight 3 and
@@ -272,6 +276,9 @@ namespace EvbeZa.ItemPresenters
             // Widths follow the enclosing ListView, not this presenter. Until the ListView is
             // found, resizeColumns does nothing.
             _lv = UIHelper.FindVisualParent<ListView>(this);
+            if (Columns != null)
+                foreach (GridViewColumn gvc in Columns)
+                    if (gvc is ResponsiveGridViewColumn rgvc) rgvc._headerRowPresenter = this;
             resizeColumns();
         }
         internal void responsiveUpdate()
