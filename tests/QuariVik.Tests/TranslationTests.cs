@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using TranslationsLib;
 using Xunit;
 using ApplicationData = ZZApplicationSpecific.ApplicationData;
@@ -83,6 +84,26 @@ namespace QuariVik.Tests
 				Dictionary_Updater.UseFallBackLanguage = false;
 				Dictionary_Updater.arc = new Dictionary<string, Dictionary<string, TranslationContainer>>();
 			}
+		}
+
+		[Fact]
+		public void FailedWriteKeepsTheOldFileAndThrows()
+		{
+			var xml = typeof(TranslationContainer).Assembly.GetType("TranslationsLib.Xml_Serialize");
+			var write = xml.GetMethod("Write").MakeGenericMethod(typeof(TranslationContainer));
+			var read = xml.GetMethod("Read").MakeGenericMethod(typeof(TranslationContainer));
+			string dir = TestEnvironment.NewFolder();
+			string path = Path.Combine(dir, "german.xml");
+			write.Invoke(null, new object[] { path, Container("ns", "Save", "Speichern") });
+
+			// A text cut inside an emoji keeps a lone surrogate, which XML cannot hold, so the second write fails.
+			Assert.Throws<TargetInvocationException>(() => write.Invoke(null, new object[] { path, Container("ns", "Save", "Bad\uD83D") }));
+			var kept = (TranslationContainer)read.Invoke(null, new object[] { path });
+			Assert.Equal("Speichern", kept.Trans_List[0].Text);
+			Assert.Single(Directory.GetFiles(dir));
+
+			write.Invoke(null, new object[] { path, Container("ns", "Save", "Sichern") });
+			Assert.Equal("Sichern", ((TranslationContainer)read.Invoke(null, new object[] { path })).Trans_List[0].Text);
 		}
 
 		[Fact]

@@ -111,9 +111,8 @@ namespace TranslationsLib
                     {
                         var st_correctMix = new TranslationContainer();
 
-                        // The inner loop runs once per base entry, so a matching correction and a
-                        // correction absent from the base file are each added once per base entry.
-                        // With three base entries, a new correction is added three times.
+                        // A matching correction is added once per matching base entry, and a
+                        // correction absent from the base file once.
                         foreach (var corrections in stCorrection.Trans_List)
                         {
                             foreach (var translation in st.Trans_List)
@@ -126,11 +125,11 @@ namespace TranslationsLib
                                     // by UpdateTransProvider from the stored mix.
                                     translation.Text = corrections.Text;
                                 }
+                            }
 
-                                if (st.Trans_List.FindIndex(x => x.Keyword == corrections.Keyword) == -1)
-                                {
-                                    st_correctMix.Trans_List.Add(corrections);
-                                }
+                            if (st.Trans_List.FindIndex(x => x.Keyword == corrections.Keyword) == -1)
+                            {
+                                st_correctMix.Trans_List.Add(corrections);
                             }
                         }
                         nameSpaceCorrections.Add(ns, st_correctMix);

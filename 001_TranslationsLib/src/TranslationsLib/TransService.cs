@@ -90,10 +90,11 @@ namespace TranslationsLib
 
         /// <summary>
         /// Walks base types until a listed one is found. Any type that does not derive from a
-        /// listed type reaches object, whose null BaseType throws.
+        /// listed type ends at object, which maps to no property, so the element is skipped.
         /// </summary>
         private static Type GetNearestParent(Type type)
         {
+            if (type.BaseType == null) { return type; }
             bool flag = false;
             foreach (var item in PropertyDic.Keys)
             {

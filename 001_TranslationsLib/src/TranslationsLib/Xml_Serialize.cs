@@ -10,24 +10,31 @@ namespace TranslationsLib
         public static void Write<T>(string fpath, T t)
         {
             var ser = new XmlSerializer(typeof(T));
-            // Deleting first keeps OpenOrCreate from leaving trailing bytes of a longer old file.
-            if (File.Exists(fpath))
-                File.Delete(fpath);
+            // The text goes to a temporary file first, so a failed write leaves the old file whole.
+            var tmpPath = fpath + ".tmp";
 
             try
             {
-                using (var fs = new FileStream(fpath, FileMode.OpenOrCreate))
+                using (var fs = new FileStream(tmpPath, FileMode.Create))
                 {
                     using (var sw = new StreamWriter(fs))
                     {
                         ser.Serialize(sw, t);
                     }
                 }
+                if (File.Exists(fpath))
+                    File.Replace(tmpPath, fpath, null);
+                else
+                    File.Move(tmpPath, fpath);
             }
             catch (Exception ex)
             {
-                // Write errors are only printed; the caller is not told.
+                // Write errors are printed and passed on to the caller. The temporary file is
+                // removed, so a loader reading every file of the folder does not meet it.
                 Console.WriteLine(ex.Message);
+                if (File.Exists(tmpPath))
+                    File.Delete(tmpPath);
+                throw;
             }
         }
 
