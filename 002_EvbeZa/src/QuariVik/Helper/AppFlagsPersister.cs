@@ -222,8 +222,7 @@ namespace QuariVik.Helper
 		public int GetFlag_int(string id)
 		{
 			GetFlagInternal(this.File, id, out var value, true);
-			// Uses the current culture while SetFlag_int writes with the invariant one.
-			return int.Parse(value);
+			return int.Parse(value, NumberStyles.Integer, _Culture);
 		}
 		public bool TryGetFlag_int(string id, out int value)
 		{
@@ -231,7 +230,7 @@ namespace QuariVik.Helper
 			bool found = GetFlagInternal(this.File, id, out var value_raw, false);
 			if (found)
 			{
-				var parsed = int.TryParse(value_raw, out value);
+				var parsed = int.TryParse(value_raw, NumberStyles.Integer, _Culture, out value);
 				return parsed;
 			}
 			else return false;
@@ -320,14 +319,13 @@ namespace QuariVik.Helper
 		}
 		public void SetFlag_float(string id, float value)
 		{
-			// float and double use the default ToString format, which may not keep every digit on
-			// .NET Framework, so a stored value can come back slightly different.
-			string strval = value.ToString(_Culture);
+			// G9 and G17 keep every digit, so a stored value comes back unchanged.
+			string strval = value.ToString("G9", _Culture);
 			SetFlagInternal(this.File, id, strval, true);
 		}
 		public void SetFlag_double(string id, double value)
 		{
-			string strval = value.ToString(_Culture);
+			string strval = value.ToString("G17", _Culture);
 			SetFlagInternal(this.File, id, strval, true);
 		}
 		public void SetFlag_DateTime(string id, DateTime value)

@@ -42,10 +42,12 @@ namespace QuariVik.Utils
 				{
 					// found one
 					// get it's stream
-					xamlStream = curAssembly.GetManifestResourceStream(resources[i]);
-					// load the XAML in a FrameworkElement
-					xamlElement = (FrameworkElement)XamlReader.Load(xamlStream);
-					return xamlElement;
+					using (xamlStream = curAssembly.GetManifestResourceStream(resources[i]))
+					{
+						// load the XAML in a FrameworkElement
+						xamlElement = (FrameworkElement)XamlReader.Load(xamlStream);
+						return xamlElement;
+					}
 				}
 			}
 			return result;

@@ -127,15 +127,13 @@ namespace QuariVik.InternalViews.Data
         private void NotifyPropertyChanged([CallerMemberName] String propertyName = "")
         {
 
-            // With no subscriber, neither the event nor Update runs, so LastEdited is only
-            // refreshed while something listens for changes.
             if (PropertyChanged != null)
             {
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-                // Update runs after the handlers, so a handler that reads LastEdited still sees
-                // the previous time.
-                this.Update();
             }
+            // Update runs after the handlers, so a handler that reads LastEdited still sees
+            // the previous time.
+            this.Update();
         }
         #endregion
 
@@ -171,7 +169,7 @@ namespace QuariVik.InternalViews.Data
             {
                 shortCuts.Add(newShortCut);
                 // The collection already raises CollectionChanged; this call is what moves
-                // LastEdited forward, and only when PropertyChanged has a subscriber.
+                // LastEdited forward.
                 this.NotifyPropertyChanged("ShortCuts");
             }
             // Returns true both after adding and when the item was already present; in that second
