@@ -209,11 +209,11 @@ namespace EvbeZa
         private void DragMoveItemsControl_MouseMove(object sender, MouseEventArgs e)
         {
 
-            // The preview window trails the cursor by 1 px in screen coordinates so it does not
-            // sit directly under the pointer.
+            // The preview window trails the cursor by 1 unit so it does not sit directly under the
+            // pointer; the cursor's screen pixels are turned into the WPF units of window positions.
             if (_dragInfo.Dragging)
             {
-                Point currentPosition = GetCursorPosition();
+                Point currentPosition = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(GetCursorPosition());
                 _previewWindow.Top = currentPosition.Y + 1;
                 _previewWindow.Left = currentPosition.X + 1;
                 e.MouseDevice.SetCursor(Cursors.Hand);

@@ -110,7 +110,7 @@ namespace EvbeZa
 
 		/// <summary>
 		/// Reads the cursor in screen pixels, so every position in this panel is compared in screen
-		/// coordinates, not WPF units.
+		/// coordinates, not WPF units; only the preview window's position is converted to WPF units.
 		/// </summary>
 		[DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
 		public static extern bool GetCursorPos(out Win32Point point);
@@ -144,11 +144,13 @@ namespace EvbeZa
 			{
 				Win32Point p;
 				GetCursorPos(out p);
+				// window positions are in WPF units, the cursor in screen pixels
+				Point d = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(p);
 
-				// Centres the preview on the cursor; a 100x40 window at cursor 500/300 gets Left
-				// 450 and Top 280.
-				_dragPreviewWindow.Top = p.Y - _dragPreviewWindow.ActualHeight / 2;
-				_dragPreviewWindow.Left = p.X - _dragPreviewWindow.ActualWidth / 2;
+				// Centres the preview on the cursor; a 100x40 window at cursor 500/300 (at 100 %
+				// scaling) gets Left 450 and Top 280.
+				_dragPreviewWindow.Top = d.Y - _dragPreviewWindow.ActualHeight / 2;
+				_dragPreviewWindow.Left = d.X - _dragPreviewWindow.ActualWidth / 2;
 			}
 		}
 
@@ -261,6 +263,11 @@ namespace EvbeZa
 							{
 								check = VisualTreeHelper.GetParent(otherVCheck);
 							}
+							// a content element (e.g. a Run) is no visual; it climbs through its logical parent
+							else
+							{
+								check = LogicalTreeHelper.GetParent(check);
+							}
 
 						} while(check != this);
 
@@ -327,8 +334,9 @@ namespace EvbeZa
 			Win32Point p = new Win32Point();
 
 			GetCursorPos(out p);
-			_dragPreviewWindow.Left = p.X;
-			_dragPreviewWindow.Top = p.Y;
+			Point d = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(p);
+			_dragPreviewWindow.Left = d.X;
+			_dragPreviewWindow.Top = d.Y;
 			_dragPreviewWindow.Show();
 		}
 
@@ -343,6 +351,8 @@ namespace EvbeZa
 			_isDragging = false;
 			if(_realDragSource != null)
 				_realDragSource.ReleaseMouseCapture();
+			// A later press that finds no draggable child must not drag this one again.
+			_realDragSource = null;
 
 			setHitTestVisibility(true);
 		}
@@ -511,6 +521,10 @@ namespace EvbeZa
 					UIElement tmpUIE = null;
 					if(FixedPositionChildIndex != -1)
 					{
+						// The fixed child is taken out as well, so when it was counted among the
+						// siblings before the cursor the target index drops by one.
+						if(FixedPositionChildIndex - (InternalChildren.IndexOf(_realDragSource) < FixedPositionChildIndex ? 1 : 0) < MouseOverChildIndex)
+							MouseOverChildIndex--;
 						tmpUIE = InternalChildren[FixedPositionChildIndex];
 						InternalChildren.RemoveAt(FixedPositionChildIndex);
 					}

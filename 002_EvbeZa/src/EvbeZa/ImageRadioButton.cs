@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
@@ -10,9 +11,10 @@ namespace EvbeZa
         /// <summary>
         /// Static registry of buttons keyed by GroupName. A button sits under at most one key,
         /// because OnGroupNameChanged removes it from the old key before adding the new one. Empty
-        /// names are never added.
+        /// names are never added. The buttons are held weakly, so a button removed from the UI can
+        /// be collected and its finalizer drops its entry.
         /// </summary>
-        public static Dictionary<string, List<ImageRadioButton>> RadioButtonGroupDic = new Dictionary<string, List<ImageRadioButton>>();
+        public static Dictionary<string, List<WeakReference<ImageRadioButton>>> RadioButtonGroupDic = new Dictionary<string, List<WeakReference<ImageRadioButton>>>();
 
         public static readonly DependencyProperty GroupNameProperty =
             DependencyProperty.Register(
@@ -76,7 +78,7 @@ namespace EvbeZa
         {
             if (!string.IsNullOrEmpty(GroupName) && RadioButtonGroupDic.ContainsKey(GroupName))
             {
-                RadioButtonGroupDic[GroupName].Remove(this);
+                RadioButtonGroupDic[GroupName].RemoveAll(w => !w.TryGetTarget(out var b) || b == this);
                 // Drop the key once its list is empty, so group names that are no longer used do
                 // not pile up.
                 if (RadioButtonGroupDic[GroupName].Count == 0)
@@ -104,7 +106,7 @@ namespace EvbeZa
             // before Add.
             if (RadioButtonGroupDic.ContainsKey(oldValue)) // 若已有舊的分組
             {
-                RadioButtonGroupDic[oldValue].Remove(radioButton); // 將其移除
+                RadioButtonGroupDic[oldValue].RemoveAll(w => w.TryGetTarget(out var b) && b == radioButton); // 將其移除
             }
 
             if (newValue == "") return; // 新的分組為空時，什麼也不做
@@ -113,16 +115,16 @@ namespace EvbeZa
             //若新的分組還沒有登錄的話
             if (!RadioButtonGroupDic.ContainsKey(newValue))
             {
-                RadioButtonGroupDic.Add(newValue, new List<ImageRadioButton>());
+                RadioButtonGroupDic.Add(newValue, new List<WeakReference<ImageRadioButton>>());
             }
 
-            RadioButtonGroupDic[newValue].Add(radioButton);
+            RadioButtonGroupDic[newValue].Add(new WeakReference<ImageRadioButton>(radioButton));
             //若當前按鈕已勾選，且新分組中已有其他勾選的按鈕，則取消當前按鈕的勾選
             if (radioButton.IsChecked == true)
             {
-                foreach (var rb in RadioButtonGroupDic[newValue])
+                foreach (var w in RadioButtonGroupDic[newValue])
                 {
-                    if (rb == d) continue;
+                    if (!w.TryGetTarget(out var rb) || rb == d) continue;
                     if (rb.IsChecked == true)
                     {
                         // This assignment goes through OnIsCheckedChanged and raises Unchecked on
@@ -176,9 +178,9 @@ namespace EvbeZa
             {
                 // Each rb.IsChecked = false runs that button's OnIsCheckedChanged and Unchecked.
                 // This button is skipped so it stays checked.
-                foreach (ImageRadioButton rb in RadioButtonGroupDic[GroupName]) // 取消同分組已登錄的按鈕
+                foreach (var w in RadioButtonGroupDic[GroupName]) // 取消同分組已登錄的按鈕
                 {
-                    if (rb == this) continue;
+                    if (!w.TryGetTarget(out var rb) || rb == this) continue;
                     rb.IsChecked = false;
                 }
             }

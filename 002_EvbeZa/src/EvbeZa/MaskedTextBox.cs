@@ -387,8 +387,8 @@ namespace EvbeZa
                     }
                 }
                 // No part starts after the caret, so the caret lies behind all parts and the last
-                // part is taken as current.
-                if (caretindex == -1)
+                // part is taken as current. A caret before the first part has no current part.
+                if (caretindex == -1 && _mprovider.EditablePartsList.Count > 0 && _mprovider.EditablePartsList[0][0] <= CaretIndex)
                 {
                     caretindex = _mprovider.EditablePartsList.Count - 1;
                 }

@@ -180,7 +180,7 @@ namespace EvbeZa
             if (tc.HeaderType == HeaderTypes.WindowHeader &&
                   !QuariVik.ApplicationSpecific.EditModeSupport.TranslateInfoProvider.ShowKeyword)
             {
-                return curValue.ToUpperInvariant();
+                return curValue?.ToUpperInvariant();
             }
             return curValue;
         }
@@ -208,11 +208,16 @@ namespace EvbeZa
         {
             HeaderType = hType;
             KeywordTitle = text;
-            // The keyword-state subscription is made on Loaded, so keyword toggles only reach this
-            // control once it has been loaded.
+            // The keyword-state subscription is made on Loaded and dropped on Unloaded, so keyword
+            // toggles reach this control only while it is loaded, and the static event does not
+            // keep it alive.
             Loaded += TitleControl_Loaded;
             // Like the old TitleControl, a loaded title follows a change of language.
-            Unloaded += (s, e) => UnsubscribeTranslationChangedNotifier();
+            Unloaded += (s, e) =>
+            {
+                QuariVik.ApplicationSpecific.EditModeSupport.TranslateInfoProvider.ShowKeywordStateChanged -= ShowKeywordStateChanged;
+                UnsubscribeTranslationChangedNotifier();
+            };
             MouseRightButtonUp += TitleControl_MouseRightButtonUp;
         }
 

@@ -92,7 +92,8 @@ namespace EvbeZa
 		{
 			ToothAndButton tab = (ToothAndButton)d;
 			// A non-empty colour key takes precedence over the plain colour for the matching
-			// state. Setting ColorKey then recolours the border through OnColorKeyChanged.
+			// state. Setting ColorKey then recolours the border through OnColorKeyChanged; a key
+			// that is already set raises no change, so the border is recoloured directly as well.
 			if (tab.Selected)
 			{
 				if (string.IsNullOrEmpty(tab.SelectedColorKey))
@@ -102,6 +103,7 @@ namespace EvbeZa
 				else
 				{
 					tab.ColorKey = tab.SelectedColorKey;
+					tab.SetColorKey();
 				}
 			}
 			else
@@ -113,6 +115,7 @@ namespace EvbeZa
 				else
 				{
 					tab.ColorKey = tab.UnselectedColorKey;
+					tab.SetColorKey();
 				}
 			}
 		}
@@ -334,8 +337,10 @@ namespace EvbeZa
         {
 			// The parent selection control is looked up again on every load and dropped on unload.
 			// Connector and display features therefore work only while the button is in the visual
-			// tree.
+			// tree. A number set before the control was known is shown in its display string now.
 			tscontrol = UIHelper.FindVisualParent<ZZToothSelectionControl>(this);
+			if (tscontrol != null)
+				setContent(_ToothSrcNumber);
 		}
 		#endregion
 		#region setColor
@@ -447,7 +452,7 @@ namespace EvbeZa
         private void setContent(int tn)
         {
             // Before the button is loaded there is no parent control, so the raw number is shown.
-            // It is not reformatted once the control is found later.
+            // It is reformatted when the control is found on load.
             if (tscontrol == null)
             {
                 this.Content = tn.ToString();
