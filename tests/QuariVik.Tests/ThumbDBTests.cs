@@ -61,6 +61,23 @@ namespace QuariVik.Tests
 		}
 
 		[Fact]
+		public void BufferOnlyUpdateIsStoredByAPartialWrite()
+		{
+			var db = new ThumbDB(new Size(2, 2), PixelFormat.Format32bppArgb);
+			db.UpdateAdd_ImageInfo("1", 10, 20, 2, 2);
+			db.Update_Buffer("1", Pixels(1));
+			var stream = new MemoryStream();
+			db.Write(stream);
+
+			var loaded = Reload(stream);
+			Assert.Equal(ThumbDB.EUpdateBufferResult.OK, loaded.Update_Buffer("1", Pixels(8)));
+			Assert.True(loaded.IsDirty());
+			Assert.False(loaded.NeedFullWrite);
+			loaded.Write(stream);
+			Assert.Equal(Pixels(8), Reload(stream).GetImageBuffer("1"));
+		}
+
+		[Fact]
 		public void RemoveAllExceptKeepsOnlyTheGivenIdsAndShrinkDropsTheRest()
 		{
 			var db = new ThumbDB(new Size(2, 2), PixelFormat.Format32bppArgb);

@@ -195,8 +195,8 @@ namespace ZZApplicationSpecific
             {
                 foreach (ResourceDictionary d in topDic.MergedDictionaries)
                 {
-                    var s = d.Source.ToString().ToLower();
-                    if (d.Source.ToString().ToLower().EndsWith(MainResourceFileName))
+                    var s = d.Source?.ToString().ToLower();
+                    if (d.Source?.ToString().ToLower().EndsWith(MainResourceFileName) ?? false)
                     {
                         return d;
                     }

@@ -718,9 +718,13 @@ namespace QuariVik.Thumbs
                 }
             }
 
-            // Replacing a buffer does not mark the index changed, so a partial write only stores
-            // it if the info was also added or updated.
+            // Replacing a buffer marks the index changed unless it was added, so a partial write
+            // stores the new data.
             _data[index] = buffer;
+            if (!addedIndexes.Contains(index) && !changedIndexes.Contains(index))
+            {
+                changedIndexes.Add(index);
+            }
             return EUpdateBufferResult.OK;
         }
 

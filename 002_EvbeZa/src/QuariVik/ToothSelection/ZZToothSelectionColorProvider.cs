@@ -21,7 +21,7 @@ namespace QuariVik.ToothSelection
             if (ToothSelectionColors == null)
                 readXml();
 
-            if (!ToothSelectionColors.ContainsKey(ColorKey))
+            if (ColorKey != null && !ToothSelectionColors.ContainsKey(ColorKey))
             {
                 AddUnknownColorKey(ColorKey, text);
             }
@@ -45,7 +45,7 @@ namespace QuariVik.ToothSelection
             for (int i = 0; i < 3; i++)
             {
                 byte c = 0;
-                for (int j = (i) * (k); j < ba.Length - k * (3 - (i + 1)); j++)
+                for (int j = (i) * (k); j < (i == 2 ? ba.Length : (i + 1) * k); j++)
                 {
                     // The byte sum wraps modulo 256. For "abc": R=97, G=98, B=99. For "abcd":
                     // B=99+100, which wraps to 199.

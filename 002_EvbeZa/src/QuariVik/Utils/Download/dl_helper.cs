@@ -152,9 +152,15 @@ namespace QuariVik.Utils.Download
 
 		public static void ClearFinishedDownloads()
 		{
-			// This also removes contexts that are still queued. DownloadNext indexes the
-			// dictionary with each dequeued ID, so clear the queue too, or use ClearDownloads.
-			DownloadsDic.Clear();
+			// Only finished contexts that are not queued again are removed, since DownloadNext
+			// indexes the dictionary with each dequeued ID.
+			lock (DownloadQueueLock)
+			{
+				foreach (var id in DownloadsDic.Where(kv => kv.Value.Finished && !DownloadQueue.Contains(kv.Key)).Select(kv => kv.Key).ToList())
+				{
+					DownloadsDic.Remove(id);
+				}
+			}
 		}
 
 
@@ -168,8 +174,11 @@ namespace QuariVik.Utils.Download
 
 		public static void ClearDownloads()
 		{
-			ClearQueue();
-			DownloadsDic.Clear();
+			lock (DownloadQueueLock)
+			{
+				ClearQueue();
+				DownloadsDic.Clear();
+			}
 		}
 
 		private static void _client_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
