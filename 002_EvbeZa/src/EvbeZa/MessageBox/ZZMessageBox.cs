@@ -380,8 +380,10 @@ namespace EvbeZa.MessageBox
                 {
                     FrameworkElement ownerFrameWorkElement = MessageBoxWindow.Owner.Content as FrameworkElement;
 
-                    left = ownerFrameWorkElement.PointToScreen(new System.Windows.Point(0, 0)).X;
-                    top = ownerFrameWorkElement.PointToScreen(new System.Windows.Point(0, 0)).Y;
+                    // PointToScreen gives device pixels; Left and Top take device-independent units.
+                    System.Windows.Point ownerTopLeft = PresentationSource.FromVisual(ownerFrameWorkElement).CompositionTarget.TransformFromDevice.Transform(ownerFrameWorkElement.PointToScreen(new System.Windows.Point(0, 0)));
+                    left = ownerTopLeft.X;
+                    top = ownerTopLeft.Y;
                     height = ownerFrameWorkElement.ActualHeight;
                     width = ownerFrameWorkElement.ActualWidth;
                 }
