@@ -387,10 +387,18 @@ namespace EvbeZa
                     }
                 }
                 // No part starts after the caret, so the caret lies behind all parts and the last
-                // part is taken as current. A caret before the first part has no current part.
+                // part is taken as current. A caret before the first part has no current part, and
+                // Tab selects the first part.
                 if (caretindex == -1 && _mprovider.EditablePartsList.Count > 0 && _mprovider.EditablePartsList[0][0] <= CaretIndex)
                 {
                     caretindex = _mprovider.EditablePartsList.Count - 1;
+                }
+                else if (caretindex == -1 && _mprovider.EditablePartsList.Count > 0 && !shiftKeyPressed)
+                {
+                    int[] range = _mprovider.EditablePartsList[0];
+                    CaretIndex = range[0];
+                    Select(CaretIndex, range[1] - range[0] + 1);
+                    e.Handled = true;
                 }
                 if (caretindex >= 0 && _mprovider.EditablePartsList.Count > caretindex)
                 {

@@ -13,8 +13,8 @@ namespace EvbeZa.OLD {
 
         /// <summary>
         /// Local mirror of the open state that the click handler flips. It starts false, so the
-        /// constructor sets Clip_Open to false even though the property's registered default is
-        /// true.
+        /// constructor gives Clip_Open the current value false even though the property's
+        /// registered default is true; markup, a binding or a style still replace it.
         /// </summary>
         bool clipOpen = new bool();
 
@@ -146,7 +146,9 @@ namespace EvbeZa.OLD {
         private void ClipSetState(bool open) 
         {
             clipOpen = open;
-            Clip_Open = open;
+            // SetCurrentValue keeps the value source, so a style setter or a binding is neither
+            // outranked nor removed.
+            SetCurrentValue(Clip_OpenProperty, open);
         
         }
 
