@@ -33,43 +33,43 @@ namespace TranslationsLib
 
             // Each file replaced the table, so the keys of every namespace of the language are
             // written into it, with their corrections.
-            foreach (var st_dic in arc[CurrentLanguage])
+            foreach (var namespace_entry in arc[CurrentLanguage])
             {
-                foreach (var trans in st_dic.Value.dic)
+                foreach (var trans in namespace_entry.Value.dic)
                 {
                     ApplicationMethods.Translate[trans.Key] = trans.Value;
                 }
             }
         }
 
-        private static void SerializeDictionary()
+        private static void DeserializeDictionary()
         {
             foreach (var path in Directory.EnumerateDirectories(AbsolutePath))
             {
                 var namespace_dic = new Dictionary<string, TranslationContainer>();
 
-                foreach (var file2 in Directory.EnumerateFiles(path))
+                foreach (var file_path in Directory.EnumerateFiles(path))
                 {
-                    var ns = Path.GetFileNameWithoutExtension(file2);
+                    var ns = Path.GetFileNameWithoutExtension(file_path);
 
                     // File names of the form "prefix-ns" give the namespace "ns". Without a dash
                     // the whole name is used, because LastIndexOf returns -1.
                     var nss = ns.Substring(ns.LastIndexOf("-") + 1);
 
                     // Read returns null on a parse failure, so the next line then throws.
-                    var st = Xml_Serialize.Read<TranslationContainer>(file2);
+                    var container = Xml_Serialize.Read<TranslationContainer>(file_path);
 
-                    st.Namespace = nss;
+                    container.Namespace = nss;
 
-                    st.RefreshDictionary();
+                    container.RefreshDictionary();
 
-                    namespace_dic.Add(nss, st);
+                    namespace_dic.Add(nss, container);
                 }
                 // Drops one trailing character before searching so a trailing backslash is
                 // ignored. With "C:\\Lang\\german" the folder name is "german".
                 var symbolIndex = path.Substring(0, path.Length - 1).LastIndexOf(@"\") + 1;
-                var CurrentLanguage = path.Substring(symbolIndex, path.Length - symbolIndex);
-                arc.Add(CurrentLanguage, namespace_dic);
+                var language = path.Substring(symbolIndex, path.Length - symbolIndex);
+                arc.Add(language, namespace_dic);
             }
         }
 
@@ -86,69 +86,69 @@ namespace TranslationsLib
                 var namespace_dic = new Dictionary<string, TranslationContainer>();
                 var nameSpaceCorrections = new Dictionary<string, TranslationContainer>();
 
-                foreach (var file1 in Directory.GetFiles(directoryPath))
+                foreach (var file_path in Directory.GetFiles(directoryPath))
                 {
-                    var name = Path.GetFileNameWithoutExtension(file1);
+                    var name = Path.GetFileNameWithoutExtension(file_path);
 
                     var ns = name.Substring(name.LastIndexOf("-") + 1, name.Length - name.LastIndexOf("-") - 1);
 
                     // Corrections mirror the language tree: the path segment "Languages" is
                     // swapped for "Corrections", so the base path must contain that word.
-                    var newPath = file1.Replace("Languages", "Corrections");
+                    var correctionPath = file_path.Replace("Languages", "Corrections");
 
-                    TranslationContainer stCorrection = null;
+                    TranslationContainer correctionContainer = null;
 
-                    if (File.Exists(newPath))
+                    if (File.Exists(correctionPath))
                     {
-                        stCorrection = Xml_Serialize.Read<TranslationContainer>(newPath);
+                        correctionContainer = Xml_Serialize.Read<TranslationContainer>(correctionPath);
 
-                        stCorrection.Namespace = ns;
+                        correctionContainer.Namespace = ns;
                     }
 
-                    var st = Xml_Serialize.Read<TranslationContainer>(file1);
+                    var container = Xml_Serialize.Read<TranslationContainer>(file_path);
 
-                    if (stCorrection != null)
+                    if (correctionContainer != null)
                     {
-                        var st_correctMix = new TranslationContainer();
+                        var mixedCorrections = new TranslationContainer();
 
                         // A matching correction is added once per matching base entry, and a
                         // correction absent from the base file once.
-                        foreach (var corrections in stCorrection.Trans_List)
+                        foreach (var correction in correctionContainer.Trans_List)
                         {
-                            foreach (var translation in st.Trans_List)
+                            foreach (var translation in container.Trans_List)
                             {
-                                if (corrections.Keyword == translation.Keyword)
+                                if (correction.Keyword == translation.Keyword)
                                 {
-                                    st_correctMix.Trans_List.Add(corrections);
+                                    mixedCorrections.Trans_List.Add(correction);
 
                                     // Corrections are written into the base list here, and again
                                     // by UpdateTransProvider from the stored mix.
-                                    translation.Text = corrections.Text;
+                                    translation.Text = correction.Text;
                                 }
                             }
 
-                            if (st.Trans_List.FindIndex(x => x.Keyword == corrections.Keyword) == -1)
+                            if (container.Trans_List.FindIndex(x => x.Keyword == correction.Keyword) == -1)
                             {
-                                st_correctMix.Trans_List.Add(corrections);
+                                mixedCorrections.Trans_List.Add(correction);
                             }
                         }
-                        nameSpaceCorrections.Add(ns, st_correctMix);
+                        nameSpaceCorrections.Add(ns, mixedCorrections);
                     }
 
-                    st.Namespace = ns;
+                    container.Namespace = ns;
 
-                    st.RefreshDictionary();
+                    container.RefreshDictionary();
 
-                    namespace_dic.Add(ns, st);
+                    namespace_dic.Add(ns, container);
                 }
 
                 var symbolIndex = directoryPath.Substring(0, directoryPath.Length - 1).LastIndexOf(@"\") + 1;
-                var CurrentLanguage = directoryPath.Substring(symbolIndex, directoryPath.Length - symbolIndex);
-                arc.Add(CurrentLanguage, namespace_dic);
+                var language = directoryPath.Substring(symbolIndex, directoryPath.Length - symbolIndex);
+                arc.Add(language, namespace_dic);
 
                 if (nameSpaceCorrections.Count != 0)
                 {
-                    dicCorrections.Add(CurrentLanguage, nameSpaceCorrections);
+                    dicCorrections.Add(language, nameSpaceCorrections);
                 }
             }
 
@@ -163,7 +163,7 @@ namespace TranslationsLib
         {
             UseFallBackLanguage = false;
 
-            SerializeDictionary();
+            DeserializeDictionary();
 
             UpdateTransProvider();
 
@@ -180,7 +180,7 @@ namespace TranslationsLib
             // only if that folder was loaded, otherwise the default stays.
             FallBackLanguage = LANGUAGE_FALLBACK;
 
-            SerializeDictionary();
+            DeserializeDictionary();
 
             if (!string.IsNullOrEmpty(fallBackLanguage))
             {
@@ -225,14 +225,14 @@ namespace TranslationsLib
             UpdateSpecialButtons();
 
             // A null key notifies subscribers that all texts changed.
-            TranslationChangedNotifier.NotifySubscribers((string)null);
+            TranslationChangedNotifier.NotifySubscribers(null);
         }
 
         public static void UpdateTransProvider()
         {
             // The new provider becomes Instance immediately through its constructor, before any
             // namespaces are added.
-            var transPr = new TransProvider(CurrentLanguage);
+            var provider = new TransProvider(CurrentLanguage);
 
             for (int i = 0; i < arc[CurrentLanguage].Count; i++)
             {
@@ -245,16 +245,16 @@ namespace TranslationsLib
                 {
                     if (dicCorrections[CurrentLanguage].Keys.Contains(keyVal.Key))
                     {
-                        foreach (var corrections in dicCorrections[CurrentLanguage][keyVal.Key].Trans_List)
+                        foreach (var correction in dicCorrections[CurrentLanguage][keyVal.Key].Trans_List)
                         {
-                            var stIndex = keyVal.Value.Trans_List.FindIndex(x => x.Keyword == corrections.Keyword);
-                            if (stIndex == -1)
+                            var translationIndex = keyVal.Value.Trans_List.FindIndex(x => x.Keyword == correction.Keyword);
+                            if (translationIndex == -1)
                             {
-                                keyVal.Value.Trans_List.Add(new Translation() { Keyword = corrections.Keyword, Text = corrections.Text });
+                                keyVal.Value.Trans_List.Add(new Translation() { Keyword = correction.Keyword, Text = correction.Text });
                             }
                             else
                             {
-                                keyVal.Value.Trans_List[stIndex].Text = corrections.Text;
+                                keyVal.Value.Trans_List[translationIndex].Text = correction.Text;
                             }
                         }
                     }
@@ -262,7 +262,7 @@ namespace TranslationsLib
 
                 keyVal.Value.RefreshDictionary();
 
-                transPr.Add(keyVal.Key, keyVal.Value);
+                provider.Add(keyVal.Key, keyVal.Value);
             }
             if (dicCorrections.Keys.Contains(CurrentLanguage))
             {
@@ -274,26 +274,26 @@ namespace TranslationsLib
                     // stored in arc.
                     if (!arc[CurrentLanguage].Keys.Contains(key))
                     {
-                        var st = new TranslationContainer() { Namespace = key };
+                        var container = new TranslationContainer() { Namespace = key };
 
-                        foreach (var corrections in dicCorrections[CurrentLanguage][key].Trans_List)
+                        foreach (var correction in dicCorrections[CurrentLanguage][key].Trans_List)
                         {
-                            st.Trans_List.Add(new Translation() { Keyword = corrections.Keyword, Text = corrections.Text });
+                            container.Trans_List.Add(new Translation() { Keyword = correction.Keyword, Text = correction.Text });
                         }
 
-                        st.RefreshDictionary();
+                        container.RefreshDictionary();
 
-                        arc[CurrentLanguage].Add(key, st);
+                        arc[CurrentLanguage].Add(key, container);
 
-                        transPr.Add(key, st);
+                        provider.Add(key, container);
                     }
                 }
             }
 
-            // UpdateAll reads TransProvider.Instance, which already points at transPr, the
+            // UpdateAll reads TransProvider.Instance, which already points at provider, the
             // instance the constructor set.
             TransService.UpdateAll();
-            TransProvider.Instance = transPr;
+            TransProvider.Instance = provider;
         }
 
         public static bool TryGetFallBackValue(string key, out string result)
@@ -302,13 +302,13 @@ namespace TranslationsLib
 
             if (string.IsNullOrEmpty(key)) { return false; }
 
-            Dictionary<string, TranslationContainer> dicVal;
+            Dictionary<string, TranslationContainer> namespaces;
 
             // Every namespace of the fallback language is searched; the first that holds the key
             // wins.
-            if (arc.TryGetValue(FallBackLanguage, out dicVal))
+            if (arc.TryGetValue(FallBackLanguage, out namespaces))
             {
-                foreach (var translationContainer in dicVal.Values)
+                foreach (var translationContainer in namespaces.Values)
                 {
                     if (translationContainer.dic.TryGetValue(key, out result)) { break; }
                 }
@@ -320,47 +320,44 @@ namespace TranslationsLib
         }
 
         /// <summary>
-        /// Finds the namespace holding SetKeyword in the default language. If la lacks that
+        /// Finds the namespace holding keyword in the default language. If language lacks that
         /// namespace, it adds a placeholder correction for it, then rebuilds the provider. If the
-        /// keyword is unknown, Setns is returned unchanged.
+        /// keyword is unknown, nameSpace is returned unchanged.
         /// </summary>
-        internal static string GetNewNamespace(string la, string Setns, string SetKeyword)
+        internal static string GetNewNamespace(string language, string nameSpace, string keyword)
         {
-            var fallBackLanguage = LANGUAGE_FALLBACK;
-
             // break leaves only the inner loop; later namespaces are still scanned.
-            foreach (var ns in arc[fallBackLanguage].Keys)
+            foreach (var ns in arc[LANGUAGE_FALLBACK].Keys)
             {
-                foreach (var trans in arc[fallBackLanguage][ns].Trans_List)
+                foreach (var trans in arc[LANGUAGE_FALLBACK][ns].Trans_List)
                 {
-                    if (trans.Keyword == SetKeyword)
+                    if (trans.Keyword == keyword)
                     {
-                        Setns = ns;
+                        nameSpace = ns;
 
-                        if (arc[la].Keys.Contains(Setns)) { break; }
+                        if (arc[language].Keys.Contains(nameSpace)) { break; }
 
-                        if (!dicCorrections.Keys.Contains(la))
+                        if (!dicCorrections.Keys.Contains(language))
                         {
-                            var nameSpaceCorrections = new Dictionary<string, TranslationContainer>();
-                            dicCorrections.Add(la, nameSpaceCorrections);
+                            dicCorrections.Add(language, new Dictionary<string, TranslationContainer>());
                         }
 
-                        if (dicCorrections[la].Keys.Contains(Setns)) { break; }
+                        if (dicCorrections[language].Keys.Contains(nameSpace)) { break; }
 
-                        var st = new TranslationContainer()
+                        var container = new TranslationContainer()
                         {
                             Trans_List = new List<Translation>()
                         };
-                        st.Trans_List.Add(new Translation() { Keyword = SetKeyword, Text = "No Translation" });
-                        st.RefreshDictionary();
-                        st.Namespace = Setns;
-                        dicCorrections[la].Add(Setns, st);
+                        container.Trans_List.Add(new Translation() { Keyword = keyword, Text = "No Translation" });
+                        container.RefreshDictionary();
+                        container.Namespace = nameSpace;
+                        dicCorrections[language].Add(nameSpace, container);
                         break;
                     }
                 }
             }
             UpdateTransProvider();
-            return Setns;
+            return nameSpace;
         }
     }
 }
