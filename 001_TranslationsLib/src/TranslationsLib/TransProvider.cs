@@ -30,11 +30,11 @@ namespace TranslationsLib
             if (string.IsNullOrEmpty(key)) { return false; }
 
             var nameSpace = GetNamespace(key);
-            TranslationContainer dicVal;
+            TranslationContainer container;
 
             // If no container holds the key, GetNamespace returns the sentinel string, which is
             // not a namespace key here, so result stays null.
-            if (TryGetValue(nameSpace, out dicVal)) { dicVal.dic.TryGetValue(key, out result); }
+            if (TryGetValue(nameSpace, out container)) { container.dic.TryGetValue(key, out result); }
 
             if (string.IsNullOrEmpty(result) && Dictionary_Updater.UseFallBackLanguage)
             {
@@ -81,8 +81,8 @@ namespace TranslationsLib
 
                 var nameSpace = GetNamespace(key);
                 string outVal = "No Namespace Included";
-                TranslationContainer dicVal;
-                if (TryGetValue(nameSpace, out dicVal)) { dicVal.dic.TryGetValue(key, out outVal); }
+                TranslationContainer container;
+                if (TryGetValue(nameSpace, out container)) { container.dic.TryGetValue(key, out outVal); }
                 if (string.IsNullOrEmpty(outVal) || outVal == "No Namespace Included")
                 {
                     if (Dictionary_Updater.UseFallBackLanguage)

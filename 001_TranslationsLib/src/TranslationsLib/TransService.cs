@@ -95,15 +95,15 @@ namespace TranslationsLib
         private static Type GetNearestParent(Type type)
         {
             if (type.BaseType == null) { return type; }
-            bool flag = false;
+            bool listed = false;
             foreach (var item in PropertyDic.Keys)
             {
                 if (item == type.BaseType)
                 {
-                    flag = true;
+                    listed = true;
                 }
             }
-            if (!flag)
+            if (!listed)
             {
                 type = GetNearestParent(type.BaseType);
             }
@@ -116,15 +116,15 @@ namespace TranslationsLib
 
         private static Type GetNearestType(Type type)
         {
-            bool flag = false;
+            bool listed = false;
             foreach (var item in PropertyDic.Keys)
             {
                 if (item == type)
                 {
-                    flag = true;
+                    listed = true;
                 }
             }
-            if (!flag)
+            if (!listed)
             {
                 type = GetNearestParent(type);
             }
