@@ -46,7 +46,6 @@ namespace TranslationsLib
         {
             var ser = new XmlSerializer(typeof(T));
 
-            T t;
             try
             {
                 XmlReaderSettings settings = new XmlReaderSettings()
@@ -56,16 +55,12 @@ namespace TranslationsLib
                 };
                 using (var xr = XmlReader.Create(fpath, settings))
                 {
-                    t = (T)ser.Deserialize(xr);
-
-                    return t;
+                    return (T)ser.Deserialize(xr);
                 }
             }
             catch (Exception)
             {
-                t = default(T);
-
-                return t;
+                return default(T);
             }
         }
     }
