@@ -50,20 +50,20 @@ namespace TranslationsLib
 
                 foreach (var file_path in Directory.EnumerateFiles(path))
                 {
-                    var ns = Path.GetFileNameWithoutExtension(file_path);
+                    var name = Path.GetFileNameWithoutExtension(file_path);
 
                     // File names of the form "prefix-ns" give the namespace "ns". Without a dash
                     // the whole name is used, because LastIndexOf returns -1.
-                    var nss = ns.Substring(ns.LastIndexOf("-") + 1);
+                    var ns = name.Substring(name.LastIndexOf("-") + 1);
 
                     // Read returns null on a parse failure, so the next line then throws.
                     var container = Xml_Serialize.Read<TranslationContainer>(file_path);
 
-                    container.Namespace = nss;
+                    container.Namespace = ns;
 
                     container.RefreshDictionary();
 
-                    namespace_dic.Add(nss, container);
+                    namespace_dic.Add(ns, container);
                 }
                 // Drops one trailing character before searching so a trailing backslash is
                 // ignored. With "C:\\Lang\\german" the folder name is "german".
