@@ -220,7 +220,7 @@ namespace EvbeZa.Advanced
         {
             // This returns true only when GetFileName or GetDirectoryName throws
             // ArgumentException. A null or empty path returns false.
-            bool brc = false;
+            bool hasInvalidChars = false;
             if (!String.IsNullOrEmpty(path))
             {
                 try
@@ -230,10 +230,10 @@ namespace EvbeZa.Advanced
                 }
                 catch (ArgumentException)
                 {
-                    brc = true;
+                    hasInvalidChars = true;
                 }
             }
-            return (brc);
+            return (hasInvalidChars);
         }
 
         /// <summary>
