@@ -237,8 +237,8 @@ namespace EvbeZa{
 				// instances wired to its own contexts.
 				NotificationButtonPanel.Children.Clear();
 				if(_Notification.Buttons!=null){
-					foreach(var ce in _Notification.Buttons){
-						var btn=ce.CreateButton();
+					foreach(var buttonContext in _Notification.Buttons){
+						var btn=buttonContext.CreateButton();
 						btn.Margin=new Thickness(2.5);
 						NotificationButtonPanel.Children.Add(btn);
 					}
@@ -340,8 +340,8 @@ namespace EvbeZa{
 		}
 
 		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-		private void raisePropChanged([CallerMemberName] string propnm=null){
-			PropertyChanged?.Invoke(this,new System.ComponentModel.PropertyChangedEventArgs(propnm));
+		private void raisePropChanged([CallerMemberName] string propertyName=null){
+			PropertyChanged?.Invoke(this,new System.ComponentModel.PropertyChangedEventArgs(propertyName));
 		}
 	}
 }
