@@ -114,13 +114,13 @@ namespace EvbeZa{
 		/// 0 gives 0 instead of dividing by zero.
 		/// </summary>
 		public int GetPercentage(){
-			var mx=_MaxProgress==null ? 100 : _MaxProgress.Value;
-			if(mx==0) return 0;
+			var maxProgress=_MaxProgress==null ? 100 : _MaxProgress.Value;
+			if(maxProgress==0) return 0;
 
-			var d=((double)_Progress)/mx;
-			if(d>1) d=1;
+			var fraction=((double)_Progress)/maxProgress;
+			if(fraction>1) fraction=1;
 
-			return ((int)Math.Floor(d*100));
+			return ((int)Math.Floor(fraction*100));
 		}
 		public bool GetIsIndeterminate(){
 			return GetProgressMode()==EProgressMode.Indeterminate;
