@@ -71,14 +71,14 @@ namespace EvbeZa{
 		/// not in the list gives -1.
 		/// </summary>
 		public void ButtonClicked(ButtonContext bcontext){
-			var res=-1;
+			var clickedIndex=-1;
 			for(int i=0;i<Buttons.Length;i++){
 				if(Buttons[i]==bcontext){
-					res=i;
+					clickedIndex=i;
 					break;
 				}
 			}
-			this.Result=bcontext.CustomResult.HasValue ? bcontext.CustomResult.Value : res;
+			this.Result=bcontext.CustomResult.HasValue ? bcontext.CustomResult.Value : clickedIndex;
 		}
 
 		public void RaiseDismiss(){
@@ -187,28 +187,24 @@ namespace EvbeZa{
 
 
 		public static ButtonContext CreateApplyButtonNoText(Action action){
-			var btn=new ButtonContext(
+			return new ButtonContext(
 				"","","Accept.Icon",action
 				);
-			return btn;
 		}
 		public static ButtonContext CreateCancelButtonNoText(Action action){
-			var btn=new ButtonContext(
+			return new ButtonContext(
 				"","","Cancel.Icon",action
 				);
-			return btn;
 		}
 		public static ButtonContext CreateContinueButtonNoText(Action action){
-			var btn=new ButtonContext(
+			return new ButtonContext(
 				"","","ArrowNext.Icon",action
 				);
-			return btn;
 		}
 		public static ButtonContext CreateRetryButtonNoText(Action action){
-			var btn=new ButtonContext(
+			return new ButtonContext(
 				"","","Retry.Icon",action
 				);
-			return btn;
 		}
 	}
 }
