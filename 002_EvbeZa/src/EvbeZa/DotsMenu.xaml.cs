@@ -45,10 +45,10 @@ namespace EvbeZa
         /// <summary>
         /// CallerMemberName fills in the calling property's name, for example "IsMenuOpen".
         /// </summary>
-        void OnPropertyChanged([CallerMemberName]string propnm = null) => Notify(propnm);
-        void Notify(string nm)
+        void OnPropertyChanged([CallerMemberName]string propertyName = null) => Notify(propertyName);
+        void Notify(string propertyName)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nm));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -116,7 +116,7 @@ namespace EvbeZa
             {
                 // The handler is detached from the old collection first, so items added there
                 // later are no longer hooked.
-                rmCollectionChangedHandler();
+                removeCollectionChangedHandler();
                 _MenuItems = value;
                 addCollectionChangedHandler();
                 OnPropertyChanged();
@@ -128,24 +128,24 @@ namespace EvbeZa
         {
             // Removing first keeps the handler from being attached twice. Removing a handler that
             // was never added does nothing.
-            rmCollectionChangedHandler();
+            removeCollectionChangedHandler();
             if (MenuItems != null)
-                this.MenuItems.CollectionChanged += new NotifyCollectionChangedEventHandler(MenuItems_CollectionChanged1);
+                this.MenuItems.CollectionChanged += new NotifyCollectionChangedEventHandler(MenuItems_CollectionChanged);
         }
 
-        void rmCollectionChangedHandler()
+        void removeCollectionChangedHandler()
         {
             if (MenuItems != null)
-                this.MenuItems.CollectionChanged -= new NotifyCollectionChangedEventHandler(MenuItems_CollectionChanged1);
+                this.MenuItems.CollectionChanged -= new NotifyCollectionChangedEventHandler(MenuItems_CollectionChanged);
         }
 
-        void rmCollectionChangedHandler(ObservableCollection<System.Windows.Controls.MenuItem> coll)
+        void removeCollectionChangedHandler(ObservableCollection<System.Windows.Controls.MenuItem> coll)
         {
             if (coll != null)
-                coll.CollectionChanged -= new NotifyCollectionChangedEventHandler(MenuItems_CollectionChanged1);
+                coll.CollectionChanged -= new NotifyCollectionChangedEventHandler(MenuItems_CollectionChanged);
         }
 
-        void MenuItems_CollectionChanged1(object sender, NotifyCollectionChangedEventArgs e)
+        void MenuItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (_TranslateMenuItemHeader)
             {
