@@ -235,7 +235,7 @@ namespace EvbeZa.MessageBox
                 return Math.Abs(buttonsPerRow);
             }
 
-            Boolean twoButtonsInOneRow = false;
+            Boolean anyTextTrimmed = false;
 
             foreach (var ibutton in DefinedButtons)
             {
@@ -245,15 +245,15 @@ namespace EvbeZa.MessageBox
                 ibutton.Arrange(new Rect(ibutton.DesiredSize));
                 ibutton.UpdateLayout();
 
-                Boolean _hrs, _vrs;
-                twoButtonsInOneRow = ibutton.IsTextTrimmed(out _hrs, out _vrs) | twoButtonsInOneRow;
+                Boolean horizontallyTrimmed, verticallyTrimmed;
+                anyTextTrimmed = ibutton.IsTextTrimmed(out horizontallyTrimmed, out verticallyTrimmed) | anyTextTrimmed;
 
-                if (twoButtonsInOneRow == true) { break; }
+                if (anyTextTrimmed == true) { break; }
             }
 
             // The result is inverted: if any button's text is trimmed at the trial size, one
             // button per row is used, otherwise two.
-            return twoButtonsInOneRow ? 1 : 2;
+            return anyTextTrimmed ? 1 : 2;
         }
 
         static SolidColorBrush DefaultForeground = Brushes.White;
@@ -274,13 +274,13 @@ namespace EvbeZa.MessageBox
            
             // If the resource is missing, the banner falls back to black at alpha 210, which is
             // about 82 percent opaque.
-            Brush representationBrush = resourceprovider.TryFindResource(BANNER_BACKGROUND_BRUSH) as Brush;
-            if (representationBrush == null)
+            Brush bannerBrush = resourceprovider.TryFindResource(BANNER_BACKGROUND_BRUSH) as Brush;
+            if (bannerBrush == null)
             {
-                representationBrush = new SolidColorBrush(Color.FromArgb(210, 0, 0, 0));
+                bannerBrush = new SolidColorBrush(Color.FromArgb(210, 0, 0, 0));
             }
 
-            MessageBoxWindowRoot.Background = representationBrush;
+            MessageBoxWindowRoot.Background = bannerBrush;
             MessageBoxWindowRoot.Children.Add(MessageBoxRootGrid);
 
             if (isProgress)
@@ -515,9 +515,9 @@ namespace EvbeZa.MessageBox
                 boxWindow.Close();
             }
 
-            if (hiddenW != null)
+            if (hiddenWindow != null)
             {
-                hiddenW.Close();
+                hiddenWindow.Close();
             }
 
             if (sender == progressWindow)
@@ -527,7 +527,7 @@ namespace EvbeZa.MessageBox
         }
 
 
-        private static ZZMessageBoxButton[] getFlagsForButtonsCreation(ZZMessageBoxButton @enum)
+        private static ZZMessageBoxButton[] getFlagsForButtonsCreation(ZZMessageBoxButton combinedButtons)
         {
             List<ZZMessageBoxButton> flags = new List<ZZMessageBoxButton>();
 
@@ -536,7 +536,7 @@ namespace EvbeZa.MessageBox
                 int mask = 1 << bit;
                 // A combined flag value is split into its single defined bits. Bits that do not
                 // map to a named member are dropped.
-                if ((((int)@enum) & mask) != 0 && Enum.IsDefined(typeof(ZZMessageBoxButton), mask))
+                if ((((int)combinedButtons) & mask) != 0 && Enum.IsDefined(typeof(ZZMessageBoxButton), mask))
                 {
                     ZZMessageBoxButton flag = (ZZMessageBoxButton)mask;
                     flags.Add(flag);
@@ -561,13 +561,13 @@ namespace EvbeZa.MessageBox
                     if (button is ZZMessageBoxButton)
                     {
                         ZZMessageBoxButton realButton = (ZZMessageBoxButton)button;
-                        System.Array arr = getFlagsForButtonsCreation(realButton);
+                        System.Array flags = getFlagsForButtonsCreation(realButton);
                         // With a single flag, the value is passed through unchanged, so an
                         // undefined value reaches the default case in CreateDefaultButtons and
                         // throws.
-                        if (arr != null && arr.Length > 1)
+                        if (flags != null && flags.Length > 1)
                         {
-                            foreach (ZZMessageBoxButton flag in arr)
+                            foreach (ZZMessageBoxButton flag in flags)
                             {
                                 CreateDefaultButtons(flag);
                             }
@@ -625,18 +625,18 @@ namespace EvbeZa.MessageBox
             }
         }
 
-        private static void CreateZZCustomButtons(ZZCustomButton cb, int index)
+        private static void CreateZZCustomButtons(ZZCustomButton customButton, int index)
         {
             ImageButton button = new ImageButton();
 
-            if (!(string.IsNullOrEmpty(cb.Icon)))
+            if (!(string.IsNullOrEmpty(customButton.Icon)))
             {
-                button.KeywordIcon = cb.Icon;
+                button.KeywordIcon = customButton.Icon;
             }
-            button.KeywordText = cb.MainText;
-            button.KeywordDescription = cb.SubText;
+            button.KeywordText = customButton.MainText;
+            button.KeywordDescription = customButton.SubText;
 
-            if (cb.HiddenFromUser)
+            if (customButton.HiddenFromUser)
             {
                 button.Visibility = System.Windows.Visibility.Collapsed;
             }
@@ -644,7 +644,7 @@ namespace EvbeZa.MessageBox
             {
                 button.Visibility = System.Windows.Visibility.Visible;
             }
-            button.IsEnabled = cb.IsEnabled;
+            button.IsEnabled = customButton.IsEnabled;
 
             button.Tag = new ZZMessageBoxResult(SimpleResult.ZZCustomButton, index);
 
@@ -653,14 +653,14 @@ namespace EvbeZa.MessageBox
             button.Click += GetResultFromClickedButton;
         }
 
-        private static void CreateDefaultButtons(ZZMessageBoxButton b)
+        private static void CreateDefaultButtons(ZZMessageBoxButton button)
         {
             ImageButton newButton;
             String text;
             FrameworkElement icon;
             SimpleResult result;
 
-            switch (b)
+            switch (button)
             {
                 case ZZMessageBoxButton.OK:
                     icon = getIcon("Accept.Icon");
@@ -704,7 +704,7 @@ namespace EvbeZa.MessageBox
                     result = SimpleResult.No;
                     break;
                 default:
-                    throw new NotImplementedException("Button is not implemented: " + b.ToString());
+                    throw new NotImplementedException("Button is not implemented: " + button.ToString());
             }
 
             newButton = new ImageButton
@@ -722,9 +722,9 @@ namespace EvbeZa.MessageBox
 
         }
 
-        private static FrameworkElement getIcon(String resnm)
+        private static FrameworkElement getIcon(String resourceName)
         {
-            return QuariVik.Utils.ResManager.getIconFromStream(QuariVik.Utils.ResManager.getIconStreamFromResources(resnm));
+            return QuariVik.Utils.ResManager.getIconFromStream(QuariVik.Utils.ResManager.getIconStreamFromResources(resourceName));
         }
 
         private static void GetResultFromClickedButton(object sender, RoutedEventArgs e)
@@ -740,8 +740,8 @@ namespace EvbeZa.MessageBox
             try
             {
                 WindowInteropHelper interopHelper = new WindowInteropHelper(MessageBoxWindow);
-                var ptr = interopHelper.EnsureHandle();
-                CallNextHookEx(ptr, (int)0x10, IntPtr.Zero, IntPtr.Zero);
+                var windowHandle = interopHelper.EnsureHandle();
+                CallNextHookEx(windowHandle, 0x10, IntPtr.Zero, IntPtr.Zero);
             }
             catch
             {
@@ -752,7 +752,7 @@ namespace EvbeZa.MessageBox
         [DllImport("user32.dll")]
         public static extern IntPtr CallNextHookEx(IntPtr hookPtr, int nCode, IntPtr wordParam, IntPtr longParam);
 
-        static Window hiddenW = null;
+        static Window hiddenWindow = null;
         static Window boxWindow = null;
 
         private static void CreateInterfaceAndAlignButtons(Settings settings)
@@ -765,13 +765,13 @@ namespace EvbeZa.MessageBox
         private static void AlignButtons(Settings settings)
         {
 
-            double butInRow = settings.ButtonsPerRow;
+            double buttonsPerRow = settings.ButtonsPerRow;
 
             // A value of 0 means automatic. It is treated as one per row here so that the division
             // and the modulo below stay valid.
-            if (butInRow == 0)
+            if (buttonsPerRow == 0)
             {
-                butInRow = 1;
+                buttonsPerRow = 1;
             }
 
             if (DefinedButtons != null)
@@ -780,27 +780,27 @@ namespace EvbeZa.MessageBox
                 double ButtonFontSize = 8;
                 double ButtonDescriptionFontSize = 8;
 
-                double tm = 20;
+                double topMargin = 20;
 
                 double marginLeft = 0; double marginRight = 0;
 
-                if (butInRow != 0)
+                if (buttonsPerRow != 0)
                 {
-                    for (int i = 0; i < butInRow; i++)
+                    for (int i = 0; i < buttonsPerRow; i++)
                     {
                         MessageBoxButtonsGrid.ColumnDefinitions.Add(new ColumnDefinition());
                     }
 
-                    // Whole rows come from Count / butInRow, so with 3 buttons and 2 per row only
+                    // Whole rows come from Count / buttonsPerRow, so with 3 buttons and 2 per row only
                     // 1.5 rounds up to 2 passes of this loop, creating two rows.
-                    for (int c = 0; c < DefinedButtons.Count / butInRow; c++)
+                    for (int c = 0; c < DefinedButtons.Count / buttonsPerRow; c++)
                     {
                         MessageBoxButtonsGrid.RowDefinitions.Add(new RowDefinition());
                     }
                 }
 
-                double numInRowCounter = 0;
-                int rowCounter = 0;
+                double columnIndex = 0;
+                int rowIndex = 0;
 
                 try
                 {
@@ -831,26 +831,26 @@ namespace EvbeZa.MessageBox
                     // Subtracting 1E-10 before truncating keeps the last button of a full row in
                     // that row. For example, with 2 per row, pos 2 gives 0.9999999999, which
                     // truncates to row 0, and pos 3 gives row 1.
-                    rowCounter = Convert.ToInt32(Math.Truncate((pos / butInRow) - 1E-10));
-                    numInRowCounter = Convert.ToInt32((pos - 1) % butInRow);
+                    rowIndex = Convert.ToInt32(Math.Truncate((pos / buttonsPerRow) - 1E-10));
+                    columnIndex = Convert.ToInt32((pos - 1) % buttonsPerRow);
 
-                    marginLeft = numInRowCounter > 0 && butInRow > 1 ? 10 : 0;
+                    marginLeft = columnIndex > 0 && buttonsPerRow > 1 ? 10 : 0;
 
-                    marginRight = numInRowCounter < butInRow - 1 && butInRow > 1 ? 10 : 0;
+                    marginRight = columnIndex < buttonsPerRow - 1 && buttonsPerRow > 1 ? 10 : 0;
 
-                    button.Margin = new Thickness(marginLeft, tm, marginRight, 0);
+                    button.Margin = new Thickness(marginLeft, topMargin, marginRight, 0);
                     MessageBoxButtonsGrid.Children.Add(button);
-                    Grid.SetColumn(button, Convert.ToInt32(numInRowCounter));
-                    Grid.SetRow(button, rowCounter);
+                    Grid.SetColumn(button, Convert.ToInt32(columnIndex));
+                    Grid.SetRow(button, rowIndex);
 
 
                     // A lone button left over in the final row of a multi-column layout spans
                     // every column with no side margins. For example, with 3 buttons and 2 per
                     // row, the third button spans both columns of row 1.
-                    if (butInRow > 1 && numInRowCounter == 0 && pos == DefinedButtons.Count)
+                    if (buttonsPerRow > 1 && columnIndex == 0 && pos == DefinedButtons.Count)
                     {
-                        button.Margin = new Thickness(0, tm, 0, 0);
-                        Grid.SetColumnSpan(button, Convert.ToInt32(butInRow));
+                        button.Margin = new Thickness(0, topMargin, 0, 0);
+                        Grid.SetColumnSpan(button, Convert.ToInt32(buttonsPerRow));
                     }
                 }
             }
@@ -876,17 +876,17 @@ namespace EvbeZa.MessageBox
 
 
 
-            int btmMargin = 45;
+            int bottomMargin = 45;
 
             // With no buttons and no subtitle, the bottom margin shrinks from 45 to 20.
             if ((DefinedButtons == null || DefinedButtons.Count < 1) && string.IsNullOrEmpty(SubTitle))
             {
-                btmMargin = 20;
+                bottomMargin = 20;
             }
 
             MessageBoxRootGrid = new Grid
             {
-                Margin = new Thickness(0, 37, 0, btmMargin),
+                Margin = new Thickness(0, 37, 0, bottomMargin),
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                 UseLayoutRounding = true,
                 MaxWidth = 620,
