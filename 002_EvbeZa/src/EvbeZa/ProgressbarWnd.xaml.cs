@@ -11,7 +11,7 @@ namespace EvbeZa
     /// </summary>
     public partial class ProgressbarWnd : ZZWindow
     {
-        IProgressContext _progresscontent;
+        IProgressContext _progressContext;
         bool _showAbortButton;
         string _abortTitle;
         string _abortSubTitle;
@@ -27,7 +27,7 @@ namespace EvbeZa
             InitializeComponent();
             _abortTitle = abortTitle;
             _abortSubTitle = abortSubTitle;
-            _progresscontent = progresscontent;
+            _progressContext = progresscontent;
             _showAbortButton = showAbortButton;
             // Keeps an owner that is already set and otherwise uses the main window;
             // Window_SourceInitialized sets the main window again later.
@@ -53,37 +53,37 @@ namespace EvbeZa
             this.Width = Application.Current.MainWindow.ActualWidth;
             this.Left= Application.Current.MainWindow?.Left ?? 0;
 
-            if (_progresscontent  != null)
+            if (_progressContext  != null)
             {
                 // Subscribed on Loaded, not in the constructor. The first UpdateView shows the
                 // current state at once and closes the window right away if the task is already
                 // over.
-                _progresscontent.Update_Event += _progresscontent_Update_Event;
+                _progressContext.Update_Event += _progressContext_Update_Event;
                 UpdateView();
             }
         }
 
-        private void _progresscontent_Update_Event(object sender, EventArgs e)
+        private void _progressContext_Update_Event(object sender, EventArgs e)
         {
             UpdateView();
         }
 
         private void UpdateView()
         {
-            this.ProgressBar.Value = _progresscontent.GetPercentage();
-            this.Title.Text = _progresscontent.GetHeader();
-            this.SubInfoText.Text = _progresscontent.GetSubMessage();
-            this.InfoText.Text = _progresscontent.GetMessage();
+            this.ProgressBar.Value = _progressContext.GetPercentage();
+            this.Title.Text = _progressContext.GetHeader();
+            this.SubInfoText.Text = _progressContext.GetSubMessage();
+            this.InfoText.Text = _progressContext.GetMessage();
 
-            this.ProgressBar.IsIndeterminate = _progresscontent.GetIsIndeterminate();
-            this.Title.Visibility = string.IsNullOrEmpty(_progresscontent.GetHeader()) ? Visibility.Collapsed : Visibility.Visible;
-            this.SubInfoText.Visibility = string.IsNullOrEmpty(_progresscontent.GetSubMessage()) ? Visibility.Collapsed : Visibility.Visible;
-            this.InfoText.Visibility = string.IsNullOrEmpty(_progresscontent.GetMessage()) ? Visibility.Collapsed : Visibility.Visible;
+            this.ProgressBar.IsIndeterminate = _progressContext.GetIsIndeterminate();
+            this.Title.Visibility = string.IsNullOrEmpty(_progressContext.GetHeader()) ? Visibility.Collapsed : Visibility.Visible;
+            this.SubInfoText.Visibility = string.IsNullOrEmpty(_progressContext.GetSubMessage()) ? Visibility.Collapsed : Visibility.Visible;
+            this.InfoText.Visibility = string.IsNullOrEmpty(_progressContext.GetMessage()) ? Visibility.Collapsed : Visibility.Visible;
 
             if (CloseWhenDone == true)
             {
                 // Either an abort or a task that is no longer in progress ends the dialog.
-                if (_progresscontent.WasAborted() == true || _progresscontent.GetInProgress()==false)
+                if (_progressContext.WasAborted() == true || _progressContext.GetInProgress()==false)
                 {
                     CloseDialog();
                 }
@@ -94,10 +94,10 @@ namespace EvbeZa
 
         private void CloseDialog()
         {
-            if (_progresscontent != null)
+            if (_progressContext != null)
             {
                 // Unsubscribing first keeps later progress updates from touching a closed window.
-                _progresscontent.Update_Event -= _progresscontent_Update_Event;
+                _progressContext.Update_Event -= _progressContext_Update_Event;
             }
             this.PreventClosing = false;
             this.Close();
@@ -107,12 +107,12 @@ namespace EvbeZa
         {
             if(ZZMessageBox.Show(_abortTitle,_abortSubTitle,true, ZZMessageBoxButton.OKCancel).GetSimpleResult()== SimpleResult.OK)
             {
-                _progresscontent.Abort();
+                _progressContext.Abort();
 
             }
             // Checked whatever the answer was, so a task aborted elsewhere also closes here, even
             // when CloseWhenDone is false. Cancel on a running task keeps the window open.
-            if(_progresscontent.WasAborted()==true)
+            if(_progressContext.WasAborted()==true)
             {
                 CloseDialog();
             }
