@@ -85,23 +85,23 @@ namespace EvbeZa
             (d as ZZProgressBar).setDisplayProgress(e.NewValue);
         }
 
-        private void setDisplayProgress(object prog)
+        private void setDisplayProgress(object progress)
         {
-            int disProg;
+            int displayedPercent;
 
             // Equals on the boxed value is used because NaN == NaN is false, while Double.Equals
             // treats NaN as equal to itself.
-            if (Double.NaN.Equals(prog))
+            if (Double.NaN.Equals(progress))
             {
-                disProg = 0;
+                displayedPercent = 0;
             }
             else
             {
                 // Rounds down, so 99.9 reads "99 %" and "100 %" appears only when 100 is reached.
-                disProg = Convert.ToInt32(Math.Floor(Convert.ToDouble(prog)));
+                displayedPercent = Convert.ToInt32(Math.Floor(Convert.ToDouble(progress)));
             }
 
-            this.DisplayProgress = disProg.ToString() + " %";
+            this.DisplayProgress = displayedPercent.ToString() + " %";
         }
         
 
@@ -158,9 +158,9 @@ namespace EvbeZa
         {
             // Example: Minimum 0, Maximum 200 and Value 50 give (50 - 0) / 200 * 100 = 25. A zero range
             // with Value at Minimum gives NaN, which is shown as "0 %".
-            double xDivisor = this.Maximum - this.Minimum;
-            double percentage = (this.Value - this.Minimum) / xDivisor;
-            this.Progress = percentage * 100;
+            double range = this.Maximum - this.Minimum;
+            double fraction = (this.Value - this.Minimum) / range;
+            this.Progress = fraction * 100;
         }
 
         public override void OnApplyTemplate()
