@@ -21,9 +21,9 @@ namespace EvbeZa
         double? DefaultValue2;
         double? SoftLowerLimit;
         /// <summary>
-        /// Receives the softUpperLimit argument despite its name.
+        /// Receives the softUpperLimit argument.
         /// </summary>
-        double? UpperLowerLimit;
+        double? SoftUpperLimit;
         // full constructor
         public SliderConfiguration(double value, double minValue, double maxValue, double? defaultValue=null, double? defaultValue2=null, double? softLowerLimit = null, double? softUpperLimit = null)
         {
@@ -33,7 +33,7 @@ namespace EvbeZa
             DefaultValue = defaultValue;
             DefaultValue2 = defaultValue2;
             SoftLowerLimit = softLowerLimit;
-            UpperLowerLimit = softUpperLimit;
+            SoftUpperLimit = softUpperLimit;
         }
     }
 }
