@@ -56,9 +56,7 @@ namespace EvbeZa
 			int topLimit = Math.Max(UpperOpacityBound, LowerOpacityBound);
 			// The bounds are set by properties, so they may not be sorted; the range is always
 			// non-negative, and bounds 80 and 30 give 50.
-			double boundRangeFloat = (topLimit - lowerLimit);
-
-			return boundRangeFloat;
+			return topLimit - lowerLimit;
 		}
 	}
 }
