@@ -112,15 +112,15 @@ namespace EvbeZa
         /// </summary>
         private static void OnIsClipActiveChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SliderClip parentSliderClip = (SliderClip)d;
+            SliderClip sliderClip = (SliderClip)d;
 
             if ((e.NewValue is bool newActive) && newActive)
             {
-                parentSliderClip.ClipOn();
+                sliderClip.ClipOn();
             }
             else if ((e.NewValue is bool offActive) && !offActive)
             {
-                parentSliderClip.ClipOff();
+                sliderClip.ClipOff();
             }
         }
 
@@ -206,13 +206,13 @@ namespace EvbeZa
             if (mClipOn == false)
                 return;
 
-            var parentSlider = (ValueSlider)sender;
+            var senderSlider = (ValueSlider)sender;
 
             foreach (ValueSlider valueSlider in Children)
             {
                 // Every slider, including the sender, takes the sender's Value. With a second
                 // slider at 3 and the sender at 7, all end at 7.
-                valueSlider.Value = parentSlider.Value;
+                valueSlider.Value = senderSlider.Value;
             }
         }
 
