@@ -263,9 +263,9 @@ namespace EvbeZa
         /// Shows the raw keyword while keyword display is on and the translation otherwise. Setting
         /// Title then passes through coercion, so window headers get upper case again.
         /// </summary>
-        private void ShowKeywordStateChanged(object sender, bool e)
+        private void ShowKeywordStateChanged(object sender, bool showKeyword)
         {
-            Title = e ? KeywordTitle : MethodsProvider.TranslateText(KeywordTitle);
+            Title = showKeyword ? KeywordTitle : MethodsProvider.TranslateText(KeywordTitle);
         }
 
         public EViewState ViewState
@@ -410,9 +410,8 @@ namespace EvbeZa
         /// </summary>
         private static void OnKeywordTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            TitleControl title = d as TitleControl;
-            string translation = QuariVik.ApplicationSpecific.EditModeSupport.TranslateInfoProvider.ShowKeyword ? e.NewValue as string : MethodsProvider.TranslateText(e.NewValue as string);
-            title.Title = translation;
+            TitleControl tc = d as TitleControl;
+            tc.Title = QuariVik.ApplicationSpecific.EditModeSupport.TranslateInfoProvider.ShowKeyword ? e.NewValue as string : MethodsProvider.TranslateText(e.NewValue as string);
         }
 
         public string Title
@@ -610,9 +609,9 @@ namespace EvbeZa
             Style = Application.Current.TryFindResource(styletoset) as Style;
         }
 
-        private FrameworkElement getIcon(string resnm)
+        private FrameworkElement getIcon(string iconName)
         {
-            return QuariVik.Utils.ResManager.getIconFromStream(QuariVik.Utils.ResManager.getIconStreamFromResources(resnm)) as FrameworkElement;
+            return QuariVik.Utils.ResManager.getIconFromStream(QuariVik.Utils.ResManager.getIconStreamFromResources(iconName)) as FrameworkElement;
         }
 
         /// <summary>
