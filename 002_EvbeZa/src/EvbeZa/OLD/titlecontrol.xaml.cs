@@ -31,8 +31,7 @@ namespace EvbeZa.Old
                 _keywordTitle = value;
                 // Translation happens on every set, including the reassignment made in
                 // RefreshTranslations.
-                string s = ZZApplicationSpecific.ApplicationMethods.MethodsProvider.TranslateText(value);
-                SetValue(TitleProperty, s);
+                SetValue(TitleProperty, ZZApplicationSpecific.ApplicationMethods.MethodsProvider.TranslateText(value));
             }
         }
         public static readonly DependencyProperty TitleProperty =
