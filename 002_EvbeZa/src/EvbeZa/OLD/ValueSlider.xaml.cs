@@ -397,16 +397,16 @@ public static readonly DependencyProperty ShowSliderOnlyProperty =
 
 internal static void ShowSliderOnlyPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = sender as ValueSlider;
+			ValueSlider valueSlider = sender as ValueSlider;
 			if((bool)e.NewValue)
 				{
-				o.Slider.Margin = new Thickness(0.0d, 0.0d, 0.0d, 0.0d);
-				o.Slider.VerticalAlignment = VerticalAlignment.Center;
+				valueSlider.Slider.Margin = new Thickness(0.0d, 0.0d, 0.0d, 0.0d);
+				valueSlider.Slider.VerticalAlignment = VerticalAlignment.Center;
 				}
 			if(!((bool)e.NewValue))
 				{
-				o.Slider.Margin = new Thickness(0.0d, 21.0d, 0.0d, 0.0d);
-				o.Slider.VerticalAlignment = VerticalAlignment.Top;
+				valueSlider.Slider.Margin = new Thickness(0.0d, 21.0d, 0.0d, 0.0d);
+				valueSlider.Slider.VerticalAlignment = VerticalAlignment.Top;
 				}
 			}
 		
@@ -710,14 +710,14 @@ public double? DefaultValue
 					{
 					if(value != null )
 						{
-						double tmp = (double)value;
+						double clampedDefault = (double)value;
 
 						// falls der default Value außerhalb der Range liegt, wird er korrigiert
-						if(tmp < valRange.Min) tmp = valRange.Min;
-						if(tmp > valRange.Max) tmp = valRange.Max;
+						if(clampedDefault < valRange.Min) clampedDefault = valRange.Min;
+						if(clampedDefault > valRange.Max) clampedDefault = valRange.Max;
 						
 						base.SetValue(DefaultValueProperty, value);
-						if(value != Slider.Value) Slider.Value = tmp;
+						if(value != Slider.Value) Slider.Value = clampedDefault;
 						IsDefaultValueChange_ValueColor();
 						
 						if( this.ContextMenu != null )
@@ -822,8 +822,8 @@ public static readonly RoutedEvent ValueChangedNEvent =
 
 		private static void ValueChangedN_RaiseEvent(DependencyObject d, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = (ValueSlider)d;
-			o.RaiseEvent(new RoutedPropertyChangedEventArgs<double?>((double?)e.OldValue, (double?)e.NewValue, ValueChangedNEvent));
+			ValueSlider valueSlider = (ValueSlider)d;
+			valueSlider.RaiseEvent(new RoutedPropertyChangedEventArgs<double?>((double?)e.OldValue, (double?)e.NewValue, ValueChangedNEvent));
 			}
 
 		// The value text is drawn with ValueColor, so ValueBrush is the same property under the
@@ -844,9 +844,9 @@ public static readonly DependencyProperty ThumbBrushProperty =
 
 		private static void ThumbBrushPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = (ValueSlider)d;
-			if(e.NewValue != null) o.Slider.Foreground = (Brush)e.NewValue;
-			else o.IsEnabled_SetColor();
+			ValueSlider valueSlider = (ValueSlider)d;
+			if(e.NewValue != null) valueSlider.Slider.Foreground = (Brush)e.NewValue;
+			else valueSlider.IsEnabled_SetColor();
 			}
 
 		/// <summary>
@@ -863,9 +863,9 @@ public static readonly DependencyProperty IsTrackAlwaysVisibleProperty =
 
 		private static void IsTrackAlwaysVisiblePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = (ValueSlider)d;
-			if((bool)e.NewValue || o.ValueSliderIsActive || o.ShowInactivePos) o.Slider.Visibility = Visibility.Visible;
-			else o.Slider.Visibility = Visibility.Hidden;
+			ValueSlider valueSlider = (ValueSlider)d;
+			if((bool)e.NewValue || valueSlider.ValueSliderIsActive || valueSlider.ShowInactivePos) valueSlider.Slider.Visibility = Visibility.Visible;
+			else valueSlider.Slider.Visibility = Visibility.Hidden;
 			}
 
 		private void ValueChanged_RaiseEventRE()
@@ -1003,18 +1003,18 @@ public static readonly RoutedEvent UncheckedEvent =
 	if(xrange > 0.0 && xrange < 1.0)
 		{
 		double count = 1.0 / xrange;
-		double tmp = count;
+		double mantissa = count;
 		int e = 0;
-		while(tmp > 10.0)
+		while(mantissa > 10.0)
 			{
 			e++;
-			tmp /= 10.0;
+			mantissa /= 10.0;
 			}
-		if(tmp > 5.0)
+		if(mantissa > 5.0)
 			{
-			tmp = 10.0;
+			mantissa = 10.0;
 			}
-		count = Math.Pow(10.0, e) * (int)tmp;
+		count = Math.Pow(10.0, e) * (int)mantissa;
 		xrange = 1.0 / count;
 		}
 
@@ -1146,9 +1146,9 @@ public static readonly RoutedEvent UncheckedEvent =
 
 			if(ShowSliderOnly)
 				{
-				GridLength CbW = new GridLength(0.0);
-				ValueTxtEditWidth.Width = CbW;
-				ValueUnitWidth.Width = CbW;
+				GridLength zeroWidth = new GridLength(0.0);
+				ValueTxtEditWidth.Width = zeroWidth;
+				ValueUnitWidth.Width = zeroWidth;
 				SliderRightMargin = ctrlw - 2.0 - (double)(ValueSlider._ValueEdit_SliderHeight / 2.0);
 				SliderInactivePos = ctrlw * SliderInactiveRelPos;
 				}
@@ -1204,13 +1204,13 @@ public static readonly RoutedEvent UncheckedEvent =
 			// ToolTip mit Abstand zum Control anzeigen
 			if(this.ToolTip != null)
 				{
-				string s = this.ToolTip.ToString();
-				ToolTip temp = new ToolTip();
-				temp.Content = s;
-				temp.Placement = System.Windows.Controls.Primitives.PlacementMode.RelativePoint;
-				temp.HorizontalOffset = 0.0;
-				temp.VerticalOffset = 30.0;
-				this.ToolTip = temp;
+				string toolTipText = this.ToolTip.ToString();
+				ToolTip offsetToolTip = new ToolTip();
+				offsetToolTip.Content = toolTipText;
+				offsetToolTip.Placement = System.Windows.Controls.Primitives.PlacementMode.RelativePoint;
+				offsetToolTip.HorizontalOffset = 0.0;
+				offsetToolTip.VerticalOffset = 30.0;
+				this.ToolTip = offsetToolTip;
 				}
 			
             // MinSlider and MaxSlider win over the ValueRange string, unless both are 0.
@@ -1362,8 +1362,8 @@ public static readonly RoutedEvent UncheckedEvent =
 				double v;
 
 				if( DisplayPercentage ) {
-					double d = StringToDouble( text );
-					v = PercentageToValue( d );
+					double percentage = StringToDouble( text );
+					v = PercentageToValue( percentage );
 				} else {
 
 					v = StringToDouble( text );
@@ -1584,9 +1584,9 @@ public static readonly RoutedEvent UncheckedEvent =
 /// </summary>
 public void IsDefaultValueChange_ValueColor()
 			{
-			double v = Value.GetValueOrDefault() - DefaultValue.GetValueOrDefault();
-			if(DefaultValue == null) v = Value.GetValueOrDefault() - (double)InitialValue;
-			if(Math.Abs(v) < 0.5 * MouseWheelValueStep)
+			double difference = Value.GetValueOrDefault() - DefaultValue.GetValueOrDefault();
+			if(DefaultValue == null) difference = Value.GetValueOrDefault() - (double)InitialValue;
+			if(Math.Abs(difference) < 0.5 * MouseWheelValueStep)
 				ValueColor = (SolidColorBrush)Resources["ValueSliderForeground"];
 			}
 
@@ -1674,10 +1674,10 @@ public void IsDefaultValueChange_ValueColor()
 				// Caps the typed text at SliderTxtFormatLength characters, with one more allowed
 				// for a minus sign when the current value is negative.
 				int negoffset = 0;
-				string s = Value_CorrectSeparator(ValueTxtEdit.Text);
-				if(s != ValueTxtEdit.Text)
+				string correctedText = Value_CorrectSeparator(ValueTxtEdit.Text);
+				if(correctedText != ValueTxtEdit.Text)
 					{
-					ValueTxtEdit.Text = s;
+					ValueTxtEdit.Text = correctedText;
 					ValueTxtEdit.CaretIndex = OldCaretIdx;
 					}
 				
@@ -1904,10 +1904,10 @@ public void IsDefaultValueChange_ValueColor()
 			if(IsEnabledSlider)
 				{
 				bool strgdown = Keyboard.IsKeyDown(System.Windows.Input.Key.LeftCtrl) || Keyboard.IsKeyDown(System.Windows.Input.Key.RightCtrl);
-				double Delta = MouseWheelValueStep * (double)delta / 120.0;
+				double valueChange = MouseWheelValueStep * (double)delta / 120.0;
 				
 				if(strgdown || bigStep)
-					Delta *= 10.0;
+					valueChange *= 10.0;
 				
 				if(IsMinMaxSlider)
 					{
@@ -1918,7 +1918,7 @@ public void IsDefaultValueChange_ValueColor()
 				// checks the min/max pair ordering and never raises a limit warning from the
 				// wheel.
 				double v = GetSelectedSliderValue();
-				v += Delta;
+				v += valueChange;
 						
 				v = Value_Limit(v);
 					
@@ -2093,28 +2093,28 @@ public void IsDefaultValueChange_ValueColor()
 			
 			double v = GetSelectedSliderValue();
 			double slidercursor = (int)ValueSlider_ValueToMouse(v);
-			double s = this.ActualHeight/2.0;
+			double halfHeight = this.ActualHeight/2.0;
 			// ActualHeight is NaN before layout, so a fixed half height is used.
-			if(double.IsNaN(s) == true) s = 16.5;
+			if(double.IsNaN(halfHeight) == true) halfHeight = 16.5;
 			
-			Point cp = this.PointToScreen(cursor);
+			Point screenCursor = this.PointToScreen(cursor);
 			
-			double dy = (int)(cp.Y + (s - cursor.Y) + 8.0);
+			double screenY = (int)(screenCursor.Y + (halfHeight - cursor.Y) + 8.0);
 			
 			// Bewegung horizontal: linksbündig, nur die horizontale Mausposition innherhalb des Sliders wird addiert
-			slidercursor = cp.X + (slidercursor - cursor.X) - 5.0 ;
+			slidercursor = screenCursor.X + (slidercursor - cursor.X) - 5.0 ;
 			
 			if(Orientation == System.Windows.Controls.Orientation.Vertical)
 				{
 				double InvertSliderMovementByOrientationFactor = 1.0;
 				Point SliderPosInScreen = this.PointToScreen(new Point(0.0, 0.0));
 				slidercursor = Slider.PointToScreen(new Point(0.0, 0.0)).X;
-				dy = SliderPosInScreen.Y - (InvertSliderMovementByOrientationFactor * ValueSlider_ValueToMouse(v));
+				screenY = SliderPosInScreen.Y - (InvertSliderMovementByOrientationFactor * ValueSlider_ValueToMouse(v));
 				}
 			
-			MouseSetPosition((int)slidercursor, (int)dy);
+			MouseSetPosition((int)slidercursor, (int)screenY);
 			OldPosWhenClicked.X = slidercursor;
-			OldPosWhenClicked.Y = dy;
+			OldPosWhenClicked.Y = screenY;
 			}
 		
 	Point OldPosWhenClicked = new Point(-1,-1);		
@@ -2160,9 +2160,9 @@ private void ValueSlider_SliderChange()
 			if(IsMinMaxSlider)
 				{
 				Point p = Mouse.GetPosition(this);
-				double x = ValueSlider_MouseToValue(p.X);
-				double delta2left = (x - (double)MinValue)* (x - (double)MinValue);
-				double delta2right = (x - (double)MaxValue)* (x - (double)MaxValue);
+				double valueAtMouse = ValueSlider_MouseToValue(p.X);
+				double delta2left = (valueAtMouse - (double)MinValue)* (valueAtMouse - (double)MinValue);
+				double delta2right = (valueAtMouse - (double)MaxValue)* (valueAtMouse - (double)MaxValue);
 				if(delta2left < delta2right)
 					{
 					LeftSliderSelected = true;
@@ -2182,29 +2182,29 @@ private void ValueSlider_SliderChange()
 				d = SliderRightMargin - d;
 				}
 			double steigung = SliderRightMargin - SliderLeftMargin;
-			double t = valRange.Max - valRange.Min;
-			return valRange.Min + (d /steigung * t);
+			double valueSpan = valRange.Max - valRange.Min;
+			return valRange.Min + (d /steigung * valueSpan);
 			}
 		
 		// Ermittle xpos des Slider-Controls aus value
 		private double ValueSlider_ValueToMouse(double v)
 			{
 			double steigung = SliderRightMargin - SliderLeftMargin;  // Abstand zwischen x = m und x=n
-			double range = valRange.Max - valRange.Min;    // Wertebereich
+			double valueSpan = valRange.Max - valRange.Min;    // Wertebereich
 			double result = SliderLeftMargin;
 			double result2 = result;
 			
 			// Check FlowDirection RightToLeft for all HorizontalSlider
 			bool InvertedFlow = (this.FlowDirection == System.Windows.FlowDirection.RightToLeft);
 			
-			if(range != 0)
+			if(valueSpan != 0)
 				{
-				result = SliderLeftMargin + (((v - valRange.Min) * steigung / range));
+				result = SliderLeftMargin + (((v - valRange.Min) * steigung / valueSpan));
 				}
 			
 			if(InvertedFlow)
 				{
-				result = SliderLeftMargin + (((valRange.Max - v) * steigung / range));
+				result = SliderLeftMargin + (((valRange.Max - v) * steigung / valueSpan));
 				
 				if(TextBoxVisible)
 					{
@@ -2283,9 +2283,9 @@ private void ValueSlider_SliderChange()
 		private void ValueTxtEdit_LostFocus(object sender, RoutedEventArgs e)
 			{
 			oldValue = Value;
-			string T = ValueToString();
+			string valueText = ValueToString();
 			ValueEdit_StopEdit(false);
-			ValueTxtEdit.Text = T;
+			ValueTxtEdit.Text = valueText;
 			}
 		
 		
