@@ -455,9 +455,7 @@ public static readonly DependencyProperty IsCheckedProperty = DependencyProperty
 					IsEnabled_SetColor();
 
 					// set IsChecked acocoring to IsEnabled, not IsChecked set in constructor
-					bool? hIsChecked = IsChecked;
-					bool v = (bool)value;
-					if( hIsChecked != v ) IsChecked = value;
+					if( IsChecked != value ) IsChecked = value;
 					}
 			}
 		
@@ -488,7 +486,7 @@ public double AbsoluteMin
 		// Using a DependencyProperty as the backing store for AbsoluteMin.
 		// This enables animation, styling, binding, etc...
 public static readonly DependencyProperty AbsoluteMinProperty =
-			DependencyProperty.Register("AbsoluteMin", typeof(double), typeof(ValueSlider), new PropertyMetadata((double)0.0));
+			DependencyProperty.Register("AbsoluteMin", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 		
 		
 public double AbsoluteMax
@@ -500,7 +498,7 @@ public double AbsoluteMax
 		// Using a DependencyProperty as the backing store for AbsoluteMax.
 		// This enables animation, styling, binding, etc...
 public static readonly DependencyProperty AbsoluteMaxProperty =
-			DependencyProperty.Register("AbsoluteMax", typeof(double), typeof(ValueSlider), new PropertyMetadata((double)0.0));
+			DependencyProperty.Register("AbsoluteMax", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 		
 		
 public bool MinMaxChangeableByUser
@@ -742,7 +740,7 @@ private double MinValue
 				set
 				{
 					base.SetValue(MinValueProperty, value);
-					if((double)value != Slider.Value) Slider.Value = (double)value;
+					if(value != Slider.Value) Slider.Value = value;
 					Value_UpdateText();
 				}
 			}
@@ -1074,8 +1072,7 @@ public static readonly RoutedEvent UncheckedEvent =
 				// Stelle hinter Komma bei Rundung 0.5
 				if(MouseWheelValueStep < 1.0)
 					{
-					string v = SliderTxtFormat + "9";
-					if(StringToDouble(v) >= MouseWheelValueStep)
+					if(StringToDouble(SliderTxtFormat + "9") >= MouseWheelValueStep)
 						{
 						SliderTxtFormat += "0";
 						}
@@ -1115,8 +1112,7 @@ public static readonly RoutedEvent UncheckedEvent =
 		private string Value_CorrectSeparator(string value)
 			{
 			// korrigiert den Separator
-			string ret = value.Replace(',', ValueSlider.decimalSeparator).Replace('.', ValueSlider.decimalSeparator);
-			return ret;
+			return value.Replace(',', ValueSlider.decimalSeparator).Replace('.', ValueSlider.decimalSeparator);
 			}
 		
 
@@ -1149,7 +1145,7 @@ public static readonly RoutedEvent UncheckedEvent =
 				GridLength zeroWidth = new GridLength(0.0);
 				ValueTxtEditWidth.Width = zeroWidth;
 				ValueUnitWidth.Width = zeroWidth;
-				SliderRightMargin = ctrlw - 2.0 - (double)(ValueSlider._ValueEdit_SliderHeight / 2.0);
+				SliderRightMargin = ctrlw - 2.0 - (ValueSlider._ValueEdit_SliderHeight / 2.0);
 				SliderInactivePos = ctrlw * SliderInactiveRelPos;
 				}
 			else
@@ -1500,8 +1496,7 @@ public static readonly RoutedEvent UncheckedEvent =
 		
 		private void Value_UpdateText()
 			{
-			string st = ValueToString();
-			Value_SetText(st);
+			Value_SetText(ValueToString());
 			if(IsMinMaxSlider)
 				{
 				TxtDescription.Text = ValueToString(MinValue) + " .. " + ValueToString(MaxValue);
@@ -2161,8 +2156,8 @@ private void ValueSlider_SliderChange()
 				{
 				Point p = Mouse.GetPosition(this);
 				double valueAtMouse = ValueSlider_MouseToValue(p.X);
-				double delta2left = (valueAtMouse - (double)MinValue)* (valueAtMouse - (double)MinValue);
-				double delta2right = (valueAtMouse - (double)MaxValue)* (valueAtMouse - (double)MaxValue);
+				double delta2left = (valueAtMouse - MinValue)* (valueAtMouse - MinValue);
+				double delta2right = (valueAtMouse - MaxValue)* (valueAtMouse - MaxValue);
 				if(delta2left < delta2right)
 					{
 					LeftSliderSelected = true;
@@ -2368,8 +2363,7 @@ private void ValueSlider_SliderChange()
 			double? v = Value;
 			if(v != Slider.Value && ControlLoaded == true)
 				{
-				double s = Value_Limit(Slider.Value);
-					Value = s;
+				Value = Value_Limit(Slider.Value);
 				ValueSlider_SliderSetPos();
 
 				ValueChanged_RaiseEvent();
