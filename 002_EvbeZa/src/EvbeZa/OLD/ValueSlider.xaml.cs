@@ -397,16 +397,16 @@ public static readonly DependencyProperty ShowSliderOnlyProperty =
 
 internal static void ShowSliderOnlyPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = sender as ValueSlider;
+			ValueSlider valueSlider = sender as ValueSlider;
 			if((bool)e.NewValue)
 				{
-				o.Slider.Margin = new Thickness(0.0d, 0.0d, 0.0d, 0.0d);
-				o.Slider.VerticalAlignment = VerticalAlignment.Center;
+				valueSlider.Slider.Margin = new Thickness(0.0d, 0.0d, 0.0d, 0.0d);
+				valueSlider.Slider.VerticalAlignment = VerticalAlignment.Center;
 				}
 			if(!((bool)e.NewValue))
 				{
-				o.Slider.Margin = new Thickness(0.0d, 21.0d, 0.0d, 0.0d);
-				o.Slider.VerticalAlignment = VerticalAlignment.Top;
+				valueSlider.Slider.Margin = new Thickness(0.0d, 21.0d, 0.0d, 0.0d);
+				valueSlider.Slider.VerticalAlignment = VerticalAlignment.Top;
 				}
 			}
 		
@@ -455,9 +455,7 @@ public static readonly DependencyProperty IsCheckedProperty = DependencyProperty
 					IsEnabled_SetColor();
 
 					// set IsChecked acocoring to IsEnabled, not IsChecked set in constructor
-					bool? hIsChecked = IsChecked;
-					bool v = (bool)value;
-					if( hIsChecked != v ) IsChecked = value;
+					if( IsChecked != value ) IsChecked = value;
 					}
 			}
 		
@@ -488,7 +486,7 @@ public double AbsoluteMin
 		// Using a DependencyProperty as the backing store for AbsoluteMin.
 		// This enables animation, styling, binding, etc...
 public static readonly DependencyProperty AbsoluteMinProperty =
-			DependencyProperty.Register("AbsoluteMin", typeof(double), typeof(ValueSlider), new PropertyMetadata((double)0.0));
+			DependencyProperty.Register("AbsoluteMin", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 		
 		
 public double AbsoluteMax
@@ -500,7 +498,7 @@ public double AbsoluteMax
 		// Using a DependencyProperty as the backing store for AbsoluteMax.
 		// This enables animation, styling, binding, etc...
 public static readonly DependencyProperty AbsoluteMaxProperty =
-			DependencyProperty.Register("AbsoluteMax", typeof(double), typeof(ValueSlider), new PropertyMetadata((double)0.0));
+			DependencyProperty.Register("AbsoluteMax", typeof(double), typeof(ValueSlider), new PropertyMetadata(0.0));
 		
 		
 public bool MinMaxChangeableByUser
@@ -710,14 +708,14 @@ public double? DefaultValue
 					{
 					if(value != null )
 						{
-						double tmp = (double)value;
+						double clampedDefault = (double)value;
 
 						// falls der default Value außerhalb der Range liegt, wird er korrigiert
-						if(tmp < valRange.Min) tmp = valRange.Min;
-						if(tmp > valRange.Max) tmp = valRange.Max;
+						if(clampedDefault < valRange.Min) clampedDefault = valRange.Min;
+						if(clampedDefault > valRange.Max) clampedDefault = valRange.Max;
 						
 						base.SetValue(DefaultValueProperty, value);
-						if(value != Slider.Value) Slider.Value = tmp;
+						if(value != Slider.Value) Slider.Value = clampedDefault;
 						IsDefaultValueChange_ValueColor();
 						
 						if( this.ContextMenu != null )
@@ -742,7 +740,7 @@ private double MinValue
 				set
 				{
 					base.SetValue(MinValueProperty, value);
-					if((double)value != Slider.Value) Slider.Value = (double)value;
+					if(value != Slider.Value) Slider.Value = value;
 					Value_UpdateText();
 				}
 			}
@@ -822,8 +820,8 @@ public static readonly RoutedEvent ValueChangedNEvent =
 
 		private static void ValueChangedN_RaiseEvent(DependencyObject d, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = (ValueSlider)d;
-			o.RaiseEvent(new RoutedPropertyChangedEventArgs<double?>((double?)e.OldValue, (double?)e.NewValue, ValueChangedNEvent));
+			ValueSlider valueSlider = (ValueSlider)d;
+			valueSlider.RaiseEvent(new RoutedPropertyChangedEventArgs<double?>((double?)e.OldValue, (double?)e.NewValue, ValueChangedNEvent));
 			}
 
 		// The value text is drawn with ValueColor, so ValueBrush is the same property under the
@@ -844,9 +842,9 @@ public static readonly DependencyProperty ThumbBrushProperty =
 
 		private static void ThumbBrushPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = (ValueSlider)d;
-			if(e.NewValue != null) o.Slider.Foreground = (Brush)e.NewValue;
-			else o.IsEnabled_SetColor();
+			ValueSlider valueSlider = (ValueSlider)d;
+			if(e.NewValue != null) valueSlider.Slider.Foreground = (Brush)e.NewValue;
+			else valueSlider.IsEnabled_SetColor();
 			}
 
 		/// <summary>
@@ -863,9 +861,9 @@ public static readonly DependencyProperty IsTrackAlwaysVisibleProperty =
 
 		private static void IsTrackAlwaysVisiblePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 			{
-			ValueSlider o = (ValueSlider)d;
-			if((bool)e.NewValue || o.ValueSliderIsActive || o.ShowInactivePos) o.Slider.Visibility = Visibility.Visible;
-			else o.Slider.Visibility = Visibility.Hidden;
+			ValueSlider valueSlider = (ValueSlider)d;
+			if((bool)e.NewValue || valueSlider.ValueSliderIsActive || valueSlider.ShowInactivePos) valueSlider.Slider.Visibility = Visibility.Visible;
+			else valueSlider.Slider.Visibility = Visibility.Hidden;
 			}
 
 		private void ValueChanged_RaiseEventRE()
@@ -1003,18 +1001,18 @@ public static readonly RoutedEvent UncheckedEvent =
 	if(xrange > 0.0 && xrange < 1.0)
 		{
 		double count = 1.0 / xrange;
-		double tmp = count;
+		double mantissa = count;
 		int e = 0;
-		while(tmp > 10.0)
+		while(mantissa > 10.0)
 			{
 			e++;
-			tmp /= 10.0;
+			mantissa /= 10.0;
 			}
-		if(tmp > 5.0)
+		if(mantissa > 5.0)
 			{
-			tmp = 10.0;
+			mantissa = 10.0;
 			}
-		count = Math.Pow(10.0, e) * (int)tmp;
+		count = Math.Pow(10.0, e) * (int)mantissa;
 		xrange = 1.0 / count;
 		}
 
@@ -1074,8 +1072,7 @@ public static readonly RoutedEvent UncheckedEvent =
 				// Stelle hinter Komma bei Rundung 0.5
 				if(MouseWheelValueStep < 1.0)
 					{
-					string v = SliderTxtFormat + "9";
-					if(StringToDouble(v) >= MouseWheelValueStep)
+					if(StringToDouble(SliderTxtFormat + "9") >= MouseWheelValueStep)
 						{
 						SliderTxtFormat += "0";
 						}
@@ -1115,8 +1112,7 @@ public static readonly RoutedEvent UncheckedEvent =
 		private string Value_CorrectSeparator(string value)
 			{
 			// korrigiert den Separator
-			string ret = value.Replace(',', ValueSlider.decimalSeparator).Replace('.', ValueSlider.decimalSeparator);
-			return ret;
+			return value.Replace(',', ValueSlider.decimalSeparator).Replace('.', ValueSlider.decimalSeparator);
 			}
 		
 
@@ -1146,10 +1142,10 @@ public static readonly RoutedEvent UncheckedEvent =
 
 			if(ShowSliderOnly)
 				{
-				GridLength CbW = new GridLength(0.0);
-				ValueTxtEditWidth.Width = CbW;
-				ValueUnitWidth.Width = CbW;
-				SliderRightMargin = ctrlw - 2.0 - (double)(ValueSlider._ValueEdit_SliderHeight / 2.0);
+				GridLength zeroWidth = new GridLength(0.0);
+				ValueTxtEditWidth.Width = zeroWidth;
+				ValueUnitWidth.Width = zeroWidth;
+				SliderRightMargin = ctrlw - 2.0 - (ValueSlider._ValueEdit_SliderHeight / 2.0);
 				SliderInactivePos = ctrlw * SliderInactiveRelPos;
 				}
 			else
@@ -1204,13 +1200,13 @@ public static readonly RoutedEvent UncheckedEvent =
 			// ToolTip mit Abstand zum Control anzeigen
 			if(this.ToolTip != null)
 				{
-				string s = this.ToolTip.ToString();
-				ToolTip temp = new ToolTip();
-				temp.Content = s;
-				temp.Placement = System.Windows.Controls.Primitives.PlacementMode.RelativePoint;
-				temp.HorizontalOffset = 0.0;
-				temp.VerticalOffset = 30.0;
-				this.ToolTip = temp;
+				string toolTipText = this.ToolTip.ToString();
+				ToolTip offsetToolTip = new ToolTip();
+				offsetToolTip.Content = toolTipText;
+				offsetToolTip.Placement = System.Windows.Controls.Primitives.PlacementMode.RelativePoint;
+				offsetToolTip.HorizontalOffset = 0.0;
+				offsetToolTip.VerticalOffset = 30.0;
+				this.ToolTip = offsetToolTip;
 				}
 			
             // MinSlider and MaxSlider win over the ValueRange string, unless both are 0.
@@ -1362,8 +1358,8 @@ public static readonly RoutedEvent UncheckedEvent =
 				double v;
 
 				if( DisplayPercentage ) {
-					double d = StringToDouble( text );
-					v = PercentageToValue( d );
+					double percentage = StringToDouble( text );
+					v = PercentageToValue( percentage );
 				} else {
 
 					v = StringToDouble( text );
@@ -1500,8 +1496,7 @@ public static readonly RoutedEvent UncheckedEvent =
 		
 		private void Value_UpdateText()
 			{
-			string st = ValueToString();
-			Value_SetText(st);
+			Value_SetText(ValueToString());
 			if(IsMinMaxSlider)
 				{
 				TxtDescription.Text = ValueToString(MinValue) + " .. " + ValueToString(MaxValue);
@@ -1584,9 +1579,9 @@ public static readonly RoutedEvent UncheckedEvent =
 /// </summary>
 public void IsDefaultValueChange_ValueColor()
 			{
-			double v = Value.GetValueOrDefault() - DefaultValue.GetValueOrDefault();
-			if(DefaultValue == null) v = Value.GetValueOrDefault() - (double)InitialValue;
-			if(Math.Abs(v) < 0.5 * MouseWheelValueStep)
+			double difference = Value.GetValueOrDefault() - DefaultValue.GetValueOrDefault();
+			if(DefaultValue == null) difference = Value.GetValueOrDefault() - (double)InitialValue;
+			if(Math.Abs(difference) < 0.5 * MouseWheelValueStep)
 				ValueColor = (SolidColorBrush)Resources["ValueSliderForeground"];
 			}
 
@@ -1674,10 +1669,10 @@ public void IsDefaultValueChange_ValueColor()
 				// Caps the typed text at SliderTxtFormatLength characters, with one more allowed
 				// for a minus sign when the current value is negative.
 				int negoffset = 0;
-				string s = Value_CorrectSeparator(ValueTxtEdit.Text);
-				if(s != ValueTxtEdit.Text)
+				string correctedText = Value_CorrectSeparator(ValueTxtEdit.Text);
+				if(correctedText != ValueTxtEdit.Text)
 					{
-					ValueTxtEdit.Text = s;
+					ValueTxtEdit.Text = correctedText;
 					ValueTxtEdit.CaretIndex = OldCaretIdx;
 					}
 				
@@ -1904,10 +1899,10 @@ public void IsDefaultValueChange_ValueColor()
 			if(IsEnabledSlider)
 				{
 				bool strgdown = Keyboard.IsKeyDown(System.Windows.Input.Key.LeftCtrl) || Keyboard.IsKeyDown(System.Windows.Input.Key.RightCtrl);
-				double Delta = MouseWheelValueStep * (double)delta / 120.0;
+				double valueChange = MouseWheelValueStep * (double)delta / 120.0;
 				
 				if(strgdown || bigStep)
-					Delta *= 10.0;
+					valueChange *= 10.0;
 				
 				if(IsMinMaxSlider)
 					{
@@ -1918,7 +1913,7 @@ public void IsDefaultValueChange_ValueColor()
 				// checks the min/max pair ordering and never raises a limit warning from the
 				// wheel.
 				double v = GetSelectedSliderValue();
-				v += Delta;
+				v += valueChange;
 						
 				v = Value_Limit(v);
 					
@@ -2093,28 +2088,28 @@ public void IsDefaultValueChange_ValueColor()
 			
 			double v = GetSelectedSliderValue();
 			double slidercursor = (int)ValueSlider_ValueToMouse(v);
-			double s = this.ActualHeight/2.0;
+			double halfHeight = this.ActualHeight/2.0;
 			// ActualHeight is NaN before layout, so a fixed half height is used.
-			if(double.IsNaN(s) == true) s = 16.5;
+			if(double.IsNaN(halfHeight) == true) halfHeight = 16.5;
 			
-			Point cp = this.PointToScreen(cursor);
+			Point screenCursor = this.PointToScreen(cursor);
 			
-			double dy = (int)(cp.Y + (s - cursor.Y) + 8.0);
+			double screenY = (int)(screenCursor.Y + (halfHeight - cursor.Y) + 8.0);
 			
 			// Bewegung horizontal: linksbündig, nur die horizontale Mausposition innherhalb des Sliders wird addiert
-			slidercursor = cp.X + (slidercursor - cursor.X) - 5.0 ;
+			slidercursor = screenCursor.X + (slidercursor - cursor.X) - 5.0 ;
 			
 			if(Orientation == System.Windows.Controls.Orientation.Vertical)
 				{
 				double InvertSliderMovementByOrientationFactor = 1.0;
 				Point SliderPosInScreen = this.PointToScreen(new Point(0.0, 0.0));
 				slidercursor = Slider.PointToScreen(new Point(0.0, 0.0)).X;
-				dy = SliderPosInScreen.Y - (InvertSliderMovementByOrientationFactor * ValueSlider_ValueToMouse(v));
+				screenY = SliderPosInScreen.Y - (InvertSliderMovementByOrientationFactor * ValueSlider_ValueToMouse(v));
 				}
 			
-			MouseSetPosition((int)slidercursor, (int)dy);
+			MouseSetPosition((int)slidercursor, (int)screenY);
 			OldPosWhenClicked.X = slidercursor;
-			OldPosWhenClicked.Y = dy;
+			OldPosWhenClicked.Y = screenY;
 			}
 		
 	Point OldPosWhenClicked = new Point(-1,-1);		
@@ -2160,9 +2155,9 @@ private void ValueSlider_SliderChange()
 			if(IsMinMaxSlider)
 				{
 				Point p = Mouse.GetPosition(this);
-				double x = ValueSlider_MouseToValue(p.X);
-				double delta2left = (x - (double)MinValue)* (x - (double)MinValue);
-				double delta2right = (x - (double)MaxValue)* (x - (double)MaxValue);
+				double valueAtMouse = ValueSlider_MouseToValue(p.X);
+				double delta2left = (valueAtMouse - MinValue)* (valueAtMouse - MinValue);
+				double delta2right = (valueAtMouse - MaxValue)* (valueAtMouse - MaxValue);
 				if(delta2left < delta2right)
 					{
 					LeftSliderSelected = true;
@@ -2182,29 +2177,29 @@ private void ValueSlider_SliderChange()
 				d = SliderRightMargin - d;
 				}
 			double steigung = SliderRightMargin - SliderLeftMargin;
-			double t = valRange.Max - valRange.Min;
-			return valRange.Min + (d /steigung * t);
+			double valueSpan = valRange.Max - valRange.Min;
+			return valRange.Min + (d /steigung * valueSpan);
 			}
 		
 		// Ermittle xpos des Slider-Controls aus value
 		private double ValueSlider_ValueToMouse(double v)
 			{
 			double steigung = SliderRightMargin - SliderLeftMargin;  // Abstand zwischen x = m und x=n
-			double range = valRange.Max - valRange.Min;    // Wertebereich
+			double valueSpan = valRange.Max - valRange.Min;    // Wertebereich
 			double result = SliderLeftMargin;
 			double result2 = result;
 			
 			// Check FlowDirection RightToLeft for all HorizontalSlider
 			bool InvertedFlow = (this.FlowDirection == System.Windows.FlowDirection.RightToLeft);
 			
-			if(range != 0)
+			if(valueSpan != 0)
 				{
-				result = SliderLeftMargin + (((v - valRange.Min) * steigung / range));
+				result = SliderLeftMargin + (((v - valRange.Min) * steigung / valueSpan));
 				}
 			
 			if(InvertedFlow)
 				{
-				result = SliderLeftMargin + (((valRange.Max - v) * steigung / range));
+				result = SliderLeftMargin + (((valRange.Max - v) * steigung / valueSpan));
 				
 				if(TextBoxVisible)
 					{
@@ -2283,9 +2278,9 @@ private void ValueSlider_SliderChange()
 		private void ValueTxtEdit_LostFocus(object sender, RoutedEventArgs e)
 			{
 			oldValue = Value;
-			string T = ValueToString();
+			string valueText = ValueToString();
 			ValueEdit_StopEdit(false);
-			ValueTxtEdit.Text = T;
+			ValueTxtEdit.Text = valueText;
 			}
 		
 		
@@ -2368,8 +2363,7 @@ private void ValueSlider_SliderChange()
 			double? v = Value;
 			if(v != Slider.Value && ControlLoaded == true)
 				{
-				double s = Value_Limit(Slider.Value);
-					Value = s;
+				Value = Value_Limit(Slider.Value);
 				ValueSlider_SliderSetPos();
 
 				ValueChanged_RaiseEvent();
