@@ -768,9 +768,9 @@ namespace ZZHelper
             #endregion
             #region EventRaising
             public event PropertyChangedEventHandler PropertyChanged;
-            private void RaisePropertyChanged([CallerMemberName] string v = null)
+            private void RaisePropertyChanged([CallerMemberName] string propertyName = null)
             {
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(v));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
 
             #endregion
@@ -935,16 +935,16 @@ namespace ZZHelper
             {
                 double x_offset = 0;
                 double y_offset = 0;
-                List<FloatingWindow> dic = new List<FloatingWindow>();
+                List<FloatingWindow> windows = new List<FloatingWindow>();
                 if (FloatDirection == WindowFloating.Top_Left)
                 {
-                    dic = LeftTop_Windows;
+                    windows = LeftTop_Windows;
                     x_offset = owner_bounds.Left;
                     y_offset = owner_bounds.Top;
                 }
                 else if (FloatDirection == WindowFloating.Bottom_Right)
                 {
-                    dic = RightBottom_Windows;
+                    windows = RightBottom_Windows;
                     x_offset = owner_bounds.Left + owner_bounds.Width - new_width;
                     y_offset = owner_bounds.Top + owner_bounds.Height - new_height;
                 }
@@ -953,11 +953,11 @@ namespace ZZHelper
 
                 for (short i = 0; i < Row; i++)
                 {
-                    width += FindHighestWidthInRow(dic, i);
+                    width += FindHighestWidthInRow(windows, i);
                 }
-                dic.Where(x => x.Row == Row).ToList().ForEach(fw =>
+                windows.Where(x => x.Row == Row).ToList().ForEach(fw =>
                 {
-                    if (dic.IndexOf((FloatingWindow)this) > dic.IndexOf(fw) && fw.Window.Owner == this.Window.Owner)
+                    if (windows.IndexOf(this) > windows.IndexOf(fw) && fw.Window.Owner == this.Window.Owner)
                         stacked_height += fw.new_height + fw.OffsetToNeighbours.Y;
 
                 }
@@ -983,16 +983,16 @@ namespace ZZHelper
             /// </summary>
             private double FindHighestWidthInRow(List<FloatingWindow> list, short row)
             {
-                var _w = 0.0;
+                var highestWidth = 0.0;
                 list.Where(x => x.Row == row).ToList().ForEach(
                     fw =>
                     {
-                        if (fw.new_width + fw.OffsetToNeighbours.X > _w && fw.Window.Owner == this.Window.Owner)
-                            _w = fw.new_width + fw.OffsetToNeighbours.X;
+                        if (fw.new_width + fw.OffsetToNeighbours.X > highestWidth && fw.Window.Owner == this.Window.Owner)
+                            highestWidth = fw.new_width + fw.OffsetToNeighbours.X;
 
                     }
                 );
-                return _w;
+                return highestWidth;
             }
 
             /// <summary>
@@ -1007,13 +1007,13 @@ namespace ZZHelper
                 double pHeight = owner_bounds.Height;
                 double availableHeight = 0;
                 List<FloatingWindow> list = _list.Where(x => x.Window.Owner == Window.Owner && x != this).ToList();
-                var row_count = (short)-1;
+                var last_row = (short)-1;
                 if (list.Count > 0)
                 {
-                    row_count = list.Max(x => x.Row);
+                    last_row = list.Max(x => x.Row);
                 }
                 var this_index = _list.IndexOf(this);
-                for (short i = 0; i <= row_count; i++)
+                for (short i = 0; i <= last_row; i++)
                 {
                     availableHeight = pHeight;
                     list.Where(x => x.Row == i && (_list.IndexOf(x) < this_index)).ToList().ForEach(fw => availableHeight -= fw.new_height + fw.OffsetToNeighbours.Y);
@@ -1028,7 +1028,7 @@ namespace ZZHelper
                     }
 
                 }
-                return (short)(row_count + 1);
+                return (short)(last_row + 1);
 
             }
 
@@ -1070,17 +1070,17 @@ namespace ZZHelper
         /// </summary>
         public static Screen CurrentScreen(this Window window)
         {
-            Point windowscrk = new Point();
+            Point screenPoint = new Point();
             try
             {
-                windowscrk = window.PointToScreen(new Point(0, 0));
+                screenPoint = window.PointToScreen(new Point(0, 0));
             }
             catch (Exception)
             {
                 //catch if error is thrown because page isnt loaded
                 return null;
             }
-            return Screen.FromPoint(new System.Drawing.Point((int)windowscrk.X, (int)windowscrk.Y));
+            return Screen.FromPoint(new System.Drawing.Point((int)screenPoint.X, (int)screenPoint.Y));
         }
 
         public static List<T> GetOpenWindowsOfType<T>(Window Owner)
@@ -1129,8 +1129,7 @@ namespace ZZHelper
                 var val = pi.GetValue(w);
                 if (val is bool)
                 {
-                    bool b = (bool)val;
-                    return !b;
+                    return !(bool)val;
                 }
             }
 
@@ -1162,17 +1161,17 @@ namespace ZZHelper
             {
                 return 0;
             }
-            var fcount = 0;
+            var shownCount = 0;
             List<Window> modal = new List<Window>();
             foreach (KeyValuePair<Window, bool> item in hiddenWindows)
             {
                 var w = item.Key;
-                var b = item.Value;
+                var wasModal = item.Value;
                 if (!VerifyWindowCanShow(w))
                     continue;
                 try
                 {
-                    if (b)
+                    if (wasModal)
                     {
                         modal.Add(w);
                     }
@@ -1180,7 +1179,7 @@ namespace ZZHelper
                     {
                         w.Show();
                     }
-                    fcount++;
+                    shownCount++;
                 }
                 catch (Exception)
                 {
@@ -1198,7 +1197,7 @@ namespace ZZHelper
                     continue;
                 }
             }
-            return fcount;
+            return shownCount;
         }
 
         /// <summary>
@@ -1315,13 +1314,13 @@ namespace ZZHelper
         /// </summary>
         private static void DockTo_LocationChanged(object sender, EventArgs e)
         {
-            var _s = sender as Window;
-            _s.SizeChanged -= DockTo_SizeChanged;
+            var dockTo = sender as Window;
+            dockTo.SizeChanged -= DockTo_SizeChanged;
             foreach (var item in DockedWindows.Where(x => x.DockTo == sender).ToList())
             {
                 item.UpdatePositionAndSize();
             }
-            _s.SizeChanged += DockTo_SizeChanged;
+            dockTo.SizeChanged += DockTo_SizeChanged;
         }
         private static void DockTo_Closed(object sender, EventArgs e)
         {
@@ -1536,9 +1535,9 @@ namespace ZZHelper
         /// </summary>
         private static void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            var toptop = (Window)sender;
-            toptop.Loaded -= Window_Loaded;
-            var docked_w = FindDockedWindowInList(toptop);
+            var window = (Window)sender;
+            window.Loaded -= Window_Loaded;
+            var docked_w = FindDockedWindowInList(window);
             if (docked_w != null)
                 docked_w.UpdatePositionAndSize();
         }
@@ -1712,12 +1711,12 @@ namespace ZZHelper
             {
                 return;
             }
-            var w = getAutoPosTypeOfWindow(_toUndock);
-            if (w == AutoPositionType.None)
+            var positionType = getAutoPosTypeOfWindow(_toUndock);
+            if (positionType == AutoPositionType.None)
             {
                 return;
             }
-            if (w == AutoPositionType.Floating || w == AutoPositionType.Both)
+            if (positionType == AutoPositionType.Floating || positionType == AutoPositionType.Both)
             {
                 var _w = FindFloatingWindowInLists(_toUndock);
                 if (!SavedFloatingWindows.Contains(_w))
@@ -1732,7 +1731,7 @@ namespace ZZHelper
                 _toUndock.LocationChanged -= UndockedWindow_Moved;
                 _toUndock.LocationChanged += UndockedWindow_Moved;
             }
-            if (w == AutoPositionType.Docked || w == AutoPositionType.Both)
+            if (positionType == AutoPositionType.Docked || positionType == AutoPositionType.Both)
             {
                 var _w = FindDockedWindowInList(_toUndock);
                 _w.UndockedFrom = _w.DockTo;
@@ -1786,8 +1785,7 @@ namespace ZZHelper
         }
         private static DockedWindow FindSavedDockedWindow(Window w)
         {
-            var d = SavedDockedWindows.FirstOrDefault(dw => dw.Window == w);
-            return d;
+            return SavedDockedWindows.FirstOrDefault(dw => dw.Window == w);
         }
         private static FloatingWindow FindSavedFloatingWindow(Window w)
         {
@@ -1878,11 +1876,11 @@ namespace ZZHelper
                 var dockTo_height = dockTo.ActualHeight == 0 && dw != null ? dw.Height : dockTo.ActualHeight;
                 if (dw != null && dw.WindowPosition.HasFlag(WindowAlignment.Top))
                 {
-                    dockTo_height = dockTo_height + (Double)dw.Offset.Top;
+                    dockTo_height = dockTo_height + dw.Offset.Top;
                 }
                 else if (dw != null && dw.WindowPosition.HasFlag(WindowAlignment.Bottom))
                 {
-                    dockTo_height = dockTo_height + (Double)dw.Offset.Bottom;
+                    dockTo_height = dockTo_height + dw.Offset.Bottom;
                 }
                 // Assumes the window itself is registered as docked; otherwise window_dw is null
                 // here.
@@ -1915,11 +1913,11 @@ namespace ZZHelper
 
                     if (dw.WindowPosition.HasFlag(WindowAlignment.Left))
                     {
-                        dockTo_width = dockTo_width + (Double)dw.Offset.Left;
+                        dockTo_width = dockTo_width + dw.Offset.Left;
                     }
                     else if (dw.WindowPosition.HasFlag(WindowAlignment.Right))
                     {
-                        dockTo_width = dockTo_width + (Double)dw.Offset.Right;
+                        dockTo_width = dockTo_width + dw.Offset.Right;
                     }
                     width = _availableSpace.Width - dockTo_width - (dw != null ? offsetToAdd.Right + offsetToAdd.Left : 0);
                 }
