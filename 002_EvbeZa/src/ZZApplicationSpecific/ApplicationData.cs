@@ -155,13 +155,13 @@ namespace ZZApplicationSpecific
             }
             if (trans != null)
             {
-                foreach (var words in trans.Translations)
+                foreach (var translation in trans.Translations)
                 {
                     // Dictionary.Add throws on a duplicate key. This check turns duplicates into
                     // "keep the first".
-                    if (!ApplicationMethods.Translate.Keys.Contains(words.Keyword))
+                    if (!ApplicationMethods.Translate.Keys.Contains(translation.Keyword))
                     {
-                        ApplicationMethods.Translate.Add(words.Keyword, words.Text);
+                        ApplicationMethods.Translate.Add(translation.Keyword, translation.Text);
                     }
                 }
 
@@ -232,13 +232,13 @@ namespace ZZApplicationSpecific
             {
                 if (myColorBrushes[key].GetType() == typeof(System.Windows.Media.SolidColorBrush))
                 {
-                    System.Windows.Media.Color cl = ((System.Windows.Media.SolidColorBrush)myColorBrushes[key]).Color;
+                    System.Windows.Media.Color color = ((System.Windows.Media.SolidColorBrush)myColorBrushes[key]).Color;
 
-                    if (cl.Equals(MyBrandColor))
+                    if (color.Equals(MyBrandColor))
                     {
                         Application.Current.Resources[key] = new System.Windows.Media.SolidColorBrush(BrandColor);
                     }
-                    else if (cl.Equals(MyDisabledBrandColor))
+                    else if (color.Equals(MyDisabledBrandColor))
                     {
                         Application.Current.Resources[key] = new System.Windows.Media.SolidColorBrush(DisabledBrandColor);
                     }
@@ -247,13 +247,13 @@ namespace ZZApplicationSpecific
                 }
                 else if (myColorBrushes[key].GetType() == typeof(System.Windows.Media.Color))
                 {
-                    System.Windows.Media.Color cl = (System.Windows.Media.Color)myColorBrushes[key];
+                    System.Windows.Media.Color color = (System.Windows.Media.Color)myColorBrushes[key];
 
-                    if (cl.Equals(MyBrandColor))
+                    if (color.Equals(MyBrandColor))
                     {
                         Application.Current.Resources[key] = BrandColor;
                     }
-                    else if (cl.Equals(MyDisabledBrandColor))
+                    else if (color.Equals(MyDisabledBrandColor))
                     {
                         Application.Current.Resources[key] = DisabledBrandColor;
                     }

@@ -75,12 +75,12 @@ namespace ZZApplicationSpecific
                 image.SnapsToDevicePixels = true;
                 image.UseLayoutRounding = true;
 
-                var img = new BitmapImage();
+                var bitmap = new BitmapImage();
 
-                img.BeginInit();
-                img.StreamSource = stream;
-                img.EndInit();
-                image.Source = img;
+                bitmap.BeginInit();
+                bitmap.StreamSource = stream;
+                bitmap.EndInit();
+                image.Source = bitmap;
                 
             }
             catch { image = null; }
@@ -115,7 +115,7 @@ namespace ZZApplicationSpecific
 
 
 
-            bool usingassemblyresource = false;
+            bool resourceIsXaml = false;
             Stream resourcestream = null;
 
 
@@ -136,7 +136,7 @@ namespace ZZApplicationSpecific
                             resourcestream = assembliconinfo.Assem.GetManifestResourceStream(resourcenm);
                             // Only a .xaml resource is parsed as markup. Every other format is
                             // decoded as a bitmap.
-                            usingassemblyresource = resourcestream != null && ext.Equals(".xaml", StringComparison.CurrentCultureIgnoreCase);
+                            resourceIsXaml = resourcestream != null && ext.Equals(".xaml", StringComparison.CurrentCultureIgnoreCase);
                             break;
                         }
                     }
@@ -149,7 +149,7 @@ namespace ZZApplicationSpecific
             if (resourcestream != null)
             {
                 //found an icon as resource
-                if (usingassemblyresource)
+                if (resourceIsXaml)
                 {
                     //defined as xaml
 
@@ -183,11 +183,11 @@ namespace ZZApplicationSpecific
                 // it is Save.xaml.
                 foreach (var extension in supported_imgfiles)
                 {
-                    var selectedFile2 = selectedFiles.Where(y => y.Extension.ToLower() == extension.ToLower()).FirstOrDefault();
+                    var fileWithExtension = selectedFiles.Where(y => y.Extension.ToLower() == extension.ToLower()).FirstOrDefault();
 
-                    if (selectedFile2 != null)
+                    if (fileWithExtension != null)
                     {
-                        selectedFile = selectedFile2;
+                        selectedFile = fileWithExtension;
 
                         if (File.Exists(selectedFile.FullName) && extension == ".xaml")
                         {
@@ -218,9 +218,9 @@ namespace ZZApplicationSpecific
 
                         if (selectedFile.Extension.ToLower().Equals(".xaml"))
                         {
-                            FileStream fi = File.OpenRead(selectedFile.FullName);
-                            ret = (FrameworkElement)System.Windows.Markup.XamlReader.Load(fi);
-                            fi.Close();
+                            FileStream fileStream = File.OpenRead(selectedFile.FullName);
+                            ret = (FrameworkElement)System.Windows.Markup.XamlReader.Load(fileStream);
+                            fileStream.Close();
                         }
                     }
                 }
