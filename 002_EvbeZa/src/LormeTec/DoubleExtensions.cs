@@ -15,13 +15,13 @@ namespace QuariVik.Extensions
             if (double.IsNaN(value) || double.IsNaN(other) || double.IsInfinity(value) || double.IsInfinity(other))
                 return false;
 
-            long a = BitConverter.DoubleToInt64Bits(value);
-            long b = BitConverter.DoubleToInt64Bits(other);
+            long valueBits = BitConverter.DoubleToInt64Bits(value);
+            long otherBits = BitConverter.DoubleToInt64Bits(other);
             // Values of different sign are only equal as +0 and -0, handled above.
-            if ((a < 0) != (b < 0))
+            if ((valueBits < 0) != (otherBits < 0))
                 return false;
 
-            return Math.Abs(a - b) <= maxUlps;
+            return Math.Abs(valueBits - otherBits) <= maxUlps;
         }
     }
 }

@@ -62,9 +62,8 @@ namespace LormeTec
             /// </summary>
             public static ValueSliderValues FromDictionary(Dictionary<string, ValueCollection> dic)
             {
-                var valueSliderValues = (dic ?? new Dictionary<string, ValueCollection>()).Values;
-                var vSV = new ValueSliderValues { ValueCollections = new List<ValueCollection>(valueSliderValues) };
-                return vSV;
+                var valueCollections = (dic ?? new Dictionary<string, ValueCollection>()).Values;
+                return new ValueSliderValues { ValueCollections = new List<ValueCollection>(valueCollections) };
             }
 
             public Dictionary<string, ValueCollection> ToDictionary()
@@ -150,9 +149,9 @@ namespace LormeTec
             try
             {
                 // File.Create replaces any existing file with the full current set.
-                using (var objStreamWriter = File.Create(FullFilePath))
+                using (var fileStream = File.Create(FullFilePath))
                 {
-                    xmlSerializer.Serialize(objStreamWriter, ValueSliderValues.FromDictionary(getSliderValues() ?? new Dictionary<string, ValueCollection>()));
+                    xmlSerializer.Serialize(fileStream, ValueSliderValues.FromDictionary(getSliderValues() ?? new Dictionary<string, ValueCollection>()));
                 }
             }
             catch (Exception)
@@ -182,9 +181,9 @@ namespace LormeTec
                     ValueSliderValues valueSliderValues = null;
                     try
                     {
-                        using (var objStreamReader = File.OpenRead(FullFilePath))
+                        using (var fileStream = File.OpenRead(FullFilePath))
                         {
-                            valueSliderValues = (ValueSliderValues)xmlSerializer.Deserialize(objStreamReader);
+                            valueSliderValues = (ValueSliderValues)xmlSerializer.Deserialize(fileStream);
                         }
                     }
                     catch (Exception)
