@@ -31,14 +31,14 @@ namespace ZZHelper
 
             object clone;
 
-            using (MemoryStream m = new MemoryStream())
+            using (MemoryStream stream = new MemoryStream())
             {
-                System.Xaml.XamlServices.Save(m, original);
+                System.Xaml.XamlServices.Save(stream, original);
                 // Rewind so the reader parses from the start of what was just written; without
                 // this it would read at end of stream.
-                m.Seek(0, SeekOrigin.Begin);
+                stream.Seek(0, SeekOrigin.Begin);
 
-                clone = XamlReader.Load(m);
+                clone = XamlReader.Load(stream);
             }
 
             if (clone is T)

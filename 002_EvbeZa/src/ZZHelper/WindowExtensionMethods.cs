@@ -64,20 +64,20 @@ namespace ZZHelper
 
             if (w.Content is FrameworkElement)
             {
-                FrameworkElement frm = w.Content as FrameworkElement;
+                FrameworkElement content = w.Content as FrameworkElement;
                 try
                 {
                     // PointToScreen throws when the element is not connected to a presentation
                     // source, for example before the window is shown. Any exception falls through
                     // to the estimate from system metrics below.
-                    Point offsetTransform = frm.PointToScreen(new Point(0, 0));
+                    Point contentPosition = content.PointToScreen(new Point(0, 0));
                     // PointToScreen gives device pixels; the bounds are in device-independent
                     // units like Width and Height and the Left and Top they are used for.
-                    offsetTransform = PresentationSource.FromVisual(frm).CompositionTarget.TransformFromDevice.Transform(offsetTransform);
-                    bnds.Top = offsetTransform.Y;
-                    bnds.Left = offsetTransform.X;
-                    bnds.Width = frm.ActualWidth;
-                    bnds.Height = frm.ActualHeight;
+                    contentPosition = PresentationSource.FromVisual(content).CompositionTarget.TransformFromDevice.Transform(contentPosition);
+                    bnds.Top = contentPosition.Y;
+                    bnds.Left = contentPosition.X;
+                    bnds.Width = content.ActualWidth;
+                    bnds.Height = content.ActualHeight;
                     return bnds;
                 }
                 catch (Exception)
