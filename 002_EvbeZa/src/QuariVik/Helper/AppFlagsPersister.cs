@@ -66,7 +66,7 @@ namespace QuariVik.Helper
 		private static bool SetFlagInternal(string file, string id, string value, bool throwEx)
 		{
 			// Read existing data from disk using an external XML file
-			XmlSerializer xml = new XmlSerializer(typeof(AppFlags_XML));
+			XmlSerializer serializer = new XmlSerializer(typeof(AppFlags_XML));
 			// Every set reads the whole file, changes one flag and rewrites the file; concurrent
 			// writers can overwrite each other's flags.
 			AppFlags_XML data = null;
@@ -79,7 +79,7 @@ namespace QuariVik.Helper
 					existed = true;
 					using (MemoryStream stream = new MemoryStream(data_raw))
 					{
-						data = (AppFlags_XML)xml.Deserialize(stream);
+						data = (AppFlags_XML)serializer.Deserialize(stream);
 					}
 				}
 				else
@@ -130,7 +130,7 @@ namespace QuariVik.Helper
 				Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
 				using (var stream = System.IO.File.Create(file))
 				{
-					xml.Serialize(stream, data);
+					serializer.Serialize(stream, data);
 				}
 			}
 			catch (Exception ex)
@@ -153,7 +153,7 @@ namespace QuariVik.Helper
 
 			try
 			{
-				XmlSerializer xml = new XmlSerializer(typeof(AppFlags_XML));
+				XmlSerializer serializer = new XmlSerializer(typeof(AppFlags_XML));
 				AppFlags_XML data = null;
 
 				// Get content from file
@@ -161,7 +161,7 @@ namespace QuariVik.Helper
 				{
 					// A missing file makes OpenRead throw, which counts as not found when throwEx
 					// is false and is rethrown as-is when it is true.
-					data = (AppFlags_XML)xml.Deserialize(stream);
+					data = (AppFlags_XML)serializer.Deserialize(stream);
 				}
 
 				// Check if flag available
@@ -213,8 +213,7 @@ namespace QuariVik.Helper
 			{
 				// bool.TryParse accepts "True" and "False" in any case, as written by
 				// SetFlag_bool.
-				var parsed = bool.TryParse(value_raw, out value);
-				return parsed;
+				return bool.TryParse(value_raw, out value);
 			}
 			else return false;
 		}
@@ -230,8 +229,7 @@ namespace QuariVik.Helper
 			bool found = GetFlagInternal(this.File, id, out var value_raw, false);
 			if (found)
 			{
-				var parsed = int.TryParse(value_raw, NumberStyles.Integer, _Culture, out value);
-				return parsed;
+				return int.TryParse(value_raw, NumberStyles.Integer, _Culture, out value);
 			}
 			else return false;
 		}
@@ -249,8 +247,7 @@ namespace QuariVik.Helper
 			bool found = GetFlagInternal(this.File, id, out var value_raw, false);
 			if (found)
 			{
-				var parsed = double.TryParse(value_raw, NumberStyles.Float, _Culture, out value);
-				return parsed;
+				return double.TryParse(value_raw, NumberStyles.Float, _Culture, out value);
 			}
 			else return false;
 		}
@@ -266,8 +263,7 @@ namespace QuariVik.Helper
 			bool found = GetFlagInternal(this.File, id, out var value_raw, false);
 			if (found)
 			{
-				var parsed = float.TryParse(value_raw, NumberStyles.Float, _Culture, out value);
-				return parsed;
+				return float.TryParse(value_raw, NumberStyles.Float, _Culture, out value);
 			}
 			else return false;
 		}
@@ -275,21 +271,21 @@ namespace QuariVik.Helper
 		public DateTime GetFlag_DateTime(string id)
 		{
 			GetFlagInternal(this.File, id, out var value, true);
-			var ticks = long.Parse(value, NumberStyles.Integer, _Culture);
+			var binaryValue = long.Parse(value, NumberStyles.Integer, _Culture);
 			// The stored number is the ToBinary form, which keeps the DateTimeKind with the ticks,
 			// not a plain tick count.
-			return DateTime.FromBinary(ticks);
+			return DateTime.FromBinary(binaryValue);
 		}
 		public bool TryGetFlag_DateTime(string id, out DateTime value)
 		{
 			// Starting from default(DateTime).ToBinary() makes the output default(DateTime)
 			// whenever lookup or parsing fails.
-			long ticks = default(DateTime).ToBinary();
+			long binaryValue = default(DateTime).ToBinary();
 			bool found = GetFlagInternal(this.File, id, out var value_raw, false);
-			// long.TryParse sets ticks to 0 when it fails, which still decodes to
+			// long.TryParse sets binaryValue to 0 when it fails, which still decodes to
 			// default(DateTime).
-			found = found && long.TryParse(value_raw, NumberStyles.Integer, _Culture, out ticks);
-			value = DateTime.FromBinary(ticks);
+			found = found && long.TryParse(value_raw, NumberStyles.Integer, _Culture, out binaryValue);
+			value = DateTime.FromBinary(binaryValue);
 			return found;
 		}
 
@@ -331,8 +327,8 @@ namespace QuariVik.Helper
 		public void SetFlag_DateTime(string id, DateTime value)
 		{
 			// ToBinary keeps the Kind, so a local time comes back as local and a UTC time as UTC.
-			var ticks = value.ToBinary();
-			string strval = ticks.ToString(_Culture);
+			var binaryValue = value.ToBinary();
+			string strval = binaryValue.ToString(_Culture);
 			SetFlagInternal(this.File, id, strval, true);
 		}
 	}
