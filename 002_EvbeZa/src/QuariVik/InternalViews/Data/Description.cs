@@ -92,14 +92,14 @@ namespace QuariVik.InternalViews.Data
         public override string ToString()
         {
             // The first English text wins; other languages are never used as a fallback here.
-            foreach (Text x in this.Texts)
+            foreach (Text text in this.Texts)
             {
-                if (x.Language == LanguageType.ENGLISH)
+                if (text.Language == LanguageType.ENGLISH)
                 {
                     // Texts of 100 characters or more are cut to their first 100 and get "..."
                     // appended, so the result is at most 103 characters. A null PlainText throws
                     // here.
-                    return x.PlainText.Length < 100 ? x.PlainText : x.PlainText.Substring(0, 100) + "...";
+                    return text.PlainText.Length < 100 ? text.PlainText : text.PlainText.Substring(0, 100) + "...";
                 }
             }
             return "/";

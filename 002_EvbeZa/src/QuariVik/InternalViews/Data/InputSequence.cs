@@ -123,7 +123,7 @@ namespace QuariVik.InternalViews.Data
                 return "";
             }
 
-            String s = "";
+            String result = "";
 
             // NONE and any value not listed in the switch add no prefix.
             if (this.Modifier != ModifierType.NONE)
@@ -131,46 +131,46 @@ namespace QuariVik.InternalViews.Data
                 switch (this.Modifier)
                 {
                     case ModifierType.CTRL:
-                        s += "CTRL+";
+                        result += "CTRL+";
                         break;
                     case ModifierType.ALT:
-                        s += "ALT+";
+                        result += "ALT+";
                         break;
                     case ModifierType.SHIFT:
-                        s += "SHIFT+";
+                        result += "SHIFT+";
                         break;
                     case ModifierType.CTRLALT:
-                        s += "CTRL+ALT+";
+                        result += "CTRL+ALT+";
                         break;
                     case ModifierType.CTRLSHIFT:
-                        s += "CTRL+SHIFT+";
+                        result += "CTRL+SHIFT+";
                         break;
                     case ModifierType.ALTSHIFT:
-                        s += "ALT+SHIFT+";
+                        result += "ALT+SHIFT+";
                         break;
                     case ModifierType.CTRLALTSHIFT:
                         // Modifiers always appear in the order CTRL, ALT, SHIFT, for example
                         // CTRLSHIFT with key "S" gives "CTRL+SHIFT+S".
-                        s += "CTRL+ALT+SHIFT+";
+                        result += "CTRL+ALT+SHIFT+";
                         break;
                 }
             }
 
             if (this.Key.Equals(string.Empty))
             {
-                s += this.Button;
+                result += this.Button;
             } else if (this.Button.Equals(string.Empty))
             {
-                s += this.Key;
+                result += this.Key;
             } else
             {
                 // With both parts set the key comes first, for example modifier ALT, key "A",
                 // button "Left" gives "ALT+A+Left".
-                s += this.Key + "+" + this.Button;
+                result += this.Key + "+" + this.Button;
             }
 
 
-            return s;
+            return result;
         }
     }
 }

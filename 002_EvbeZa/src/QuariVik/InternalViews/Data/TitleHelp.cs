@@ -146,11 +146,11 @@ namespace QuariVik.InternalViews.Data
         {
             // Throws NullReferenceException if any stored shortcut has a null Name; the first
             // match wins when names repeat.
-            foreach (ShortCut x in this.ShortCuts)
+            foreach (ShortCut shortCut in this.ShortCuts)
             {
-                if (x.Name.Equals(name))
+                if (shortCut.Name.Equals(name))
                 {
-                    return x;
+                    return shortCut;
                 }
             }
             return null;
@@ -188,9 +188,9 @@ namespace QuariVik.InternalViews.Data
             // LastEdited.
             if (this.ShortCuts.Contains(shortCut))
             {
-                bool ret = shortCuts.Remove(shortCut);
+                bool removed = shortCuts.Remove(shortCut);
                 this.NotifyPropertyChanged("ShortCuts");
-                return ret;
+                return removed;
             }
             return false;
         }
