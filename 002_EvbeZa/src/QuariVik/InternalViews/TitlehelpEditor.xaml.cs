@@ -19,7 +19,7 @@ namespace QuariVik.InternalViews
 
     public partial class TitlehelpEditor : UserControl, INotifyPropertyChanged
     {
-        private InputSequence inputHandler;
+        private InputSequence inputSequence;
 
         /// <summary>
         /// Every read goes to the shared singleton, so the bindings and the handlers always work on
@@ -61,9 +61,9 @@ namespace QuariVik.InternalViews
 
         private void Title_CloseClick(object sender, RoutedEventArgs e)
         {
-            ZZMessageBoxResult messageBox = ZZMessageBox.Show("Closing", "Do you really want to Close this Window",ZZMessageBoxOptions.VerticallyCentered,true, ZZMessageBoxButton.YesNo);
+            ZZMessageBoxResult result = ZZMessageBox.Show("Closing", "Do you really want to Close this Window",ZZMessageBoxOptions.VerticallyCentered,true, ZZMessageBoxButton.YesNo);
 
-            if (messageBox.GetSimpleResult() == SimpleResult.Yes)
+            if (result.GetSimpleResult() == SimpleResult.Yes)
             {
                 // Both buttons ask for confirmation, but only Save and Exit writes the data.
                 // Cancel closes without saving.
@@ -83,30 +83,30 @@ namespace QuariVik.InternalViews
 
         private void SearchGif_Click(object sender, RoutedEventArgs e)
         {  
-            using (CommonOpenFileDialog m_dlgOpenFile = new CommonOpenFileDialog())
+            using (CommonOpenFileDialog dialog = new CommonOpenFileDialog())
             {
-                string m_strInitDir = @"C:\";
-                m_dlgOpenFile.Title = "Choose Gif";
-                m_dlgOpenFile.InitialDirectory = m_strInitDir;
-                m_dlgOpenFile.Filters.Clear();
-                m_dlgOpenFile.Filters.Add(
+                string initialDirectory = @"C:\";
+                dialog.Title = "Choose Gif";
+                dialog.InitialDirectory = initialDirectory;
+                dialog.Filters.Clear();
+                dialog.Filters.Add(
                                            new CommonFileDialogFilter("GIF", ".gif")
                                          );
-                m_dlgOpenFile.EnsurePathExists = true;
-                m_dlgOpenFile.EnsureValidNames = true;
-                m_dlgOpenFile.Multiselect = false;
+                dialog.EnsurePathExists = true;
+                dialog.EnsureValidNames = true;
+                dialog.Multiselect = false;
 
                 // One handler serves both Choose Gif buttons. The sender decides which text box
                 // receives the chosen path.
-                if (m_dlgOpenFile.ShowDialog() == CommonFileDialogResult.Ok)
+                if (dialog.ShowDialog() == CommonFileDialogResult.Ok)
                 {
                     if (sender == generalGifLoadButton)
                     {
-                        GifURL.Text = m_dlgOpenFile.FileName;
+                        GifURL.Text = dialog.FileName;
                     }
                     else if (sender == scGifLoadButton)
                     {
-                        scGif.Text = m_dlgOpenFile.FileName;
+                        scGif.Text = dialog.FileName;
                     }
                 }
             }
@@ -137,32 +137,32 @@ namespace QuariVik.InternalViews
 
         private void Delete_ShortCut(object sender, RoutedEventArgs e)
         {
-            ShortCut sc = GetSelectedItem();
-            if (sc == null)
+            ShortCut shortCut = GetSelectedItem();
+            if (shortCut == null)
                 return;
 
-            TitleHelp.DeleteShortCut(sc);
+            TitleHelp.DeleteShortCut(shortCut);
         }
 
         private void AddEditClick(object sender, RoutedEventArgs e)
         {
             // Add starts from an empty sequence. Edit swaps in the selected shortcut's own
             // sequence, so a Hold change made on save applies to that object.
-            inputHandler = new InputSequence();
+            inputSequence = new InputSequence();
             if (sender == EditButton)
             {
-                ShortCut sc = GetSelectedItem();
+                ShortCut shortCut = GetSelectedItem();
                 // If nothing is selected, Edit does nothing and the main panel stays in view.
-                if (sc == null)
+                if (shortCut == null)
                     return;
-                addEditTitle.Title = "Edit Shortcut - " + sc.Name;
-                editKey.Content = sc.Name;
-                scName.Text = sc.Name;
-                scShortCutText.Text = sc.InputSequence.ToString();
-                inputHandler = sc.InputSequence;
-                scHold.IsChecked = sc.InputSequence.Type == ShortCutType.HOLD ? true : false;
-                scDescription.Text = sc.Description.Texts.FirstOrDefault(t => t.Language == LanguageType.ENGLISH)?.PlainText ?? "";
-                scGif.Text = sc.GifURL;
+                addEditTitle.Title = "Edit Shortcut - " + shortCut.Name;
+                editKey.Content = shortCut.Name;
+                scName.Text = shortCut.Name;
+                scShortCutText.Text = shortCut.InputSequence.ToString();
+                inputSequence = shortCut.InputSequence;
+                scHold.IsChecked = shortCut.InputSequence.Type == ShortCutType.HOLD ? true : false;
+                scDescription.Text = shortCut.Description.Texts.FirstOrDefault(t => t.Language == LanguageType.ENGLISH)?.PlainText ?? "";
+                scGif.Text = shortCut.GifURL;
             }
             else
             {
@@ -180,9 +180,9 @@ namespace QuariVik.InternalViews
 
         private void AddEdit_Cancel_Click(object sender, RoutedEventArgs e)
         {
-            ZZMessageBoxResult messageBox = ZZMessageBox.Show("Closing", "Do you want to return to the former screen? All input data here will be lost", ZZMessageBoxOptions.VerticallyCentered, true, ZZMessageBoxButton.YesNo);
+            ZZMessageBoxResult result = ZZMessageBox.Show("Closing", "Do you want to return to the former screen? All input data here will be lost", ZZMessageBoxOptions.VerticallyCentered, true, ZZMessageBoxButton.YesNo);
 
-            if (messageBox.GetSimpleResult() == SimpleResult.Yes)
+            if (result.GetSimpleResult() == SimpleResult.Yes)
             {
                 ChangePanel();
             }
@@ -249,15 +249,15 @@ namespace QuariVik.InternalViews
                 newShortCut.Description = new Description();
             }
             newShortCut.GifURL = scGif.Text;
-            newShortCut.InputSequence = inputHandler;
+            newShortCut.InputSequence = inputSequence;
             newShortCut.InputSequence.Type = scHold.IsChecked.Value ? ShortCutType.HOLD : ShortCutType.PRESS;
-            Text t = new Text();
-            t.Language = LanguageType.ENGLISH;
+            Text text = new Text();
+            text.Language = LanguageType.ENGLISH;
             // HashReference is the SHA-256 of the description text, written as 64 uppercase hex
             // characters.
-            t.HashReference = GetHashString(scDescription.Text);
-            t.PlainText = scDescription.Text;
-            newShortCut.Description.UpdateText(t);
+            text.HashReference = GetHashString(scDescription.Text);
+            text.PlainText = scDescription.Text;
+            newShortCut.Description.UpdateText(text);
 
             TitleHelp.AddShortCut(newShortCut);
 
@@ -266,7 +266,7 @@ namespace QuariVik.InternalViews
 
         private void UpdateShortCutString()
         {
-            scShortCutText.Text = inputHandler.ToString();
+            scShortCutText.Text = inputSequence.ToString();
         }
 
         private void SetModifier()
@@ -276,28 +276,28 @@ namespace QuariVik.InternalViews
             switch(Keyboard.Modifiers)
             {
                 case ModifierKeys.Alt:
-                    inputHandler.Modifier = ModifierType.ALT;
+                    inputSequence.Modifier = ModifierType.ALT;
                     break;
                 case ModifierKeys.Control:
-                    inputHandler.Modifier = ModifierType.CTRL;
+                    inputSequence.Modifier = ModifierType.CTRL;
                     break;
                 case ModifierKeys.Control | ModifierKeys.Alt:
-                    inputHandler.Modifier = ModifierType.CTRLALT;
+                    inputSequence.Modifier = ModifierType.CTRLALT;
                     break;
                 case ModifierKeys.Shift:
-                    inputHandler.Modifier = ModifierType.SHIFT;
+                    inputSequence.Modifier = ModifierType.SHIFT;
                     break;
                 case ModifierKeys.Alt | ModifierKeys.Shift:
-                    inputHandler.Modifier = ModifierType.ALTSHIFT;
+                    inputSequence.Modifier = ModifierType.ALTSHIFT;
                     break;
                 case ModifierKeys.Control | ModifierKeys.Shift:
-                    inputHandler.Modifier = ModifierType.CTRLSHIFT;
+                    inputSequence.Modifier = ModifierType.CTRLSHIFT;
                     break;
                 case ModifierKeys.Control | ModifierKeys.Alt | ModifierKeys.Shift:
-                    inputHandler.Modifier = ModifierType.CTRLALTSHIFT;
+                    inputSequence.Modifier = ModifierType.CTRLALTSHIFT;
                     break;
                 case ModifierKeys.None:
-                    inputHandler.Modifier = ModifierType.NONE;
+                    inputSequence.Modifier = ModifierType.NONE;
                     break;
                 default:
                     break;
@@ -308,9 +308,9 @@ namespace QuariVik.InternalViews
         {
             // A new sequence replaces the one in use, so recording does not change the stored
             // shortcut's sequence object.
-            inputHandler = new InputSequence();
+            inputSequence = new InputSequence();
             SetModifier();
-            inputHandler.Button = "LMB";
+            inputSequence.Button = "LMB";
             // Unhooking all four handlers means only the first key, click or wheel turn after
             // pressing Record is captured. Untoggling the button shows that recording has ended.
             RemoveEvents();
@@ -320,9 +320,9 @@ namespace QuariVik.InternalViews
 
         private void UserControl_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            inputHandler = new InputSequence();
+            inputSequence = new InputSequence();
             SetModifier();
-            inputHandler.Button = "RMB";
+            inputSequence.Button = "RMB";
             RemoveEvents();
             scRecordShortCut.IsChecked = false;
             UpdateShortCutString();
@@ -331,9 +331,9 @@ namespace QuariVik.InternalViews
         
         private void UserControl_MouseWheel(object sender, MouseWheelEventArgs e)
         {
-            inputHandler = new InputSequence();
+            inputSequence = new InputSequence();
             SetModifier();
-            inputHandler.Button = "WHEEL";
+            inputSequence.Button = "WHEEL";
             RemoveEvents();
             scRecordShortCut.IsChecked = false;
             UpdateShortCutString();
@@ -346,17 +346,17 @@ namespace QuariVik.InternalViews
                 e.Key == Key.LeftAlt || e.SystemKey == Key.LeftAlt || e.Key == Key.RightAlt || e.SystemKey == Key.RightAlt ||
                 e.Key == Key.LeftCtrl || e.SystemKey == Key.LeftCtrl || e.Key == Key.RightCtrl || e.SystemKey == Key.RightCtrl))
             {
-                inputHandler = new InputSequence();
+                inputSequence = new InputSequence();
                 SetModifier();
                 // While Alt is held, WPF reports Key.System in e.Key and puts the real key in
                 // e.SystemKey, so these two modifier states read SystemKey.
-                if (inputHandler.Modifier == ModifierType.ALT || inputHandler.Modifier == ModifierType.ALTSHIFT)
+                if (inputSequence.Modifier == ModifierType.ALT || inputSequence.Modifier == ModifierType.ALTSHIFT)
                 {
-                    inputHandler.Key = e.SystemKey.ToString();
+                    inputSequence.Key = e.SystemKey.ToString();
                 }
                 else
                 {
-                    inputHandler.Key = e.Key.ToString();
+                    inputSequence.Key = e.Key.ToString();
                 }
                 RemoveEvents();
                 scRecordShortCut.IsChecked = false;
