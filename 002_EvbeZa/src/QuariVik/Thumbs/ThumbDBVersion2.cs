@@ -67,9 +67,7 @@ namespace QuariVik.Thumbs
 
             stream.Read(buffer, 0, buffer.Length);
 
-            var result = ThumbDBService.FromBytes<DBInfo_T>(buffer);
-
-            return result;
+            return ThumbDBService.FromBytes<DBInfo_T>(buffer);
         }
 
         public long Write(Stream stream, long? offset)
@@ -210,9 +208,7 @@ namespace QuariVik.Thumbs
 
             stream.Read(buffer, 0, buffer.Length);
 
-            var result = ThumbDBService.FromBytes<ImageInfo_T>(buffer);
-
-            return result;
+            return ThumbDBService.FromBytes<ImageInfo_T>(buffer);
         }
 
         /// <summary>
@@ -235,8 +231,7 @@ namespace QuariVik.Thumbs
                 }
             }
 
-            var result = ThumbDBService.FromBytes<ImageInfo_T>(buffer);
-            return result;
+            return ThumbDBService.FromBytes<ImageInfo_T>(buffer);
         }
 
         public long Write(Stream stream, long? offset)
@@ -469,7 +464,7 @@ namespace QuariVik.Thumbs
         {
             // DB_Version is always written as 2 whatever version is passed in, and ImageCapacity
             // follows the list's current capacity.
-            DBInfo_T dbInfo = new DBInfo_T()
+            _dbInfo = new DBInfo_T()
             {
                 PixelFormat_Int = (int)pixelFormat,
                 DB_Version = 2,
@@ -478,8 +473,6 @@ namespace QuariVik.Thumbs
                 ImageWidth = imageSize.Width,
                 ImageCapacity = Capacity,
             };
-
-            _dbInfo = dbInfo;
         }
 
         public void UpdateDBCapactiy()
@@ -554,12 +547,12 @@ namespace QuariVik.Thumbs
             }
             else
             {
-                var ures = Update_ImageInfo(index, creationDate, modifiedDate, pixelWidth, pixelHeight);
-                if (ures == EUpdateResult.OK)
+                var updateResult = Update_ImageInfo(index, creationDate, modifiedDate, pixelWidth, pixelHeight);
+                if (updateResult == EUpdateResult.OK)
                 {
                     return EUpdateAddResult.Update;
                 }
-                else if (ures == EUpdateResult.NotNeeded)
+                else if (updateResult == EUpdateResult.NotNeeded)
                 {
                     return EUpdateAddResult.NotNeeded;
                 }
@@ -589,7 +582,7 @@ namespace QuariVik.Thumbs
             }
             else
             {
-                var info_n = new ImageInfo_T()
+                var newInfo = new ImageInfo_T()
                 {
                     CreationTimeUTC = creationDate,
                     LastWriteTimeUTC = modifiedDate,
@@ -597,12 +590,12 @@ namespace QuariVik.Thumbs
                     PixelHeight = pixelHeight
                 };// create new image info
 
-                var info_o = _infos[index];// get original info
+                var originalInfo = _infos[index];// get original info
 
                 // The identity hash carries over; only dates and sizes are replaced.
-                info_n.SetFileHash(info_o.GetFileHash()); //set original hash
+                newInfo.SetFileHash(originalInfo.GetFileHash()); //set original hash
 
-                _infos[index] = info_n; //replace original with new one
+                _infos[index] = newInfo; //replace original with new one
 
                 if (!changedIndexes.Contains(index))
                 {
@@ -950,8 +943,7 @@ namespace QuariVik.Thumbs
 
         public static ThumbDB FromStream(Stream stream)
         {
-            ThumbDB db = new ThumbDB(stream);
-            return db;
+            return new ThumbDB(stream);
         }
 
         public bool ShrinkIsPreferable()
@@ -995,10 +987,10 @@ namespace QuariVik.Thumbs
             long offset;
             if (type == EOFFSET_T.DATA)
             {
-                long pixelAmount = DBInfo.GetBytesPerPixel() * DBInfo.ImageHeigth * DBInfo.ImageWidth; //pixels per image
+                long bytesPerImage = DBInfo.GetBytesPerPixel() * DBInfo.ImageHeigth * DBInfo.ImageWidth; //bytes per image
                 // Data follows the header and all capacity info records; each image takes a fixed
                 // slot of width * height * bytes per pixel.
-                offset = DBInfo_T.SIZE + (ImageInfo_T.SIZE * DBInfo.ImageCapacity) + (pixelAmount * index);
+                offset = DBInfo_T.SIZE + (ImageInfo_T.SIZE * DBInfo.ImageCapacity) + (bytesPerImage * index);
             }
             else if (type == EOFFSET_T.INFO)
             {
