@@ -35,32 +35,32 @@ namespace QuariVik.ToothSelection
             {
                 return new System.Windows.Media.SolidColorBrush(result);
             }
-            // The key's ASCII bytes are split into three runs of k bytes for R, G and B. The last
+            // The key's ASCII bytes are split into three runs of runLength bytes for R, G and B. The last
             // run also takes the leftover bytes, so no byte is skipped. If the key is shorter than
-            // 3, k is 0 and every byte goes to B.
-            int k = key.Length / 3;
+            // 3, runLength is 0 and every byte goes to B.
+            int runLength = key.Length / 3;
 
             // Characters outside ASCII are encoded as '?', so such keys share bytes.
-            byte[] ba = Encoding.ASCII.GetBytes(key);
+            byte[] keyBytes = Encoding.ASCII.GetBytes(key);
             for (int i = 0; i < 3; i++)
             {
-                byte c = 0;
-                for (int j = (i) * (k); j < (i == 2 ? ba.Length : (i + 1) * k); j++)
+                byte sum = 0;
+                for (int j = (i) * (runLength); j < (i == 2 ? keyBytes.Length : (i + 1) * runLength); j++)
                 {
                     // The byte sum wraps modulo 256. For "abc": R=97, G=98, B=99. For "abcd":
                     // B=99+100, which wraps to 199.
-                    c += ba[j];
+                    sum += keyBytes[j];
                 }
                 switch (i)
                 {
                     case 0:
-                        result.R = c;
+                        result.R = sum;
                         break;
                     case 1:
-                        result.G = c;
+                        result.G = sum;
                         break;
                     case 2:
-                        result.B = c;
+                        result.B = sum;
                         break;
                 }
             }
@@ -79,10 +79,10 @@ namespace QuariVik.ToothSelection
             if (ToothSelectionColors.ContainsKey(key))
                 return;
 
-            ColorKeyObject o = new ColorKeyObject(keyToBrush(key),key);
+            ColorKeyObject entry = new ColorKeyObject(keyToBrush(key),key);
             // Falls back to the key itself as display text.
-            o.Text = text == null ? key : text;
-            ToothSelectionColors.Add(key, o);
+            entry.Text = text == null ? key : text;
+            ToothSelectionColors.Add(key, entry);
         }
 
         public static void readXml()
@@ -105,65 +105,65 @@ namespace QuariVik.ToothSelection
                 return;
             }
 
-            // count and lastKey only feed the error message, to locate the failing entry.
-            int count = 0;
+            // nodeNumber and lastKey only feed the error message, to locate the failing entry.
+            int nodeNumber = 0;
             string lastKey = "";
             try
             {
                 xdoc.Load(path);
                 XmlNode root = xdoc.SelectSingleNode("ArrayOfKeyDefinitions");
-                foreach (XmlNode n in root.ChildNodes)
+                foreach (XmlNode definition in root.ChildNodes)
                 {
-                    count++;
-                    ColorKeyObject o = new ColorKeyObject(null, "");
+                    nodeNumber++;
+                    ColorKeyObject entry = new ColorKeyObject(null, "");
                     string keyStr = "";
-                    foreach (XmlNode ni in n.ChildNodes)
+                    foreach (XmlNode field in definition.ChildNodes)
                     {
-                        if (ni.Name == "Key")
+                        if (field.Name == "Key")
                         {
-                            lastKey = keyStr = ni.InnerText;
+                            lastKey = keyStr = field.InnerText;
                         }
-                        else if (ni.Name == "TextLink")
+                        else if (field.Name == "TextLink")
                         {
-                            o.TextLink = ni.InnerText;
+                            entry.TextLink = field.InnerText;
                         }
-                        else if (ni.Name == "Color")
+                        else if (field.Name == "Color")
                         {
                             try
                             {
                                 // A later Color element in the same entry overrides an earlier
                                 // one.
-                                o.Brush = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(ni.InnerText));
+                                entry.Brush = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(field.InnerText));
                             }
                             catch (System.Exception)
                             {
-                                o.Brush = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 46, 46, 46));
+                                entry.Brush = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 46, 46, 46));
                             }
-                            if (o.Brush == null)
+                            if (entry.Brush == null)
                             {
-                                o.Brush = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 46, 46, 46));
+                                entry.Brush = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 46, 46, 46));
                             }
                         }
                     }
                     // Entries without a Key are dropped. For a duplicate key, the first entry is
                     // kept.
                     if (!string.IsNullOrEmpty(keyStr) && !ToothSelectionColors.ContainsKey(keyStr))
-                        ToothSelectionColors.Add(keyStr, o);
+                        ToothSelectionColors.Add(keyStr, entry);
                 }
             }
 
             catch (System.Exception)
             {
                 // Any read error shows a message and keeps the entries read so far.
-                string st = "";
+                string location = "";
                 if (File.Exists(path))
                 {
-                    st = "\nAt Node: " + count.ToString() + "\nLast Key: " + lastKey;
+                    location = "\nAt Node: " + nodeNumber.ToString() + "\nLast Key: " + lastKey;
 
                 }
                 ZZMessageBox.Show("Couldnt read the XML File", "Xml Path: " + path +
                                      "\nFile Exists: " + System.IO.File.Exists(path).ToString()
-                                     + st);
+                                     + location);
             }
 
         }
