@@ -37,7 +37,7 @@ namespace QuariVik.Utils.Download
 			try
 			{
 				// Accept only certificates that pass the standard checks
-				System.Net.ServicePointManager.ServerCertificateValidationCallback = (s, ce, ch, ssl) => ssl == SslPolicyErrors.None;
+				System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 			}
 			catch (Exception)
 			{
@@ -277,8 +277,7 @@ namespace QuariVik.Utils.Download
 				}
 				catch (WebException we)
 				{
-					bool continueQueue = true;
-					onDownloadEnded(we.Message, false, continueQueue);
+					onDownloadEnded(we.Message, false, true);
 				}
 				catch (Exception e)
 				{
@@ -313,8 +312,7 @@ namespace QuariVik.Utils.Download
 				// gives (int)(0.5 + 25.0) = 25.
 				if (e.TotalBytesToReceive != -1)
 				{
-					int fpercent = (int)(0.5 + ((double)e.BytesReceived / (double)e.TotalBytesToReceive) * 100.0);
-					Current.Progress = fpercent;
+					Current.Progress = (int)(0.5 + ((double)e.BytesReceived / (double)e.TotalBytesToReceive) * 100.0);
 				}
 				Current.BytesDownloaded = e.BytesReceived;
 				Current.TotalBytes = e.TotalBytesToReceive;
