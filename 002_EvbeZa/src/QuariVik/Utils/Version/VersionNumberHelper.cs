@@ -59,7 +59,7 @@ namespace QuariVik.Utils.Version
 
 			for (int i = 0; i < vstr.Length; i++)
 			{
-				if (vstr[i].Equals((Char)'.'))
+				if (vstr[i].Equals('.'))
 				{
 					dotCount++;
 
@@ -136,8 +136,8 @@ namespace QuariVik.Utils.Version
 				// "1.3.4_beta", "1.2.10b" gives "1.2.10_beta" and "1.0.0b" gives "1.0_beta". A
 				// non-beta string is returned unchanged.
 				var withoutBeta = version_str.Remove(version_str.Length - 1);
-				var lastDotPos = withoutBeta.LastIndexOf((Char)'.');
-				displayVersion_str = (withoutBeta.Substring(lastDotPos + 1).TrimStart((Char)'0').Length == 0 ? withoutBeta.Remove(lastDotPos) : withoutBeta) + "_beta";
+				var lastDotPos = withoutBeta.LastIndexOf('.');
+				displayVersion_str = (withoutBeta.Substring(lastDotPos + 1).TrimStart('0').Length == 0 ? withoutBeta.Remove(lastDotPos) : withoutBeta) + "_beta";
 			}
 			else
 			{
@@ -167,29 +167,29 @@ namespace QuariVik.Utils.Version
 			}
 			else
 			{
-				var beta_c = version_str[version_str.Length - 1];
-				isBeta = beta_c.Equals((char)'b') || beta_c.Equals((char)'B');
+				var lastChar = version_str[version_str.Length - 1];
+				isBeta = lastChar.Equals('b') || lastChar.Equals('B');
 				//last digit is not always an integer, for example '3.5.5b' is a version
 				//thats why we have '3' as input later....
-				var tmpstr = isBeta ? version_str.Remove(version_str.Length - 1) : version_str;
-				var comp = tmpstr.Split((Char)'.');
+				var withoutBeta = isBeta ? version_str.Remove(version_str.Length - 1) : version_str;
+				var components = withoutBeta.Split('.');
 				success = true;
-				for (var i = 0; i < comp.Length; i++)
+				for (var i = 0; i < components.Length; i++)
 				{
-					UInt64 val = 0;
+					UInt64 componentValue = 0;
 					// This also catches empty components and digit runs too long for UInt64.
-					if (!UInt64.TryParse(comp[i], out val))
+					if (!UInt64.TryParse(components[i], out componentValue))
 					{
-						failureDescription = "Could not parse integer of " + comp[i];
+						failureDescription = "Could not parse integer of " + components[i];
 						result = 0;
 						success = false;
 						break;
 					}
 
 					// Each component must fit in one byte, so "1.256.0" fails.
-					if (val > 0xFF)
+					if (componentValue > 0xFF)
 					{
-						failureDescription = String.Format("component value is to high, must be smaller or equal than 255 {0}", val);
+						failureDescription = String.Format("component value is to high, must be smaller or equal than 255 {0}", componentValue);
 						result = 0;
 						success = false;
 						break;
@@ -197,9 +197,9 @@ namespace QuariVik.Utils.Version
 
 					// i=0 shifts by 24 and i=3 by 0. The validator limits components to four, so
 					// the shift never goes negative.
-					int mult = 32 - (i + 1) * 8;
-					var res64 = val << mult;
-					result |= (UInt32)res64;
+					int shift = 32 - (i + 1) * 8;
+					var shifted = componentValue << shift;
+					result |= (UInt32)shifted;
 				}
 			}
 
@@ -215,8 +215,8 @@ namespace QuariVik.Utils.Version
 		/// <returns></returns>
 		public static bool TryParseVersionString(string version_str, out UInt32 result, out bool isBeta)
 		{
-			string tmp;
-			return TryParseVersionString(version_str, out result, out isBeta, out tmp);
+			string failureDescription;
+			return TryParseVersionString(version_str, out result, out isBeta, out failureDescription);
 		}
 
 		/// <summary>
