@@ -30,7 +30,6 @@ namespace QuariVik.Utils
 			// retrieve the executing assembly
 			Assembly curAssembly = Assembly.GetExecutingAssembly();
 			Stream xamlStream;
-			FrameworkElement xamlElement;
 
 			// retrieve a list of all embedded resources
 			string[] resources = curAssembly.GetManifestResourceNames();
@@ -45,8 +44,7 @@ namespace QuariVik.Utils
 					using (xamlStream = curAssembly.GetManifestResourceStream(resources[i]))
 					{
 						// load the XAML in a FrameworkElement
-						xamlElement = (FrameworkElement)XamlReader.Load(xamlStream);
-						return xamlElement;
+						return (FrameworkElement)XamlReader.Load(xamlStream);
 					}
 				}
 			}
@@ -60,10 +58,10 @@ namespace QuariVik.Utils
 		/// <returns></returns>
 		public static Stream getResourceStream(string res)
 		{
-			var a = Assembly.GetExecutingAssembly();
+			var curAssembly = Assembly.GetExecutingAssembly();
 			// The name must be the full manifest name, including its namespace prefix. Returns
 			// null if no resource has that name.
-			return a.GetManifestResourceStream(res);
+			return curAssembly.GetManifestResourceStream(res);
 		}
 
 		/// <summary>
@@ -90,8 +88,7 @@ namespace QuariVik.Utils
 			// directly.
 			if (iconStream != null)
 			{
-				var fe = (FrameworkElement)XamlReader.Load(iconStream);
-				return fe;
+				return (FrameworkElement)XamlReader.Load(iconStream);
 			}
 			return null;
 		}
