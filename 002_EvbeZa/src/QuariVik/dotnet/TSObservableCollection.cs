@@ -36,7 +36,7 @@ namespace QuariVik.dotnet
             {
                 // Uses the dispatcher of the first subscriber whose target is a DispatcherObject;
                 // subscribers on other dispatchers are still called from that one thread.
-                var firstOrDefault = threadSafeHandler.GetInvocationList()
+                var dispatcher = threadSafeHandler.GetInvocationList()
                     .Cast<NotifyCollectionChangedEventHandler>()
                     .Select(nh => new
                     {
@@ -46,11 +46,11 @@ namespace QuariVik.dotnet
                     .Select(a => a.dpo.Dispatcher)
                     .FirstOrDefault();
 
-                if (firstOrDefault != null
-                    && !firstOrDefault.CheckAccess())
+                if (dispatcher != null
+                    && !dispatcher.CheckAccess())
                 {
                     // Marshal the call to the thread that owns dispatcher
-                    firstOrDefault.Invoke(DispatcherPriority.DataBind, (Action)(() => OnCollectionChanged(e))); //priority is changed to DataBind to avoid Change of listview and recieve IndexOutOfBoundException
+                    dispatcher.Invoke(DispatcherPriority.DataBind, (Action)(() => OnCollectionChanged(e))); //priority is changed to DataBind to avoid Change of listview and recieve IndexOutOfBoundException
                     return;
                 }
                 // Reached on the owning thread, or when no subscriber is a DispatcherObject;
