@@ -82,7 +82,7 @@ namespace EvbeZa
         private EMoveOn _MoveOn = EMoveOn.MouseMove;
         private MouseButtonEventArgs _lastLeftButtonDownEventArgs;
         private TDragInfo _dragInfo;
-        private DispatcherTimer _dtimer;
+        private DispatcherTimer _keyDownTimer;
         private List<MoveableItem> _itemsMarkedToBeMoved = new List<MoveableItem>();
         #endregion Members
 
@@ -106,7 +106,7 @@ namespace EvbeZa
         public DragMoveItemsControl():base()
         {
             _dragInfo = new TDragInfo();
-            _dtimer = new DispatcherTimer();            
+            _keyDownTimer = new DispatcherTimer();            
             configureDispatcherTimer();
             MouseLeave += DragMoveItemsControl_MouseLeave;
             KeyDown += DragMoveItemsControl_KeyDown;
@@ -140,8 +140,7 @@ namespace EvbeZa
 
         protected override DependencyObject GetContainerForItemOverride()
         {
-            var container = new MoveableItem();
-            return container;
+            return new MoveableItem();
         }
 
         public static bool GetIsMoveable(DependencyObject obj)
@@ -198,12 +197,12 @@ namespace EvbeZa
         private void DragMoveItemsControl_Loaded(object sender, RoutedEventArgs e)
         {                 
             initPreviewWnd();
-            _dtimer.Start();
+            _keyDownTimer.Start();
         }
 
         private void DragMoveItemsControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            _dtimer.Stop();            
+            _keyDownTimer.Stop();            
         }
 
         private void DragMoveItemsControl_MouseMove(object sender, MouseEventArgs e)
@@ -289,10 +288,10 @@ namespace EvbeZa
                 _dragInfo.DragStartPoint = GetCursorPosition();
 
                 var mousePosition = this.TranslatePoint(_dragInfo.DragStartPoint, null);
-                bool isvalid = false;
+                bool hadMoveableFlag = false;
                 // The start element is kept only when the click path carries IsMoveable.
-                _dragInfo.DragStartElement = FindVisualParent<MoveableItem>((e.OriginalSource as DependencyObject),ref isvalid);
-                if (!isvalid)
+                _dragInfo.DragStartElement = FindVisualParent<MoveableItem>((e.OriginalSource as DependencyObject),ref hadMoveableFlag);
+                if (!hadMoveableFlag)
                     _dragInfo.DragStartElement = null;
                 
             }
@@ -303,23 +302,23 @@ namespace EvbeZa
             var currentPosition = GetCursorPosition();
             var diff = _dragInfo.DragStartPoint - currentPosition;
             
-            bool validDelta;
+            bool shouldDrag;
             // The drag state switches only on a change, so the preview is rebuilt once per
             // transition and not on every move.
             if (e.LeftButton == MouseButtonState.Pressed &&
                 (Math.Abs(diff.X) > MOUSEMOVE_STARTDRAG || Math.Abs(diff.Y) > MOUSEMOVE_STARTDRAG) &&
                 _dragInfo.IsValidDragStartPoint)
             {
-                validDelta = _itemsMarkedToBeMoved.Count > 0;
+                shouldDrag = _itemsMarkedToBeMoved.Count > 0;
             }
             else
             {
-                validDelta = false;
+                shouldDrag = false;
             }
 
-            if (validDelta != _dragInfo.Dragging)
+            if (shouldDrag != _dragInfo.Dragging)
             {
-                _dragInfo.Dragging = validDelta;
+                _dragInfo.Dragging = shouldDrag;
                 refreshPreview(e);
             }
 
@@ -370,11 +369,11 @@ namespace EvbeZa
             if (_dragInfo.Dragging)
                 return;                         
 
-            bool found = false;
+            bool hadMoveableFlag = false;
             var itemClicked = FindVisualParent<MoveableItem>(
-                                         (DependencyObject)e.OriginalSource, ref found);
+                                         (DependencyObject)e.OriginalSource, ref hadMoveableFlag);
 
-            if (found == false)
+            if (hadMoveableFlag == false)
                 itemClicked = null;
 
             if (itemClicked == null)
@@ -408,16 +407,16 @@ namespace EvbeZa
             {
                 // A Shift range is anchored at the last item in the list, so list order matters; a
                 // range needs both an anchor and a resolvable clicked index.
-                var lastStartFrom = _itemsMarkedToBeMoved.Count > 0 ? ItemContainerGenerator.IndexFromContainer(_itemsMarkedToBeMoved[_itemsMarkedToBeMoved.Count - 1]) : -1;
+                var anchorIndex = _itemsMarkedToBeMoved.Count > 0 ? ItemContainerGenerator.IndexFromContainer(_itemsMarkedToBeMoved[_itemsMarkedToBeMoved.Count - 1]) : -1;
 
-                if (lastStartFrom == -1 || indexClicked == -1)
+                if (anchorIndex == -1 || indexClicked == -1)
                     return;
 
-                var min = Math.Min(lastStartFrom, indexClicked);
-                var max = Math.Max(lastStartFrom, indexClicked);
+                var min = Math.Min(anchorIndex, indexClicked);
+                var max = Math.Max(anchorIndex, indexClicked);
 
 
-                // Never true here, because this branch requires the modifiers to be exactly Shift,
+                // Always true here, because this branch requires the modifiers to be exactly Shift,
                 // so the old marks are always replaced.
                 if (!Keyboard.PrimaryDevice.Modifiers.HasFlag(ModifierKeys.Control))
                 {
@@ -455,7 +454,7 @@ namespace EvbeZa
                 }
                 // Reversing when the click is above the anchor leaves the clicked item last, so it
                 // becomes the next anchor.
-                if (indexClicked < lastStartFrom)
+                if (indexClicked < anchorIndex)
                     newItemsMarked.Reverse();
                 if (mark)
                 {
@@ -514,9 +513,9 @@ namespace EvbeZa
         {
             if (_dragInfo.Dragging == true && _dragInfo.IsValidDragStartPoint)
             {                             
-                bool found = false;
+                bool hadMoveableFlag = false;
                 var itemHovered = FindVisualParent<MoveableItem>
-                                            ((DependencyObject)e.OriginalSource,ref found);
+                                            ((DependencyObject)e.OriginalSource,ref hadMoveableFlag);
                 _currPoint = GetCursorPosition();
 
                 moveTo(itemHovered, _currPoint, e);
@@ -547,7 +546,7 @@ namespace EvbeZa
 
             // Ctrl is read at the moment of each request; copying also needs SupportsCoping and a
             // mouse-up event.
-            var isCopy = (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) ;
+            var ctrlPressed = (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) ;
             var args = new MoveArgs()
             {
                 destinationContainer = target,
@@ -558,7 +557,7 @@ namespace EvbeZa
                 destinationPoint = point,
                 OriginalArgs = _lastLeftButtonDownEventArgs,
                 MovedOrCopied = false,
-                IsCopy = (SupportsCoping && mouseArgs.RoutedEvent == ListBoxItem.MouseLeftButtonUpEvent && isCopy)
+                IsCopy = (SupportsCoping && mouseArgs.RoutedEvent == ListBoxItem.MouseLeftButtonUpEvent && ctrlPressed)
             };
 
             ItemRequestsMove?.Invoke(this, args);
@@ -677,14 +676,14 @@ namespace EvbeZa
             //render up to three previev items..
             for (int i = 0; i < _itemsMarkedToBeMoved.Count && i < 3; i++)
             {
-                var previewdest = _itemsMarkedToBeMoved[i].FindVisualChildrenOfType<FrameworkElement>().FirstOrDefault(x => x.Tag?.ToString() == "MovePreview");
+                var previewElement = _itemsMarkedToBeMoved[i].FindVisualChildrenOfType<FrameworkElement>().FirstOrDefault(x => x.Tag?.ToString() == "MovePreview");
 
-                if(previewdest !=null)
+                if(previewElement !=null)
                 {
-                    VisualBrush vb = new VisualBrush(previewdest);
+                    VisualBrush vb = new VisualBrush(previewElement);
 
-                    height = previewdest.ActualHeight;
-                    width = previewdest.ActualWidth;
+                    height = previewElement.ActualHeight;
+                    width = previewElement.ActualWidth;
 
                     items.Add(new Tuple<Size, Brush>(new Size(width, height), vb));
                 }
@@ -699,28 +698,28 @@ namespace EvbeZa
             g.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
             g.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
 
-            int xMoveleft_yMoveDown = 0;
+            int offset = 0;
             // FindResource throws when "DefaultBorderBrush" is not in scope.
-            Brush dbs = (Brush)FindResource("DefaultBorderBrush");
+            Brush defaultBorderBrush = (Brush)FindResource("DefaultBorderBrush");
             foreach (var item in items)
             {
-                Border mi = new Border();
-                mi.HorizontalAlignment = HorizontalAlignment.Left;
-                mi.VerticalAlignment = VerticalAlignment.Top;
-                mi.Height = item.Item1.Height;
-                mi.Width = item.Item1.Width;   
-                mi.BorderThickness = new Thickness(2);
-                mi.BorderBrush = dbs; 
-                mi.Background = item.Item2;                
-                g.Children.Add(mi);
+                Border previewCopy = new Border();
+                previewCopy.HorizontalAlignment = HorizontalAlignment.Left;
+                previewCopy.VerticalAlignment = VerticalAlignment.Top;
+                previewCopy.Height = item.Item1.Height;
+                previewCopy.Width = item.Item1.Width;   
+                previewCopy.BorderThickness = new Thickness(2);
+                previewCopy.BorderBrush = defaultBorderBrush; 
+                previewCopy.Background = item.Item2;                
+                g.Children.Add(previewCopy);
                 // Each copy is shifted 10 px right and down, stacking the copies at offsets of 0,
                 // 10 and 20.
-                mi.Margin = new Thickness(xMoveleft_yMoveDown, xMoveleft_yMoveDown,0, 0);
-                xMoveleft_yMoveDown += 10;
+                previewCopy.Margin = new Thickness(offset, offset,0, 0);
+                offset += 10;
             }
 
-            TextBlock rank = new TextBlock() { Text = _itemsMarkedToBeMoved.Count.ToString(), HorizontalAlignment = HorizontalAlignment.Right,Background=Brushes.Black,Foreground=Brushes.White, VerticalAlignment = VerticalAlignment.Top };
-            g.Children.Add(rank);
+            TextBlock countLabel = new TextBlock() { Text = _itemsMarkedToBeMoved.Count.ToString(), HorizontalAlignment = HorizontalAlignment.Right,Background=Brushes.Black,Foreground=Brushes.White, VerticalAlignment = VerticalAlignment.Top };
+            g.Children.Add(countLabel);
 
 
             Border mainBorder = new Border();//container border
@@ -728,7 +727,7 @@ namespace EvbeZa
            mainBorder.Padding = new Thickness(0);
 
             mainBorder.Child = g;
-            Grid.SetColumn(rank, 1);
+            Grid.SetColumn(countLabel, 1);
 
             items.Clear();
             return mainBorder;
@@ -742,10 +741,10 @@ namespace EvbeZa
 
         private void configureDispatcherTimer()
         {
-            _dtimer.Tick += KeyDownTimer_Tick;
+            _keyDownTimer.Tick += KeyDownTimer_Tick;
             // Polls every 100 ms so Escape still cancels a drag when the control does not have
             // keyboard focus.
-            _dtimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
+            _keyDownTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
         }
 
         [System.Diagnostics.DebuggerStepThrough]
