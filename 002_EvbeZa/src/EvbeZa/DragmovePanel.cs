@@ -25,9 +25,9 @@ namespace EvbeZa
 		private const int MIN_MOUSE_MOVEMENT_FOR_DRAG_START = 5;
 
 		// property value indicating when a drag operation should effectively take part
-		[DefaultValue(5)]
+		[DefaultValue(MIN_MOUSE_MOVEMENT_FOR_DRAG_START)]
 		public double MinMouseMovement_X { get; set; } = MIN_MOUSE_MOVEMENT_FOR_DRAG_START;
-		[DefaultValue(5)]
+		[DefaultValue(MIN_MOUSE_MOVEMENT_FOR_DRAG_START)]
 		public double MinMouseMovement_Y { get; set; } = MIN_MOUSE_MOVEMENT_FOR_DRAG_START;
 
 		private Win32Point _currMousePos;
@@ -145,12 +145,12 @@ namespace EvbeZa
 				Win32Point p;
 				GetCursorPos(out p);
 				// window positions are in WPF units, the cursor in screen pixels
-				Point d = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(p);
+				Point wpfCursor = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(p);
 
 				// Centres the preview on the cursor; a 100x40 window at cursor 500/300 (at 100 %
 				// scaling) gets Left 450 and Top 280.
-				_dragPreviewWindow.Top = d.Y - _dragPreviewWindow.ActualHeight / 2;
-				_dragPreviewWindow.Left = d.X - _dragPreviewWindow.ActualWidth / 2;
+				_dragPreviewWindow.Top = wpfCursor.Y - _dragPreviewWindow.ActualHeight / 2;
+				_dragPreviewWindow.Left = wpfCursor.X - _dragPreviewWindow.ActualWidth / 2;
 			}
 		}
 
@@ -198,16 +198,16 @@ namespace EvbeZa
 		{
 			base.OnVisualChildrenChanged(visualAdded, visualRemoved);
 
-			int tmp = VisualChildrenCount;
+			int childrenCount = VisualChildrenCount;
 			if(visualAdded != null)
 			{
-				VisualChildAdded_Event?.Invoke(this, new ChildrenChanged_Args(visualAdded, tmp));
+				VisualChildAdded_Event?.Invoke(this, new ChildrenChanged_Args(visualAdded, childrenCount));
 			}
 			if(visualRemoved != null)
 			{
 				// The removed child is no longer counted, so the count reported is one less than
 				// VisualChildrenCount.
-				VisualChildRemoved_Event?.Invoke(this, new ChildrenChanged_Args(visualRemoved, tmp - 1));
+				VisualChildRemoved_Event?.Invoke(this, new ChildrenChanged_Args(visualRemoved, childrenCount - 1));
 			}
 		}
 
@@ -217,8 +217,8 @@ namespace EvbeZa
 			// Presses on the panel's own background never start a reorder.
 			if(e.Source != this)
 			{
-				bool? b = (e.Source as UIElement)?.GetValue(AllowsDragProperty) as bool?;
-				if(b == true)
+				bool? dragAllowed = (e.Source as UIElement)?.GetValue(AllowsDragProperty) as bool?;
+				if(dragAllowed == true)
 				{
 					_isMouseDown = true;
 					_realDragSource = e.Source as UIElement;
@@ -227,8 +227,8 @@ namespace EvbeZa
 
 				else
 				{
-					b = (e.Source as UIElement)?.GetValue(AllowsDragOnChildProperty) as bool?;
-					if(b == true)
+					dragAllowed = (e.Source as UIElement)?.GetValue(AllowsDragOnChildProperty) as bool?;
+					if(dragAllowed == true)
 					{
 
 						// Walks up from the element actually hit until a visual with AllowsDrag
@@ -286,28 +286,28 @@ namespace EvbeZa
 		}
 
 		/// <summary>
-		/// Climbs from e to the ancestor whose parent is this panel; if the chain ends before
+		/// Climbs from source to the ancestor whose parent is this panel; if the chain ends before
 		/// reaching the panel, the operation is cancelled.
 		/// </summary>
-		private void StartDragDrop(DependencyObject e)
+		private void StartDragDrop(DependencyObject source)
 		{
 			_isDragging = true;
 
 			_realDragSource = null;
 
-			DependencyObject v = e;
+			DependencyObject current = source;
 			Visual dragSource = null;
 			while(_realDragSource == null)
 			{
-				if(v == null)
+				if(current == null)
 				{
 					StopChildrenReorderOperation();
 					return;
 				}
-				dragSource = v as Visual;
-				v = VisualTreeHelper.GetParent(dragSource);
+				dragSource = current as Visual;
+				current = VisualTreeHelper.GetParent(dragSource);
 
-				if(v == this)
+				if(current == this)
 				{
 					_realDragSource = dragSource as UIElement;
 				}
@@ -327,16 +327,16 @@ namespace EvbeZa
 
 			_dragPreviewWindow = new ZZWindow() { Background = Brushes.Transparent, Opacity = 0.8, Padding = new Thickness(0), ShowTitleBar = false, ShowInTaskbar = false, SizeToContent = SizeToContent.WidthAndHeight, Owner = Window.GetWindow(this) };
 
-			Rectangle _rect = new Rectangle(); _rect.Width = ((FrameworkElement)visual).ActualWidth;
-			_rect.Height = ((FrameworkElement)visual).ActualHeight;
-			_rect.Fill = new VisualBrush(visual);
-			_dragPreviewWindow.Content = _rect;
+			Rectangle rect = new Rectangle(); rect.Width = ((FrameworkElement)visual).ActualWidth;
+			rect.Height = ((FrameworkElement)visual).ActualHeight;
+			rect.Fill = new VisualBrush(visual);
+			_dragPreviewWindow.Content = rect;
 			Win32Point p = new Win32Point();
 
 			GetCursorPos(out p);
-			Point d = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(p);
-			_dragPreviewWindow.Left = d.X;
-			_dragPreviewWindow.Top = d.Y;
+			Point wpfCursor = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(p);
+			_dragPreviewWindow.Left = wpfCursor.X;
+			_dragPreviewWindow.Top = wpfCursor.Y;
 			_dragPreviewWindow.Show();
 		}
 
@@ -362,9 +362,9 @@ namespace EvbeZa
 		/// SetCurrentValue keeps any binding or local value, and InvalidateProperty restores the
 		/// effective value afterwards.
 		/// </summary>
-		private void setHitTestVisibility(bool v)
+		private void setHitTestVisibility(bool visible)
 		{
-			if(!v)
+			if(!visible)
 			{
 				foreach(UIElement elem in InternalChildren)
 				{
@@ -468,14 +468,14 @@ namespace EvbeZa
 					{
 						Point p = uie.PointToScreen(new Point(0, 0));
 
-						double pos, _uiePos;
+						double pos, uiePos;
 						double uieLength = 0;
 						FrameworkElement fe = uie as FrameworkElement;
 
 						if(Orientation == Orientation.Horizontal)
 						{
 							pos = pCursor.X;
-							_uiePos = p.X;
+							uiePos = p.X;
 							if(fe != null)
 							{
 								uieLength = fe.ActualWidth;
@@ -484,7 +484,7 @@ namespace EvbeZa
 						else
 						{
 							pos = pCursor.Y;
-							_uiePos = p.Y;
+							uiePos = p.Y;
 							if(fe != null)
 							{
 								uieLength = fe.ActualHeight;
@@ -493,13 +493,13 @@ namespace EvbeZa
 
 						if(orientationSign > 0)
 						{
-							if(pos < _uiePos)
+							if(pos < uiePos)
 								break;
 							count++;
 						}
 						else if(orientationSign < 0)
 						{
-							if(!(pos > _uiePos + uieLength))
+							if(!(pos > uiePos + uieLength))
 								break;
 							count++;
 						}
@@ -518,14 +518,14 @@ namespace EvbeZa
 
 				if(MouseOverChildIndex != -1)
 				{
-					UIElement tmpUIE = null;
+					UIElement fixedChild = null;
 					if(FixedPositionChildIndex != -1)
 					{
 						// The fixed child is taken out as well, so when it was counted among the
 						// siblings before the cursor the target index drops by one.
 						if(FixedPositionChildIndex - (InternalChildren.IndexOf(_realDragSource) < FixedPositionChildIndex ? 1 : 0) < MouseOverChildIndex)
 							MouseOverChildIndex--;
-						tmpUIE = InternalChildren[FixedPositionChildIndex];
+						fixedChild = InternalChildren[FixedPositionChildIndex];
 						InternalChildren.RemoveAt(FixedPositionChildIndex);
 					}
 
@@ -542,7 +542,7 @@ namespace EvbeZa
 					}
 					if(FixedPositionChildIndex != -1)
 					{
-						InternalChildren.Insert(FixedPositionChildIndex, tmpUIE);
+						InternalChildren.Insert(FixedPositionChildIndex, fixedChild);
 					}
 				}
 			}
