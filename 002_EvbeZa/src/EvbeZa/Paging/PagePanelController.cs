@@ -173,12 +173,12 @@ namespace EvbeZa.Paging
 
 
 
-            DependencyObject dO = e.OriginalSource as DependencyObject;
-            if (dO != null)
+            DependencyObject originalSource = e.OriginalSource as DependencyObject;
+            if (originalSource != null)
             {
 
                 // Clicks that land outside a list item are ignored.
-                ListBoxItem listItem = UIHelper.FindVisualParent<ListBoxItem>(dO);
+                ListBoxItem listItem = UIHelper.FindVisualParent<ListBoxItem>(originalSource);
 
                 if (listItem == null)
                 {
@@ -201,14 +201,14 @@ namespace EvbeZa.Paging
         /// <summary>
         /// 생성 시 참조된 다른 UIElement들에 DataContext를 적용함
         /// </summary>
-        private void setDataContextToControl(FrameworkElement b)
+        private void setDataContextToControl(FrameworkElement element)
         {
-            if (b == null)
+            if (element == null)
             {
                 return;
             }
 
-            b.DataContext = this;
+            element.DataContext = this;
 
         }
 
@@ -230,9 +230,9 @@ namespace EvbeZa.Paging
         private static void OnMaxPageButtonsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
 
-            PagePanelController casted = (PagePanelController)d;
+            PagePanelController controller = (PagePanelController)d;
 
-            casted.initPageButtons();
+            controller.initPageButtons();
 
 
         }
@@ -277,18 +277,18 @@ namespace EvbeZa.Paging
         /// </summary>
         private static object CoerceCurrentPageProperty(DependencyObject d, object baseValue)
         {
-            PagePanelController casted = (PagePanelController)d;
+            PagePanelController controller = (PagePanelController)d;
             int value = (int)baseValue;
 
             if (value < 0)
             {
                 return 0;
             }
-            else if (value >= casted.PageCount && casted.PageCount != 0)
+            else if (value >= controller.PageCount && controller.PageCount != 0)
             {
-                return casted.PageCount - 1;
+                return controller.PageCount - 1;
             }
-            else if (casted.PageCount == 0)
+            else if (controller.PageCount == 0)
             {
                 return 0;
             }
@@ -323,39 +323,39 @@ namespace EvbeZa.Paging
         {
 
             d.CoerceValue(e.Property);
-            PagePanelController casted = (PagePanelController)d;
+            PagePanelController controller = (PagePanelController)d;
 
             int newPage = (int)e.NewValue;
 
-            int changedPage = (int)e.OldValue;
+            int oldPage = (int)e.OldValue;
 
 
             // e.NewValue is already coerced, so the comparison reflects the page actually reached.
-            casted.refreshJumpPageButtonItems(newPage > changedPage);
+            controller.refreshJumpPageButtonItems(newPage > oldPage);
 
             // The direction flags are recomputed after every page change and every page count
             // change, so buttons bound to them stay in step.
-            casted.CanMoveForward = casted.CurrentPage < casted.PageCount - 1;
-            casted.CanMoveBack = casted.CurrentPage > 0;
+            controller.CanMoveForward = controller.CurrentPage < controller.PageCount - 1;
+            controller.CanMoveBack = controller.CurrentPage > 0;
 
             //페이지 변경 이벤트 발생
-            casted.raisePageChangedEvent(changedPage, newPage);
+            controller.raisePageChangedEvent(oldPage, newPage);
         }
 
 
         private static void OnPageCountChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PagePanelController casted = (PagePanelController)d;
+            PagePanelController controller = (PagePanelController)d;
 
-            casted.CanMoveForward = casted.CurrentPage < casted.PageCount - 1;
-            casted.CanMoveBack = casted.CurrentPage > 0;
+            controller.CanMoveForward = controller.CurrentPage < controller.PageCount - 1;
+            controller.CanMoveBack = controller.CurrentPage > 0;
 
-            casted.initPageButtons();
+            controller.initPageButtons();
 
             // The page is clamped to the new count, or released to a page asked for before there
             // were enough pages; a change runs OnCurrentPageChanged, which refreshes the row and
             // the flags.
-            casted.CoerceValue(CurrentPageProperty);
+            controller.CoerceValue(CurrentPageProperty);
         }
 
         /// <summary>
@@ -379,23 +379,23 @@ namespace EvbeZa.Paging
         /// <param name="higher">선택된 페이지가 우측으로 바뀌었는지 여부</param>
         private void refreshJumpPageButtonItems(bool higher)
         {
-            // middlePosition is the first page shown in the row, placed so the current page sits
+            // startPage is the first page shown in the row, placed so the current page sits
             // near the middle and nudged one step toward the direction of travel. Example: 5
             // buttons, CurrentPage 7, moving forward gives 7 - 2 + 1 = 6, so the row shows pages 6
             // to 10.
-            int middlePosition = this.CurrentPage - (this.JumpPageButtonItems.Count / 2) + (higher ? 1 : -1);
+            int startPage = this.CurrentPage - (this.JumpPageButtonItems.Count / 2) + (higher ? 1 : -1);
 
-            middlePosition = middlePosition < 0 ? 0 : middlePosition;
+            startPage = startPage < 0 ? 0 : startPage;
             // Keeps the current page in a slot that shows pages: all of them, or all but the last
             // two while the gap and the final page are shown. Example: 5 buttons, PageCount 20,
             // moving back to 4 gives a start of 1, which would put page 4 on the gap, so the row
             // starts at 2 and shows 2, 3, 4, gap, 19.
-            int pageSlots = ShowLastPageButtonAlways && PageCount - middlePosition > this.JumpPageButtonItems.Count ? this.JumpPageButtonItems.Count - 2 : this.JumpPageButtonItems.Count;
-            middlePosition = Math.Max(Math.Min(middlePosition, this.CurrentPage), this.CurrentPage - pageSlots + 1);
+            int pageSlots = ShowLastPageButtonAlways && PageCount - startPage > this.JumpPageButtonItems.Count ? this.JumpPageButtonItems.Count - 2 : this.JumpPageButtonItems.Count;
+            startPage = Math.Max(Math.Min(startPage, this.CurrentPage), this.CurrentPage - pageSlots + 1);
             // Keeps the row inside the page range. Example: PageCount 8, 5 buttons and a start of
             // 6 becomes 8 - 5 = 3, so the row shows pages 3 to 7. initPageButtons never creates
             // more buttons than pages, so the start cannot go below zero here.
-            middlePosition = middlePosition + this.JumpPageButtonItems.Count > PageCount ? PageCount - this.JumpPageButtonItems.Count : middlePosition;
+            startPage = startPage + this.JumpPageButtonItems.Count > PageCount ? PageCount - this.JumpPageButtonItems.Count : startPage;
 
 
             for (int i = 0; i < this.JumpPageButtonItems.Count; i++)
@@ -407,7 +407,7 @@ namespace EvbeZa.Paging
                 // When pages remain beyond the row, the last two slots become a gap marker (Page
                 // -1) and a button for the final page. Example: 5 buttons, start 0, PageCount 20
                 // gives 0, 1, 2, gap, 19.
-                if (ShowLastPageButtonAlways && i >= JumpPageButtonItems.Count - 2 && PageCount - middlePosition > this.JumpPageButtonItems.Count)   //라스트 페이지가 출력되면
+                if (ShowLastPageButtonAlways && i >= JumpPageButtonItems.Count - 2 && PageCount - startPage > this.JumpPageButtonItems.Count)   //라스트 페이지가 출력되면
                 {
                     if (i == JumpPageButtonItems.Count - 2)
                     {
@@ -424,8 +424,8 @@ namespace EvbeZa.Paging
                 else
                 {
 
-                    this.JumpPageButtonItems[i].Page = middlePosition + i;
-                    this.JumpPageButtonItems[i].IsCurrent = this.CurrentPage == middlePosition + i;
+                    this.JumpPageButtonItems[i].Page = startPage + i;
+                    this.JumpPageButtonItems[i].IsCurrent = this.CurrentPage == startPage + i;
                 }
 
             }
