@@ -671,8 +671,7 @@ namespace EvbeZa.Paging
         /// <returns>Size</returns>
         protected override Size ArrangeOverride(Size finalSize)
         {
-            Size newSize = base.ArrangeOverride(finalSize);
-            return newSize;
+            return base.ArrangeOverride(finalSize);
         }
         #endregion // ArrangeOverride
 
@@ -692,8 +691,7 @@ namespace EvbeZa.Paging
         #region MeasureOverride
         protected override Size MeasureOverride(Size availableSize)
         {
-            Size constraint = base.MeasureOverride(availableSize);
-            return constraint;
+            return base.MeasureOverride(availableSize);
         }
         #endregion //MeasureOverride
 
@@ -801,8 +799,7 @@ namespace EvbeZa.Paging
             if (ItemsPerPage == 0)
                 return;
 
-            var newPage = ItemsPerPage == 0 ? -1 : index / ItemsPerPage;
-            CurrentPage = newPage;
+            CurrentPage = ItemsPerPage == 0 ? -1 : index / ItemsPerPage;
         }
         #endregion // bringIndexIntoViewPrivate
 
@@ -885,8 +882,7 @@ namespace EvbeZa.Paging
         /// </summary>
         public void GoToPageOfItemIndex(int index)
         {
-            var itemsPerPage = ItemsPerPage;
-            CurrentPage = index / itemsPerPage;
+            CurrentPage = index / ItemsPerPage;
         }
 
 
