@@ -445,7 +445,7 @@ namespace EvbeZa.Paging
 
         private static void OnCurrentPageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            VirtualizingPagePanel obj = (VirtualizingPagePanel)d;
+            VirtualizingPagePanel panel = (VirtualizingPagePanel)d;
             // Re-coerces the page against the current PageCount, since PageCount can change after
             // the value was first set.
             d.CoerceValue(e.Property);
@@ -453,14 +453,14 @@ namespace EvbeZa.Paging
             // whenever the boxes differ, even for equal numbers.
             if (e.NewValue != e.OldValue)
             {
-                obj._PreviousPage = (int)e.OldValue;
+                panel._PreviousPage = (int)e.OldValue;
             }
 
-            obj.PropertyChanged?.Invoke(obj, new PropertyChangedEventArgs("CanMoveBack"));
-            obj.PropertyChanged?.Invoke(obj, new PropertyChangedEventArgs("CanMoveForward"));
+            panel.PropertyChanged?.Invoke(panel, new PropertyChangedEventArgs("CanMoveBack"));
+            panel.PropertyChanged?.Invoke(panel, new PropertyChangedEventArgs("CanMoveForward"));
             // The routed event is raised on every change callback, carrying the old and new page
             // numbers.
-            obj.raisePageChangedEvent((int)e.OldValue, (int)e.NewValue);
+            panel.raisePageChangedEvent((int)e.OldValue, (int)e.NewValue);
         }
 
         /// <summary>
@@ -473,17 +473,17 @@ namespace EvbeZa.Paging
         /// <returns><see cref="Object"/> The coerced value.</returns>
         private static object CoerceCurrentPageProperty(DependencyObject d, object baseValue)
         {
-            VirtualizingPagePanel obj = (VirtualizingPagePanel)d;
+            VirtualizingPagePanel panel = (VirtualizingPagePanel)d;
 
             // Check bounds
             Int32 val = (Int32)baseValue;
             // A value inside 0..PageCount-1 passes unchanged. Above the range it clamps to the
             // last page, and below zero it clamps to 0. When PageCount is 0 and the value is
             // non-negative, it falls through and is returned as given.
-            if (val >= 0 && val < obj.PageCount)
+            if (val >= 0 && val < panel.PageCount)
                 return val;
-            else if (val >= obj.PageCount && obj.PageCount > 0)
-                return (obj.PageCount - 1);
+            else if (val >= panel.PageCount && panel.PageCount > 0)
+                return (panel.PageCount - 1);
             else if (val < 0)
                 return 0;
 
@@ -510,7 +510,7 @@ namespace EvbeZa.Paging
         /// <param name="e"><see cref="DependencyPropertyChangedEventArgs"/></param>
         private static void OnPageCountChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            VirtualizingPagePanel obj = (VirtualizingPagePanel)d;
+            VirtualizingPagePanel panel = (VirtualizingPagePanel)d;
 
             object currentPageBaseValue = d.GetValue(VirtualizingPagePanel.CurrentPageProperty);
             object newCoercedValue = CoerceCurrentPageProperty(d, currentPageBaseValue);
@@ -519,15 +519,15 @@ namespace EvbeZa.Paging
             // number still take this branch and trigger a coercion and a change notification.
             if (currentPageBaseValue != newCoercedValue)
             {
-                obj.CoerceValue(CurrentPageProperty);
+                panel.CoerceValue(CurrentPageProperty);
 
                 // Immediately execute OnCurrentPageChanged
-                obj.OnPropertyChanged(new DependencyPropertyChangedEventArgs(VirtualizingPagePanel.CurrentPageProperty,
+                panel.OnPropertyChanged(new DependencyPropertyChangedEventArgs(VirtualizingPagePanel.CurrentPageProperty,
                     currentPageBaseValue,
                     newCoercedValue));
             }
-            obj.PropertyChanged?.Invoke(obj, new PropertyChangedEventArgs("CanMoveBack"));
-            obj.PropertyChanged?.Invoke(obj, new PropertyChangedEventArgs("CanMoveForward"));
+            panel.PropertyChanged?.Invoke(panel, new PropertyChangedEventArgs("CanMoveBack"));
+            panel.PropertyChanged?.Invoke(panel, new PropertyChangedEventArgs("CanMoveForward"));
         }
 
         public int CalcPageCount()
@@ -543,12 +543,12 @@ namespace EvbeZa.Paging
             // Rows and Columns are coerced to at least 1 when zero, so the divisor is normally
             // positive; with a negative Rows coerced to 0 the product is 0 and the division yields
             // infinity or NaN before the cast.
-            double temp = ((double)((Columns * Rows) - 1) / (double)(Columns * Rows));
+            double roundUp = ((double)((Columns * Rows) - 1) / (double)(Columns * Rows));
 
             // Adding (Columns*Rows - 1)/(Columns*Rows) before truncating rounds the page count up.
             // Example: 10 items at 3 columns by 2 rows gives 10/6 + 5/6 = 2.5, truncated to 2
             // pages; 12 items gives 2 + 5/6, still 2; 13 items gives 3.
-            return (int)(((double)itemCount) / (double)(Columns * Rows) + temp); // Rounds up by calling toint
+            return (int)(((double)itemCount) / (double)(Columns * Rows) + roundUp); // Rounds up by calling toint
 
         }
 
@@ -619,14 +619,14 @@ namespace EvbeZa.Paging
         /// <returns><see cref="Object"/> The coerced value.</returns>
         private static object CoerceColumnsProperty(DependencyObject d, object baseValue)
         {
-            int prrows = (int)d.GetValue(RowsProperty);
+            int rows = (int)d.GetValue(RowsProperty);
             Int32 val = (Int32)baseValue;
             // Zero and negative columns both become 1, so Columns is always at least 1 after
             // coercion; the check on rows never changes the result because val == 0 has already
             // returned.
             if (val == 0)
                 return 1;
-            if (prrows == 0 && val == 0)
+            if (rows == 0 && val == 0)
                 return 1;
             if (val < 0)
                 return 1;
