@@ -37,13 +37,12 @@ namespace EvbeZa.Paging
             {
                 numItems = InternalChildren.Count;
             }
-            // Rounds up without integer division by adding (ipp-1)/ipp before truncating. 13 items
+            // Rounds up without integer division by adding (itemsPerPage-1)/itemsPerPage before truncating. 13 items
             // at 6 per page: 2.17 + 0.83 gives 3 pages. 12 items: 2 + 0.83 truncates to 2. No
             // items gives 0.
-            int ipp = ItemsPerPage;
-            var decAdd = ((double)ipp - 1) / (double)ipp;
-            int pageCount = (int)(((double)numItems) / ItemsPerPage + decAdd);
-            return pageCount;
+            int itemsPerPage = ItemsPerPage;
+            var roundUp = ((double)itemsPerPage - 1) / (double)itemsPerPage;
+            return (int)(((double)numItems) / ItemsPerPage + roundUp);
         }
         #endregion // CalcPageCount
 
@@ -63,7 +62,7 @@ namespace EvbeZa.Paging
         public static readonly DependencyProperty FirstColumnProperty =
             DependencyProperty.Register(
                 "FirstColumn", typeof(int), typeof(VirtualizingUniformPageGrid),
-                new FrameworkPropertyMetadata((int)0,
+                new FrameworkPropertyMetadata(0,
                     FrameworkPropertyMetadataOptions.AffectsMeasure,
                     new PropertyChangedCallback(OnLayoutChanged)),
                 o => ValidateFirstColumn(o));
@@ -96,7 +95,7 @@ namespace EvbeZa.Paging
         public static readonly DependencyProperty ColumnsProperty =
             DependencyProperty.Register(
                 "Columns", typeof(int), typeof(VirtualizingUniformPageGrid),
-                new FrameworkPropertyMetadata((int)1,
+                new FrameworkPropertyMetadata(1,
                     FrameworkPropertyMetadataOptions.AffectsMeasure,
                     new PropertyChangedCallback(OnLayoutChanged)),
                 o => ValidateColumns(o));
@@ -130,7 +129,7 @@ namespace EvbeZa.Paging
         public static readonly DependencyProperty RowsProperty =
             DependencyProperty.Register(
                 "Rows", typeof(int), typeof(VirtualizingUniformPageGrid),
-                new FrameworkPropertyMetadata((int)1,
+                new FrameworkPropertyMetadata(1,
                     FrameworkPropertyMetadataOptions.AffectsMeasure,
                     new PropertyChangedCallback(OnLayoutChanged)),
                 o => ValidateRows(o));
