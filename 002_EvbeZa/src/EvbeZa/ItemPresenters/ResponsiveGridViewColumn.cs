@@ -144,10 +144,10 @@ namespace EvbeZa.ItemPresenters
         /// Only decides whether the share falls below MinWidth. Space 600, total weight 3 and
         /// weight 1 give 200, so a MinWidth of 250 sets UsesMinWidthInsteadOfProportional.
         /// </summary>
-        internal void calculateNewWidth(double space, double P)
+        internal void calculateNewWidth(double space, double totalWeight)
         {
             if (ProportionalWidth == null) return;
-            _calculatedWidth = space * ProportionalWidth.Value / P;
+            _calculatedWidth = space * ProportionalWidth.Value / totalWeight;
             UsesMinWidthInsteadOfProportional = _calculatedWidth < MinWidth;
 
         }
@@ -156,7 +156,7 @@ namespace EvbeZa.ItemPresenters
         /// Called with the space and weight left after the columns held at their minimum are taken
         /// out. Fixed columns are only raised to MinWidth.
         /// </summary>
-        internal void setWidth(double space, double P)
+        internal void setWidth(double space, double totalWeight)
         {
 
             if (MinWidth > ActualWidth)
@@ -166,7 +166,7 @@ namespace EvbeZa.ItemPresenters
                 if (ProportionalWidth == null) this.InvalidateProperty(WidthProperty);
             if (ProportionalWidth == null) return;
 
-            _calculatedWidth = space * ProportionalWidth.Value / P;
+            _calculatedWidth = space * ProportionalWidth.Value / totalWeight;
             Width = UsesMinWidthInsteadOfProportional ? MinWidth : _calculatedWidth;
         }
 
@@ -191,9 +191,9 @@ namespace EvbeZa.ItemPresenters
             {
                 if(!String.IsNullOrEmpty(KeywordHeader))
                 {
-                    string s = KeywordHeader;
+                    string currentKeyword = KeywordHeader;
                     KeywordHeader = null;
-                    KeywordHeader = s;
+                    KeywordHeader = currentKeyword;
                 }
             }
         }
@@ -225,7 +225,7 @@ namespace EvbeZa.ItemPresenters
             if (Columns == null || _lv == null)
                 return;
             double space = _lv.ActualWidth - 7; // Scrollbalken
-            double P = 0;
+            double totalWeight = 0;
 
             //Summe aller fixen Spalten subtrahieren
             for (int i = 0; i < Columns.Count; i++)
@@ -237,14 +237,14 @@ namespace EvbeZa.ItemPresenters
                     if (currentColumn.ProportionalWidth == null)
                         width = currentColumn.ActualWidth;
                     else
-                        P += currentColumn.ProportionalWidth.Value;
+                        totalWeight += currentColumn.ProportionalWidth.Value;
                 }
                 else width = Columns[i].ActualWidth;
                 space -= width;
             }
             // Aktuelle Spalten setzen
-            double tempspace = space;
-            double tempP = P;
+            double remainingSpace = space;
+            double remainingWeight = totalWeight;
             //Bei dynamischen Spalten, die Mindestbreite einhalten
             foreach (GridViewColumn gvc in Columns)
             {
@@ -253,11 +253,11 @@ namespace EvbeZa.ItemPresenters
                     ResponsiveGridViewColumn rgvc = (ResponsiveGridViewColumn)gvc;
                     if (rgvc.ProportionalWidth != null)
                     {
-                        rgvc.calculateNewWidth(space, P);
+                        rgvc.calculateNewWidth(space, totalWeight);
                         if (rgvc.UsesMinWidthInsteadOfProportional)
                         {
-                            tempspace -= rgvc.MinWidth;
-                            tempP -= rgvc.ProportionalWidth.Value;
+                            remainingSpace -= rgvc.MinWidth;
+                            remainingWeight -= rgvc.ProportionalWidth.Value;
                         }
                     }                    
                 }
@@ -267,7 +267,7 @@ namespace EvbeZa.ItemPresenters
                 if (gvc is ResponsiveGridViewColumn)
                 {
                     ResponsiveGridViewColumn rgvc = (ResponsiveGridViewColumn)gvc;
-                    rgvc.setWidth(tempspace, tempP);
+                    rgvc.setWidth(remainingSpace, remainingWeight);
                 }
             }
         }
