@@ -119,11 +119,11 @@ namespace EvbeZa
                 // arrow.
                 if (found) break;   // already found, no need to continue looping
 
-                Binding bd = (col as SortingGridViewColumn)?.SortBinding as Binding ??
+                Binding binding = (col as SortingGridViewColumn)?.SortBinding as Binding ??
                              col.DisplayMemberBinding as Binding;
-                if (bd != null)
+                if (binding != null)
                 {
-                    if (bd.Path?.Path == _customSorter.SortPropertyName)
+                    if (binding.Path?.Path == _customSorter.SortPropertyName)
                     {
                         refreshViewFromColumn(col);
                         found = true;   // stop looping
@@ -151,7 +151,7 @@ namespace EvbeZa
         }
         private void refreshViewFromColumn(GridViewColumn column)
         {
-            var tempCol = _CurrColumn;
+            var previousColumn = _CurrColumn;
             _CurrColumn = column;
             if (_CurrColumn != null)
             {
@@ -162,8 +162,8 @@ namespace EvbeZa
             }
             // Clearing the old column's template after the new one is set means re-sorting the
             // same column keeps its arrow.
-            if (tempCol != null && tempCol != _CurrColumn)   // remove sort arrow from old column
-                tempCol.HeaderTemplate = null;
+            if (previousColumn != null && previousColumn != _CurrColumn)   // remove sort arrow from old column
+                previousColumn.HeaderTemplate = null;
 
             // The header text is reported as the sort name, not the binding path; column must not
             // be null here.
@@ -176,12 +176,12 @@ namespace EvbeZa
 
             // SortBinding wins over DisplayMemberBinding, so a column can show one value and sort
             // by another.
-            Binding bd = column is SortingGridViewColumn ? (column as  SortingGridViewColumn)?.SortBinding as Binding ?? column.DisplayMemberBinding as Binding : column.DisplayMemberBinding as Binding;
-            if (bd != null)
+            Binding binding = column is SortingGridViewColumn ? (column as  SortingGridViewColumn)?.SortBinding as Binding ?? column.DisplayMemberBinding as Binding : column.DisplayMemberBinding as Binding;
+            if (binding != null)
             {
                 // Setting the property name is left to the sorter, which decides the direction,
                 // for example toggling on a repeated click.
-                _customSorter.SortPropertyName = bd.Path.Path;
+                _customSorter.SortPropertyName = binding.Path.Path;
                 var view = CollectionViewSource.GetDefaultView(this.ItemsSource) as ListCollectionView;
                 // With a pager the comparer goes to the pager so sorting covers all pages;
                 // otherwise it sorts the collection view directly.
@@ -217,12 +217,12 @@ namespace EvbeZa
             if (newValue != null && _customSorter.SortPropertyName != null)
                 Sort();
         }
-        private void refreshSortInfo(string propnm)
+        private void refreshSortInfo(string sortName)
         {
             // While the sorter has no direction, the reported sort is null; a null name falls back
             // to the sorter's property name.
             SortInfo sortInfo = _customSorter != null && _customSorter.getCurrSortDir().HasValue ? 
-                new SortInfo(propnm == null ? _customSorter.SortPropertyName : propnm, _customSorter.getCurrSortDir().Value) : null;
+                new SortInfo(sortName == null ? _customSorter.SortPropertyName : sortName, _customSorter.getCurrSortDir().Value) : null;
             CurrentSortDescription = sortInfo;
             SortChanged?.Invoke(this, sortInfo);
         }
