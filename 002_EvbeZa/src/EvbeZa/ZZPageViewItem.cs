@@ -20,12 +20,12 @@ namespace EvbeZa
                 // The flag is static, so only the first item ever constructed overrides the
                 // metadata. A second OverrideMetadata call for the same type throws, and the catch
                 // swallows that.
-                if (!overrideMetadata)
+                if (!metadataOverridden)
                 {
                     // This makes the item use the style keyed to its own type instead of the
                     // Button style.
                     DefaultStyleKeyProperty.OverrideMetadata(typeof(ZZPageViewItem), new FrameworkPropertyMetadata(typeof(ZZPageViewItem)));
-                    overrideMetadata = true;
+                    metadataOverridden = true;
                 }
             }
             catch { }
@@ -37,16 +37,16 @@ namespace EvbeZa
             this.Content = content;
             try
             {
-                if (!overrideMetadata)
+                if (!metadataOverridden)
                 {
                     DefaultStyleKeyProperty.OverrideMetadata(typeof(ZZPageViewItem), new FrameworkPropertyMetadata(typeof(ZZPageViewItem)));
-                    overrideMetadata = true;
+                    metadataOverridden = true;
                 }
             }
             catch (Exception) { }
         }
 
-        static bool overrideMetadata = false;
+        static bool metadataOverridden = false;
 
         static void IsSelectedPropertyChanged(DependencyObject sender,
                                      DependencyPropertyChangedEventArgs e)
