@@ -96,8 +96,8 @@ namespace EvbeZa
             {
                 System.Drawing.Bitmap oldValue = _animatedBitmap;
                 StopAnimation();
-                _animatedBitmap = (System.Drawing.Bitmap)value;
-                animatedBitmapChanged(oldValue, (System.Drawing.Bitmap)value);
+                _animatedBitmap = value;
+                animatedBitmapChanged(oldValue, value);
                 if (oldValue != null)
                 {
                     oldValue.Dispose();
@@ -199,7 +199,7 @@ namespace EvbeZa
             IntPtr handle = IntPtr.Zero;
 
             handle = _bitmap.GetHbitmap();
-            bool bRC = StartHandle == handle;
+            bool isStartHandle = StartHandle == handle;
             if (StartHandle == IntPtr.Zero)
             {
                 StartHandle = handle;
