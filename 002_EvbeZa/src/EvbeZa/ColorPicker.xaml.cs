@@ -288,7 +288,7 @@ namespace EvbeZa
                 if (!SelectedColor.HasValue)
                     return null;
                 else
-                    return new SolidColorBrush((Color)SelectedColor.Value);
+                    return new SolidColorBrush(SelectedColor.Value);
             }
         }
 
