@@ -321,8 +321,8 @@ namespace EvbeZa
             // Any toggle clears the lock, but errorMessage is kept until setUnlocked.
             IsLocked = false;
             // The tooth lookup uses the distal id, the same as in setState.
-            int.TryParse(DistalToothId, out var mesialId);
-            ToothAndButton currentTeeth = tsc.GetButton(mesialId);
+            int.TryParse(DistalToothId, out var distalId);
+            ToothAndButton currentTooth = tsc.GetButton(distalId);
             if (IsChecked)
             {
                 IsChecked = false;
@@ -333,7 +333,7 @@ namespace EvbeZa
             }
             SetByUser = setByUser;
             // The tooth's ConnectorSelected always mirrors IsChecked after the toggle.
-            currentTeeth.ConnectorSelected = IsChecked;
+            currentTooth.ConnectorSelected = IsChecked;
         }
 
         /// <summary>
@@ -343,8 +343,8 @@ namespace EvbeZa
         /// <param name="ischecked">value to set for both connector teeth</param>
         public void setState(ZZToothSelectionControl tsc, bool ischecked, bool setByUser = false)
         {
-            int.TryParse(DistalToothId, out int mesialid);
-            var Teeth = tsc.GetButton(mesialid);
+            int.TryParse(DistalToothId, out int distalId);
+            var tooth = tsc.GetButton(distalId);
 
             // The lock is cleared before the state is set. As in toggleState, errorMessage is left
             // untouched.
@@ -353,7 +353,7 @@ namespace EvbeZa
 
             SetByUser = setByUser;
 
-            Teeth.ConnectorSelected = IsChecked;
+            tooth.ConnectorSelected = IsChecked;
         }
 
         /// <summary>
