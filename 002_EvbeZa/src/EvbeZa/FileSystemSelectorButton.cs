@@ -194,9 +194,8 @@ namespace EvbeZa
         private static void OnPathChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = (FileSystemSelectorButton)(d);
-            // Holds the new value despite its name; the incoming path drives display text,
-            // validity and existence.
-            var oldVal = (string)e.NewValue;
+            // The incoming path drives display text, validity and existence.
+            var newPath = (string)e.NewValue;
             string textVal;
             bool? pathValid = null;
             bool? pathExists = null;
@@ -206,20 +205,20 @@ namespace EvbeZa
 
             // A null or empty path leaves PathValid and PathExists null (unknown), and the display
             // falls back to the registered default of DisplayPath.
-            if (string.IsNullOrEmpty(oldVal))
+            if (string.IsNullOrEmpty(newPath))
             {
                 textVal = DisplayPathProperty.DefaultMetadata.DefaultValue?.ToString();
             }
             else
             {
-                textVal = oldVal;
-                invalid = FileSystemHelper.GetInvalidCharsInPath(oldVal, IsFileSelector);
+                textVal = newPath;
+                invalid = FileSystemHelper.GetInvalidCharsInPath(newPath, IsFileSelector);
                 pathValid = invalid.Count() == 0;
 
                 // Existence is only checked for a path with no invalid characters, so the file
                 // system is never queried with a malformed path.
                 pathExists = pathValid.Value &&
-                            FileSystemHelper.PathExists(oldVal);
+                            FileSystemHelper.PathExists(newPath);
             }
 
             // Stored before the read-only properties are set, so the event raised below carries
