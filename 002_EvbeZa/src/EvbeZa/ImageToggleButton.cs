@@ -47,27 +47,27 @@ namespace EvbeZa
         /// </summary>
         private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ImageToggleButton rb = d as ImageToggleButton;
-            bool? nullable = (bool?)e.NewValue;
-            if (nullable.HasValue)
+            ImageToggleButton button = d as ImageToggleButton;
+            bool? isChecked = (bool?)e.NewValue;
+            if (isChecked.HasValue)
             {
-                if (nullable.Value)
+                if (isChecked.Value)
                 {
-                    rb.OnChecked(new RoutedEventArgs(CheckedEvent, rb));
+                    button.OnChecked(new RoutedEventArgs(CheckedEvent, button));
                 }
                 else
                 {
-                    rb.OnUnchecked(new RoutedEventArgs(UncheckedEvent, rb));
+                    button.OnUnchecked(new RoutedEventArgs(UncheckedEvent, button));
                 }
             }
             else
             {
-                rb.OnIndeterminate(new RoutedEventArgs(IndeterminateEvent, rb));
+                button.OnIndeterminate(new RoutedEventArgs(IndeterminateEvent, button));
             }
 
             if (e.NewValue != e.OldValue)
             {
-                rb.OnCheckedChanged(new RoutedEventArgs(CheckedChangedEvent, rb));
+                button.OnCheckedChanged(new RoutedEventArgs(CheckedChangedEvent, button));
             }
         }
         #region Public Methods
