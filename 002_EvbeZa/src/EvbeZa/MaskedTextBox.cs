@@ -365,45 +365,45 @@ namespace EvbeZa
             }
             else if (e.Key == Key.Tab || e.Key == Key.OemBackTab)
             {
-                int caretindex = -1;
+                int partIndex = -1;
                 int end_index = -1;
                 int curr_start_index = 0;
                 bool shiftKeyPressed = e.KeyboardDevice.Modifiers == ModifierKeys.Shift;
-                caretindex = -1;
+                partIndex = -1;
                 for (int i = 0; i < _mprovider.EditablePartsList.Count; i++)
                 {
-                    int[] prt = _mprovider.EditablePartsList[i];
+                    int[] part = _mprovider.EditablePartsList[i];
                     // Finds the part holding the caret; when the caret sits in a gap before a
                     // part, the previous part counts as current.
-                    if (prt[0] <= CaretIndex && prt[1] >= CaretIndex)
+                    if (part[0] <= CaretIndex && part[1] >= CaretIndex)
                     {
-                        caretindex = i;
+                        partIndex = i;
                         break;
                     }
-                    else if (prt[0] > CaretIndex)
+                    else if (part[0] > CaretIndex)
                     {
-                        caretindex = i - 1;
+                        partIndex = i - 1;
                         break;
                     }
                 }
                 // No part starts after the caret, so the caret lies behind all parts and the last
                 // part is taken as current. A caret before the first part has no current part, and
                 // Tab selects the first part.
-                if (caretindex == -1 && _mprovider.EditablePartsList.Count > 0 && _mprovider.EditablePartsList[0][0] <= CaretIndex)
+                if (partIndex == -1 && _mprovider.EditablePartsList.Count > 0 && _mprovider.EditablePartsList[0][0] <= CaretIndex)
                 {
-                    caretindex = _mprovider.EditablePartsList.Count - 1;
+                    partIndex = _mprovider.EditablePartsList.Count - 1;
                 }
-                else if (caretindex == -1 && _mprovider.EditablePartsList.Count > 0 && !shiftKeyPressed)
+                else if (partIndex == -1 && _mprovider.EditablePartsList.Count > 0 && !shiftKeyPressed)
                 {
                     int[] range = _mprovider.EditablePartsList[0];
                     CaretIndex = range[0];
                     Select(CaretIndex, range[1] - range[0] + 1);
                     e.Handled = true;
                 }
-                if (caretindex >= 0 && _mprovider.EditablePartsList.Count > caretindex)
+                if (partIndex >= 0 && _mprovider.EditablePartsList.Count > partIndex)
                 {
-                    curr_start_index = _mprovider.EditablePartsList[caretindex][0];
-                    end_index = _mprovider.EditablePartsList[caretindex][1];
+                    curr_start_index = _mprovider.EditablePartsList[partIndex][0];
+                    end_index = _mprovider.EditablePartsList[partIndex][1];
                 }
                 else
                 {
@@ -425,10 +425,10 @@ namespace EvbeZa
                             // Selects the whole next part so the next typing overwrites it;
                             // e.Handled is set only here, so on the last part Tab moves focus on
                             // as usual.
-                            caretindex = caretindex == _mprovider.EditablePartsList.Count ? _mprovider.EditablePartsList.Count - 1 : caretindex + 1;
-                            if (caretindex >= 0 && caretindex < _mprovider.EditablePartsList.Count)
+                            partIndex = partIndex == _mprovider.EditablePartsList.Count ? _mprovider.EditablePartsList.Count - 1 : partIndex + 1;
+                            if (partIndex >= 0 && partIndex < _mprovider.EditablePartsList.Count)
                             {
-                                int[] range = _mprovider.EditablePartsList[caretindex];
+                                int[] range = _mprovider.EditablePartsList[partIndex];
                                 CaretIndex = range[0];
                                 Select(CaretIndex, range[1] - range[0] + 1);
                                 e.Handled = true;
@@ -443,10 +443,10 @@ namespace EvbeZa
                     {
                         // Shift+Tab on the first part stays on it and reselects it rather than
                         // leaving the control.
-                        caretindex = caretindex == 0 ? 0 : caretindex - 1;
-                        if (caretindex >= 0 && caretindex < _mprovider.EditablePartsList.Count)
+                        partIndex = partIndex == 0 ? 0 : partIndex - 1;
+                        if (partIndex >= 0 && partIndex < _mprovider.EditablePartsList.Count)
                         {
-                            int[] range = _mprovider.EditablePartsList[caretindex];
+                            int[] range = _mprovider.EditablePartsList[partIndex];
                             CaretIndex = range[0];
                             Select(CaretIndex, range[1] - range[0] + 1);
                             e.Handled = true;
@@ -525,7 +525,7 @@ namespace EvbeZa
         /// <param name="e"></param>
         protected override void OnTextInput(TextCompositionEventArgs e)
         {
-            string tx = Text;
+            string previousText = Text;
             if (NewTextIsOk)
             {
                 base.OnTextInput(e);
@@ -536,7 +536,7 @@ namespace EvbeZa
                 {
                     bool lasttextChange = _internalTextChange;
                     _internalTextChange = true;
-                    Text = tx;
+                    Text = previousText;
                     _internalTextChange = lasttextChange;
                 }
                 // After input the caret jumps over literals to the next edit position, stopping at
@@ -759,7 +759,7 @@ namespace EvbeZa
             string text = _mprovider.ToDisplayString();
 
             _displayTextBlock.Inlines.Clear();
-            string init = "";
+            string runText = "";
             // Runs are split wherever a place changes between assigned and not assigned; literals
             // at the start count as assigned.
             bool previousAssigned = _mprovider.IsAssignedPosition(0) || !_mprovider.IsEditPosition(0);
@@ -782,16 +782,16 @@ namespace EvbeZa
                         opac = 0.5d;
                         b.Opacity = opac;
                     }
-                    _displayTextBlock.Inlines.Add(new Run(init) { Foreground = b });
-                    init = "";
+                    _displayTextBlock.Inlines.Add(new Run(runText) { Foreground = b });
+                    runText = "";
                     previousAssigned = currentAssigned;
                 }
-                init += text[i];
+                runText += text[i];
             }
             // The last run uses the brushes directly, so it gets no half opacity.
             Brush brsh = !previousAssigned ? PlaceHolderBrush : Foreground;
-            _displayTextBlock.Inlines.Add(new Run(init) { Foreground = brsh });
-            init = "";
+            _displayTextBlock.Inlines.Add(new Run(runText) { Foreground = brsh });
+            runText = "";
         }
         #endregion private methodes
         #endregion internal methodes / events
