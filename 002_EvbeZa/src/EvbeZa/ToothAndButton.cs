@@ -242,14 +242,14 @@ namespace EvbeZa
 					// above or below. If the tens digit is even, 10 is subtracted, so 21 maps to
 					// 11. If it is odd, 10 is added, so 11 maps to 21.
 					int matchTN = ToothNumber / 10 % 2 == 0 ? ToothNumber - 10 : ToothNumber + 10;
-					ToothAndButton m = tscontrol.AllToothButtons[matchTN];
+					ToothAndButton partner = tscontrol.AllToothButtons[matchTN];
 					// The static flag stops the partner's setter from calling back into this one,
 					// which would recurse forever. It is shared by all instances, so it must be
 					// cleared again after the nested set.
 					if (!SpecialCaseOperation)
 					{
 						SpecialCaseOperation = true;
-						m.ConnectorEnabled = value;
+						partner.ConnectorEnabled = value;
 						SpecialCaseOperation = false;
 					}
                 }
@@ -280,11 +280,11 @@ namespace EvbeZa
 					// As in ConnectorEnabled, only the teeth ending in 1 share their connector (the
 					// midline one) with the tooth ten away, so its state is mirrored there.
 					int matchTN = ToothNumber / 10 % 2 == 0 ? ToothNumber - 10 : ToothNumber + 10;
-					ToothAndButton m = tscontrol.AllToothButtons[matchTN];
+					ToothAndButton partner = tscontrol.AllToothButtons[matchTN];
 					if (!SpecialCaseOperation)
                     {
 						SpecialCaseOperation = true;
-						m.ConnectorSelected = value;
+						partner.ConnectorSelected = value;
 						SpecialCaseOperation = false;
 					}
 				}
