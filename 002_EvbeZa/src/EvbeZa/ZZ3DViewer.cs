@@ -299,17 +299,17 @@ namespace EvbeZa
                 p = PresentationSource.FromVisual(Host).CompositionTarget.TransformFromDevice.Transform(p);
                 Left = p.X;
                 Top = p.Y;
-                var qw = x ?? Host.ActualWidth;
-                var qh = y ?? Host.ActualHeight;
+                var width = x ?? Host.ActualWidth;
+                var height = y ?? Host.ActualHeight;
                 // Setting Min, Max and the actual value to the same number pins the size. For
                 // example, a host of 300 x 200 gives a window of exactly 300 x 200 at the host's
                 // top-left corner.
-                MaxHeight = qh;
-                MinHeight = qh;
-                Height = qh;
-                MaxWidth = qw;
-                MinWidth = qw;
-                Width = qw;
+                MaxHeight = height;
+                MinHeight = height;
+                Height = height;
+                MaxWidth = width;
+                MinWidth = width;
+                Width = width;
                 // Every reposition also brings the viewer to the front.
                 Activate();
             }
