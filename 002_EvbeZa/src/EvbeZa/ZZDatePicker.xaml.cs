@@ -258,7 +258,7 @@ namespace EvbeZa
             // is null.
             datePicker.DateString = datePicker.GetDateStringFromTextFields();
             // Raise event
-            (datePicker as ZZDatePicker).DateChanged_Event?.Invoke(datePicker, new EventArgs());
+            datePicker.DateChanged_Event?.Invoke(datePicker, new EventArgs());
         }
         #endregion DateChanged_Event
         #endregion Date
@@ -527,9 +527,9 @@ namespace EvbeZa
             {
                 if (_sender.CaretIndex == 0)
                 {
-                    int _colcheckx = Grid.GetColumn(_sender); // Avoid relooping
+                    int _column = Grid.GetColumn(_sender); // Avoid relooping
                     // Column 0 is the day box; nothing precedes it, so focus stays put.
-                    if (_colcheckx != 0)
+                    if (_column != 0)
                     {
                         _previewkeydownStateEventHandleConfirmation = _sender.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
                         // Only a plain Left is consumed, so the caret does not also move in the
@@ -542,9 +542,9 @@ namespace EvbeZa
             {
                 if (_sender.CaretIndex == _sender.Text.Length)
                 {
-                    int _colcheckx = Grid.GetColumn(_sender); // Avoid relooping
+                    int _column = Grid.GetColumn(_sender); // Avoid relooping
                     // Column 4 is the year box; nothing follows it.
-                    if (_colcheckx != 4)
+                    if (_column != 4)
                     {
                         _previewkeydownStateEventHandleConfirmation = _sender.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                         // Only a plain Right is consumed. Delete and Ctrl+Right continue as
@@ -692,14 +692,14 @@ namespace EvbeZa
                 var pos = e.GetPosition(Year_TextBox);
                 IInputElement focusToBeSet = null;
                 // Compare widths depending on which is left-most to the mouse click position
-                var tmp = GetMouseXDistanceAbs(e, Year_TextBox);
+                var year = GetMouseXDistanceAbs(e, Year_TextBox);
                 var day = GetMouseXDistanceAbs(e, Day_TextBox) ;
                 var mon = GetMouseXDistanceAbs(e, Month_TextBox);
                 double minxwidth = -1;
 
-                if (tmp < day)
+                if (year < day)
                 {
-                    minxwidth = tmp;
+                    minxwidth = year;
                 }
                 else // if day is munor than mouse
                 {
@@ -713,7 +713,7 @@ namespace EvbeZa
 
 
                 // On a tie the year box wins, then the day box, then the month box.
-                if (minxwidth == tmp) // if year value is smallest
+                if (minxwidth == year) // if year value is smallest
                 {
                     focusToBeSet = Year_TextBox;
                 }
@@ -789,12 +789,12 @@ namespace EvbeZa
         {
             ((Utils.RenderArea)sender).CustomRenderingDelegate = new Action<Utils.RenderArea, DrawingVisual, DrawingContext>(RenderCenteredText);
         }
-        private void RenderCenteredText(Utils.RenderArea arg1, DrawingVisual arg2, DrawingContext arg3)
+        private void RenderCenteredText(Utils.RenderArea renderArea, DrawingVisual visual, DrawingContext drawingContext)
         {
             // An empty read-only picker draws no separators.
             if (EmptyTextBoxes && IsReadOnly) return;
 
-            DrawingContext dc = arg3;
+            DrawingContext dc = drawingContext;
 
             // Uses the control's own font and Foreground so the separator matches the boxes.
             var ft = new FormattedText("/", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(FontFamily, FontStyle, FontWeight, FontStretch), FontSize, Foreground);
