@@ -349,7 +349,7 @@ namespace EvbeZa
         #endregion
 
         #region event handler
-        private void ImageMouseHelp_MouseLeftButtonDown(object sender, RoutedEventArgs e)
+        private void _mouseHelpContainer_Click(object sender, RoutedEventArgs e)
         {
             // Marks the click as handled, then raises this control's own bubbling event in its
             // place.
@@ -364,7 +364,7 @@ namespace EvbeZa
         /// </summary>
         /// <param name="sender">Control, das den Event ausgelöst hat</param>
         /// <param name="e">Event-Argumente</param>
-        private void ImageInfo_MouseLeftButtonDown(object sender, RoutedEventArgs e)
+        private void _infoHelpContainer_Click(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
 
@@ -386,7 +386,7 @@ namespace EvbeZa
         /// </summary>
         /// <param name="sender">Control, das den Event ausgelöst hat</param>
         /// <param name="e">Event-Argumente</param>
-        private void ImageCloseButton_MouseLeftButtonDown(object sender, RoutedEventArgs e)
+        private void _closeButtonContainer_Click(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
             RoutedEventArgs newEventArgs = new RoutedEventArgs(TitleControl.CloseClickEvent);
@@ -660,20 +660,20 @@ namespace EvbeZa
             {
                 // Removing the handler before adding it keeps exactly one registration, however
                 // often refreshTemplate or InfoHelp runs.
-                _mouseHelpContainer.Click -= ImageMouseHelp_MouseLeftButtonDown;
-                _mouseHelpContainer.Click += ImageMouseHelp_MouseLeftButtonDown;
+                _mouseHelpContainer.Click -= _mouseHelpContainer_Click;
+                _mouseHelpContainer.Click += _mouseHelpContainer_Click;
             }
 
             if (_infoHelpContainer != null)
             {
-                _infoHelpContainer.Click -= ImageInfo_MouseLeftButtonDown;
-                _infoHelpContainer.Click += ImageInfo_MouseLeftButtonDown;
+                _infoHelpContainer.Click -= _infoHelpContainer_Click;
+                _infoHelpContainer.Click += _infoHelpContainer_Click;
             }
 
             if (_closeButtonContainer != null)
             {
-                _closeButtonContainer.Click -= ImageCloseButton_MouseLeftButtonDown;
-                _closeButtonContainer.Click += ImageCloseButton_MouseLeftButtonDown;
+                _closeButtonContainer.Click -= _closeButtonContainer_Click;
+                _closeButtonContainer.Click += _closeButtonContainer_Click;
             }
 
             if (_viewStateButton != null)
