@@ -867,13 +867,13 @@ namespace EvbeZa.Paging
         }
         #endregion // cleanUpItems
 
-        #region PagesPerItem Calculation
+        #region ItemsPerPage Calculation
         /// <summary>
         /// -1 is the base value. Subclasses with a fixed page size override it.
         /// </summary>
         virtual public int ItemsPerPage
         { get { return -1; } }
-        #endregion // PagesPerItem Calcualtion
+        #endregion // ItemsPerPage Calculation
 
         #endregion // Helpers
         /// <summary>
